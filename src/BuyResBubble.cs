@@ -1,0 +1,43 @@
+using System;
+using Boo.Lang;
+using UnityEngine;
+
+[Serializable]
+public class BuyResBubble : SideFairyBubble
+{
+	public GameRes res_to_buy;
+
+	public GameRes res_needed;
+
+	public GameRes price;
+
+	public ICallable on_buy_func;
+
+	public bool need_spend_res;
+
+	public Vector2 pos_popup;
+
+	private void OnBuyRes()
+	{
+		StorOk();
+	}
+
+	private void StorOk()
+	{
+		// BuyRes runs only as the SpendRes callback. The bubble closes immediately.
+		MainGame.player.SpendRes(price, new CallableAction(BuyRes), pos_popup);
+		if (price.IsCriOnly())
+		{
+			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
+		}
+		OnClosePressed();
+	}
+
+	private void BuyRes()
+	{
+		// The purchase is added over the cap before res_needed is spent, so it can cover that
+		// cost.
+		MainGame.player.AddResOverCap(res_to_buy);
+		MainGame.player.SpendRes(res_needed, on_buy_func, need_spend_res);
+	}
+}

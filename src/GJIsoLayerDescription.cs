@@ -1,0 +1,18 @@
+using System;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class GJIsoLayerDescription
+{
+	public int id;
+
+	public string name;
+
+	public bool clickable;
+
+	public GJIsoLayerDescription()
+	{
+		// Layers are clickable unless set otherwise.
+		clickable = true;
+	}
+}

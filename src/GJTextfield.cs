@@ -1,0 +1,128 @@
+using System;
+
+using Boo.Lang;
+using Boo.Lang.Runtime;
+using UnityScript.Lang;
+
+[System.Serializable]
+public partial class GJTextField : object {
+	[System.NonSerialized]
+	public UnityEngine.GameObject go;
+	
+	[System.NonSerialized]
+	public exSpriteFont spr;
+	
+	private string txt = "Dummy text";
+	
+	[System.NonSerialized]
+	public int text_width;
+	
+	private GJGUIElement el;
+	
+	[System.NonSerialized]
+	public static UnityEngine.GameObject general_prefab;
+	
+	/// <summary>
+	/// Creates a pooled sprite-font label for a GUI element and anchors it by the element's
+	/// combined horizontal and vertical alignment code.
+	/// </summary>
+	public GJTextField(GJGUIElement gui_element, UnityEngine.Vector3 pos, float rotation) {
+		this.el = gui_element;
+		// Without text properties no object is created, so go and spr remain null.
+		if (((UnityEngine.Object)this.el.txt_properties) == null) {
+			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - text txt_properties is null!");
+			return;
+		}
+		// Each label gets a fresh global id, which is passed to the pool instantiation.
+		gui_element.global_id = GJReusableGameObjects.global_id_counter;
+		GJReusableGameObjects.global_id_counter++;
+		this.go = GJReusableGameObjects.Instantiate(GJTextField.general_prefab, pos, new UnityEngine.Vector3(0, 0, rotation), gui_element.global_id);
+		this.spr = ((object)this.go.GetComponent("exSpriteFont")) as exSpriteFont;
+		if (((UnityEngine.Object)this.spr) == null) {
+			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - exSpriteFont component is null!");
+			return;
+		}
+		this.el.txt_properties.SetToSpriteFont(this.spr);
+		// The ones digit of txt_align gives the horizontal alignment; the vertical code is added
+		// on top of it.
+		this.spr.textAlign = ((exSpriteFont.TextAlign)(el.txt_align % 10));
+		int align = gui_element.txt_align;
+		if (align == GJGUIElement.TXT_ALIGN_LEFT + GJGUIElement.TXT_VALIGN_TOP) this.spr.anchor = exPlane.Anchor.TopLeft; else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_TOP) this.spr.anchor = exPlane.Anchor.TopRight; else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_TOP) this.spr.anchor = exPlane.Anchor.TopCenter; else if (align == GJGUIElement.TXT_ALIGN_LEFT + GJGUIElement.TXT_VALIGN_MIDDLE) {
+			this.spr.anchor = exPlane.Anchor.MidLeft;
+			// Middle alignment lowers y by half the scaled text height, rounded to whole units.
+			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
+			UnityEngine.Vector3 __obj_0 = this.spr.transform.position;
+			__obj_0.y = new_y;
+			this.spr.transform.position = __obj_0;
+		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_MIDDLE) {
+			this.spr.anchor = exPlane.Anchor.MidRight;
+			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
+			UnityEngine.Vector3 __obj_1 = this.spr.transform.position;
+			__obj_1.y = new_y;
+			this.spr.transform.position = __obj_1;
+		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_MIDDLE) {
+			this.spr.anchor = exPlane.Anchor.MidCenter;
+			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
+			UnityEngine.Vector3 __obj_2 = this.spr.transform.position;
+			__obj_2.y = new_y;
+			this.spr.transform.position = __obj_2;
+		} else if (align == GJGUIElement.TXT_ALIGN_LEFT + GJGUIElement.TXT_VALIGN_BOTTOM) {
+			this.spr.anchor = exPlane.Anchor.BotLeft;
+			// Bottom alignment lowers y by the full scaled text height.
+			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
+			UnityEngine.Vector3 __obj_3 = this.spr.transform.position;
+			__obj_3.y = new_y;
+			this.spr.transform.position = __obj_3;
+		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_BOTTOM) {
+			this.spr.anchor = exPlane.Anchor.BotRight;
+			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
+			UnityEngine.Vector3 __obj_4 = this.spr.transform.position;
+			__obj_4.y = new_y;
+			this.spr.transform.position = __obj_4;
+		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_BOTTOM) {
+			this.spr.anchor = exPlane.Anchor.BotCenter;
+			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
+			UnityEngine.Vector3 __obj_5 = this.spr.transform.position;
+			__obj_5.y = new_y;
+			this.spr.transform.position = __obj_5;
+		}
+	}
+	
+	public virtual object color {
+		set {
+			// The value must be a UnityEngine.Color; the same color goes to top and bottom for a
+			// flat fill.
+			this.spr.topColor = this.spr.botColor = ((UnityEngine.Color)value);
+		}
+		
+	}
+	
+	public virtual void SetOutline(UnityEngine.Color c, float width) {
+		// A width of 0 turns the outline off and leaves the earlier color and width in place.
+		this.spr.useOutline = !(width == 0);
+		if (this.spr.useOutline) {
+			this.spr.outlineColor = c;
+			this.spr.outlineWidth = width;
+		}
+	}
+	
+	public virtual object rotation {
+		set {
+			this.go.transform.rotation = UnityEngine.Quaternion.Euler(0, 0, RuntimeServices.UnboxSingle(value));
+		}
+		
+	}
+	
+	public virtual string text {
+		get {
+			return this.txt;
+		}
+		
+		set {
+			// Wrapped text is shown, but the getter returns the unwrapped value.
+			this.spr.text = this.WrapText(value);
+			this.txt = value;
+		}
+		
+	}
+}

@@ -1,0 +1,679 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class GameResVariation
+{
+	public float chance;
+	public int max;
+	public int min;
+	public int item_id;
+
+	public GameResVariation()
+	{
+		// -1 marks a variation with no item attached.
+		item_id = -1;
+	}
+
+	public virtual  int GetValue()
+	{
+		// Adding just under 1 to max makes max itself reachable after Floor, so the result lies in
+		// min..max inclusive. Example: min 2, max 4 draws from [2, 4.999999) and floors to 2, 3 or
+		// 4.
+		return (int)Mathf.Floor(UnityEngine.Random.Range((float)min,((float)max + 0.999999f)));
+	}
+
+	public virtual  ItemsCount GetItemIdValue()
+	{
+		int itemsCountValue = (int)Mathf.Floor(UnityEngine.Random.Range((float)min,((float)max + 0.999999f)));
+		return new ItemsCount(item_id, itemsCountValue);
+	}
+}
+
+[Serializable]
+public partial class GameScript
+{
+	[SerializeField]
+	protected Dictionary<string, int> labels;
+
+	[SerializeField]
+	protected List<GameScriptItem> items;
+
+	[SerializeField]
+	public int id;
+
+	[NonSerialized]
+	protected bool active;
+
+	[NonSerialized]
+	public int pos;
+
+	[NonSerialized]
+	protected int state;
+
+	[NonSerialized]
+	protected float end_time;
+
+	[NonSerialized]
+	public int check_item_use_after_end;
+
+	private string cur_waiting_str;
+
+	[NonSerialized]
+	private static int STATE_WAITING_TIME = 1;
+
+	[NonSerialized]
+	private static int STATE_WAITING_TAP = 2;
+
+	[NonSerialized]
+	private static int STATE_WAITING_ENDZOOM = 3;
+
+	[NonSerialized]
+	private static int STATE_WAITING_ENDCAMERASLIDE = 4;
+
+	[NonSerialized]
+	private static int STATE_WAITING_ENDCINEMATIC = 5;
+
+	[NonSerialized]
+	private static int STATE_WAITING_UNCHARM = 6;
+
+	[NonSerialized]
+	private static int STATE_WAITING_TEND = 7;
+
+	[NonSerialized]
+	private static int STATE_WAITING_FAIRY = 8;
+
+	[NonSerialized]
+	private static int STATE_WAITING_BUILD_PLACE = 9;
+
+	[NonSerialized]
+	private static int STATE_WAITING_CASTLE = 10;
+
+	[NonSerialized]
+	private static int STATE_WAITING_CASTLE_CLOSE = 11;
+
+	[NonSerialized]
+	private static int STATE_WAITING_CASTLE_TAX = 12;
+
+	[NonSerialized]
+	private static int STATE_WAITING_FADE = 13;
+
+	[NonSerialized]
+	private static int STATE_WAITING_TEXT_ID = 14;
+
+	[NonSerialized]
+	private static int STATE_WAITING_CO_HINT = 15;
+
+	[NonSerialized]
+	private static int STATE_WAITING_BUILD_2 = 16;
+
+	[NonSerialized]
+	private static int STATE_WAITING_BUILD_FINISH = 17;
+
+	[NonSerialized]
+	private static int STATE_WAITING_BUILD_1 = 18;
+
+	[NonSerialized]
+	private static int STATE_WAITING_OPEN_UNCHARM = 19;
+
+	[NonSerialized]
+	public static List<int> _error_lines = new List<int>();
+
+	[NonSerialized]
+	public static List<string> _error_names = new List<string>();
+
+	public GameScript()
+	{
+		labels = new Dictionary<string, int>();
+		items = new List<GameScriptItem>();
+		check_item_use_after_end = -1;
+	}
+
+	public virtual  void OnExecute()
+	{
+		pos = 0;
+		active = true;
+		state = 0;
+	}
+
+	public virtual  void OnExecute(int p)
+	{
+		pos = p;
+		active = true;
+		state = 0;
+		// Unlike the parameterless overload, this also clears check_item_use_after_end. That keeps
+		// a resumed script from firing a quest check left over from an earlier run.
+		check_item_use_after_end = -1;
+	}
+
+	public virtual  void OnTerminate()
+	{
+		active = false;
+		state = 0;
+		// -1 means no item-use quest check is pending. Any other value is passed as the objective
+		// argument when the script ends.
+		if (check_item_use_after_end != -1)
+		{
+			MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_USE_ITEM, check_item_use_after_end);
+		}
+	}
+
+	private  bool OnlyCharmed(CityObject co)
+	{
+		return co.is_charmed;
+	}
+
+	public virtual  string ToGJCode()
+	{
+		// Save format for one script is "id[pos", for example "12[5". GameScriptEngine.FromGJCode
+		// splits on '[' and depends on this shape.
+		return id + "[" + pos;
+	}
+
+	public virtual  void SetPosAfterLoad(int n_pos)
+	{
+		// Clamps an out-of-range saved position to the last item. An empty item list gives -1, and
+		// the loop below then indexes items[-1].
+		if (n_pos >= items.Count)
+		{
+			n_pos = items.Count - 1;
+		}
+		// Walks back from the saved step to the nearest earlier CMD_SAVE item, so a restored
+		// script resumes at a checkpoint and not mid-sequence. If no CMD_SAVE is found before
+		// index 1, the position ends at 0. Example: saved pos 7 with CMD_SAVE at 4 gives pos 4.
+		for (int p=n_pos; p > 0; p--)
+		{
+			if (items[p].command == GameScriptItem.CMD_SAVE)
+			{
+				break;
+			}
+			else
+			{
+				n_pos = p - 1;
+			}
+		}
+		pos = n_pos;
+	}
+
+	private  void DoStep()
+	{
+		GameScript _self = this;
+		// Runs commands back to back until DoOneStep returns false, meaning the script has reached
+		// a wait state or stopped.
+		while (_self.DoOneStep())
+		{
+		}
+	}
+
+	public virtual  void OnFadeDone()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_FADE)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnTap()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_TAP)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnCastleOpened()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_CASTLE)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnCastleClosed()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_CASTLE_CLOSE)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnTaxCollected()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_CASTLE_TAX)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnFairyReached()
+	{
+		GameScript _self = this;
+		if (state == STATE_WAITING_FAIRY)
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnCityObjectHint(int co_id)
+	{
+		GameScript _self = this;
+		// Event handlers compare against items[pos - 1] because DoOneStep has already moved pos
+		// past the command that set the wait state. That means pos must be at least 1 whenever a
+		// co_id wait state is active.
+		if ((state == STATE_WAITING_CO_HINT && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnBuildPlace(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_BUILD_PLACE && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnBuild2(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_BUILD_2 && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnOpenedUncharm(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_OPEN_UNCHARM && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnBuildFinish(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_BUILD_FINISH && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnUncharm(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_UNCHARM && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnTextIDEvent(string id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_TEXT_ID && cur_waiting_str == id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void OnTend(int co_id)
+	{
+		GameScript _self = this;
+		if ((state == STATE_WAITING_TEND && items[(pos - 1)].param_i == co_id))
+		{
+			_self.DoStep();
+		}
+	}
+
+	public virtual  void Update()
+	{
+		GameScript _self = this;
+		if (!active)
+		{
+			return;
+		}
+		int cur_state = state;
+		if (cur_state == STATE_WAITING_TIME)
+		{
+			// end_time is compared against GJCommon.ticks_in_seconds, so it must be set in that
+			// same time base.
+			if (GJCommon.ticks_in_seconds >= end_time)
+			{
+				_self.DoStep();
+			}
+			return;
+		}
+		// These states only advance when an external event handler fires, so Update does nothing
+		// for them.
+		if (cur_state == STATE_WAITING_TAP
+			|| cur_state == STATE_WAITING_TEND
+			|| cur_state == STATE_WAITING_UNCHARM
+			|| cur_state == STATE_WAITING_BUILD_PLACE
+			|| cur_state == STATE_WAITING_CASTLE
+			|| cur_state == STATE_WAITING_CASTLE_CLOSE
+			|| cur_state == STATE_WAITING_CASTLE_TAX
+			|| cur_state == STATE_WAITING_FADE
+			|| cur_state == STATE_WAITING_TEXT_ID
+			|| cur_state == STATE_WAITING_FAIRY
+			|| cur_state == STATE_WAITING_OPEN_UNCHARM)
+		{
+			return;
+		}
+		if (cur_state == STATE_WAITING_ENDCAMERASLIDE)
+		{
+			if (!GJIsoMouseInput.camera_auto_moving)
+			{
+				_self.DoStep();
+			}
+			return;
+		}
+		if (cur_state == STATE_WAITING_ENDCINEMATIC)
+		{
+			if (!GameGUI.cinematic_animating && !GameGUI.cinematic_fade_animating)
+			{
+				_self.DoStep();
+			}
+			return;
+		}
+		// Any state not handled above, including 0 right after OnExecute, starts execution on the
+		// next frame.
+		UnityEngine.Debug.Log("GameScript: Waiting default state => DoStep");
+		_self.DoStep();
+	}
+
+	public static  string PrepareStringForParse(string s)
+	{
+		s = s.Replace("\r", "\n");
+		s = s.Replace("&#xA;", "\n");
+		// Runs after the CR and entity conversions, so a CRLF pair, which becomes "\n\n",
+		// collapses to one newline. A single pass can still leave longer runs of blank lines.
+		s = s.Replace("\n\n", "\n");
+		s = s.Replace("\t", " ");
+		s = s.Replace("&quot;", "\"");
+		// Both replacements turn non-breaking or odd space characters into plain spaces, so the
+		// space collapse below also removes them.
+		s = s.Replace(Convert.ToChar(49824).ToString(), " ");
+		s = s.Replace(Convert.ToChar(160).ToString(), " ");
+		// A single Replace pass leaves runs of three or more spaces partly collapsed, so it
+		// repeats until no double space remains.
+		while (s.IndexOf("  ") != -1)
+		{
+			s = s.Replace("  ", " ");
+		}
+		return s;
+	}
+}
+
+[Serializable]
+public class GameScriptEngine
+{
+	/// <summary>
+	/// Only running[0] is ever started with OnExecute. Later entries wait in the queue until the
+	/// scripts ahead of them are terminated, yet every entry still receives Update and event calls.
+	/// </summary>
+	[NonSerialized]
+	public static List<GameScript> running = new List<GameScript>();
+
+	public  static void Update()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.Update();
+		}
+	}
+
+	public  static string ToGJCode()
+	{
+		string o = string.Empty;
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			if (n != 0)
+			{
+				o = RuntimeServices.op_Addition(o, "?");
+			}
+			o = RuntimeServices.op_Addition(o, GameScriptEngine.running[n].ToGJCode());
+		}
+		return o;
+	}
+
+	public  static void FromGJCode(string s)
+	{
+		// Entries are separated by '?' and each has the form "id[pos". Empty entries, such as
+		// those produced by an empty string, are skipped.
+		string[] str_arr = s.Split(new char[] {"?"[0]});
+		GameScript scr = default(GameScript);
+		int id = default(int);
+		string[] pos_pair = default(string[]);
+		int index = 0;
+		string[] entries = str_arr;
+		int count = entries.Length;
+		while (index < count)
+		{
+			if (entries[index].Length == 0)
+			{
+				index += 1;
+				continue;
+			}
+			pos_pair = entries[index].Split(new char[] {"["[0]});
+			if (pos_pair.Length < 2)
+			{
+				UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode error: ", entries[index]));
+			}
+			else
+			{
+				id = int.Parse(pos_pair[0]);
+				// GetScriptByID returns null for an unknown id, and the next line calls a method
+				// on the result. int.Parse also throws on non-numeric text.
+				scr = GetScriptByID(id);
+				scr.SetPosAfterLoad(int.Parse(pos_pair[1]));
+				GameScriptEngine.running.Add(scr);
+			}
+			index += 1;
+		}
+		if (GameScriptEngine.running.Count > 0)
+		{
+			// Only the first restored script is started, at its checkpoint position. The others
+			// stay queued, as they do in ExecuteScript.
+			GameScriptEngine.running[0].OnExecute(GameScriptEngine.running[0].pos);
+		}
+	}
+
+	public  static void FadeDone()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnFadeDone();
+		}
+	}
+
+	public  static void Tap()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnTap();
+		}
+	}
+
+	public  static void TextIDEvent(string id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnTextIDEvent(id);
+		}
+	}
+
+	public  static void FairyReached()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnFairyReached();
+		}
+	}
+
+	public  static void Uncharm(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnUncharm(co_id);
+		}
+	}
+
+	public  static void BuildPlace(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnBuildPlace(co_id);
+		}
+	}
+
+	public  static void Build2(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnBuild2(co_id);
+		}
+	}
+
+	public  static void BuildFinish(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnBuildFinish(co_id);
+		}
+	}
+
+	public  static void OpenedUncharm(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnOpenedUncharm(co_id);
+		}
+	}
+
+	public  static void CityObjectHint(int co_id)
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnCityObjectHint(co_id);
+		}
+	}
+
+	public  static void CastleOpened()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnCastleOpened();
+		}
+	}
+
+	public  static void CastleClosed()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnCastleClosed();
+		}
+	}
+
+	public  static void TaxCollected()
+	{
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnTaxCollected();
+		}
+	}
+
+	public  static void Tend(int co_id)
+	{
+		// The quest objective is checked before scripts are notified, so it counts even when no
+		// script is waiting for a tend event.
+		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_TEND_CO, co_id);
+		for (int n=0; n < GameScriptEngine.running.Count; n++)
+		{
+			GameScript scr = GameScriptEngine.running[n];
+			scr.OnTend(co_id);
+		}
+	}
+
+	public  static void TerminateScript(GameScript script)
+	{
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", (object)script));
+		script.OnTerminate();
+		// After removal, the new head of the queue starts from position 0 through the
+		// parameterless OnExecute.
+		GameScriptEngine.running.Remove(script);
+		if (GameScriptEngine.running.Count > 0)
+		{
+			GameScriptEngine.running[0].OnExecute();
+		}
+	}
+
+	public  static GameScript GetScriptByID(int id)
+	{
+		// script_ids and scripts are parallel lists, so an id's index in one gives the matching
+		// script in the other.
+		int index = MainGame.game_data.script_ids.IndexOf(id);
+		if (index != -1)
+		{
+			return MainGame.game_data.scripts[index];
+		}
+		else
+		{
+			return null;
+		}
+	}
+
+	public  static GameScript ExecuteScriptByID(int id)
+	{
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ExecuteScriptByID(", (object)id), ")"));
+		GameScript scr = GetScriptByID(id);
+		if (scr == null)
+		{
+			UnityEngine.Debug.LogError("Script not found!");
+			return null;
+		}
+		ExecuteScript(scr);
+		return scr;
+	}
+
+	public  static void ExecuteScript(GameScript script)
+	{
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("ExecuteScript ", (object)script));
+		if (script == null)
+		{
+			UnityEngine.Debug.LogError("ExecuteScript script is null");
+			return;
+		}
+		GameScriptEngine.running.Add(script);
+		// Only starts the script when nothing else is running. Otherwise it queues behind the
+		// current head.
+		if (GameScriptEngine.running.Count == 1)
+		{
+			script.OnExecute();
+		}
+	}
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+[System.Serializable]
+public class MoveAfterMouse : MonoBehaviour {
+
+	// Use this for initialization
+	public virtual void Start () {
+	
+	}
+
+	// Update is called once per frame
+	public virtual void Update () {
+
+	    var mousePos = Input.mousePosition;
+
+	    // Screen.width / 2 is integer division. With width 800 and mouse x 500, x becomes 50.
+	    var ay = mousePos.x - Screen.width / 2 - 50;
+	    var pos = this.transform.position;
+	    pos.x = ay;
+	    this.transform.position = pos;
+        ay = mousePos.y - Screen.height / 2;
+        pos = this.transform.position;
+        pos.y = ay;
+        this.transform.position = pos;
+
+    }
+}

@@ -1,0 +1,245 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+[System.Serializable]
+public partial class OrdersWindow : BigDialog
+{
+	[System.NonSerialized]
+	private static int ITEM_ROWS = 2;
+	
+	[System.NonSerialized]
+	private static int ITEM_COLS = 2;
+	
+	[System.NonSerialized]
+	public static int ITEM_WIDTH = 295;
+	
+	[System.NonSerialized]
+	public static int ITEM_HEIGHT = 244;
+	
+	[System.NonSerialized]
+	public static int ITEMS_X = 22;
+	
+	[System.NonSerialized]
+	public static int ITEMS_Y = 92;
+	
+	protected List<GJGUIScene> items;
+	
+	private COProduct co;
+	
+	[System.NonSerialized]
+	public static OrdersWindow me;
+	
+	[System.NonSerialized]
+	private static GJGUIScene item_prefab;
+	
+	[System.NonSerialized]
+	private static GJGUIScene item_up_prefab;
+	
+	private int order_only;
+	
+	private int page;
+	
+	private int firs_lock;
+	
+	protected override void ShowDone()
+	{
+		base.ShowDone();
+		GameScriptEngine.TextIDEvent("orders");
+	}
+	
+	/// <summary>
+	/// Clones a plain or upgrade prefab, links it and draws it at grid cell (x, y) from the "back"
+	/// element.
+	/// </summary>
+	private GJGUIScene SetItem(bool improve, int x, int y)
+	{
+		GJGUIScene gJGUIScene = null;
+		int num = (int)(scene.GetElementByName("back").x + OrdersWindow.ITEMS_X);
+		int num2 = (int)(scene.GetElementByName("back").y + OrdersWindow.ITEMS_Y);
+		if (improve)
+		{
+			gJGUIScene = OrdersWindow.item_up_prefab.Clone();
+		}
+		else
+		{
+			gJGUIScene = OrdersWindow.item_prefab.Clone();
+		}
+		items.Add(gJGUIScene);
+		scene.LinkScene(gJGUIScene);
+		GJGUIEngine.DrawScene(gJGUIScene, (float)(OrdersWindow.ITEM_WIDTH * x + num), (float)(OrdersWindow.ITEM_HEIGHT * y + num2), 0.5f);
+		if (improve)
+		{
+			// Shares the clone's element index cache with its prefab.
+			gJGUIScene.CopyIndexCacheToPrefabScene(OrdersWindow.item_up_prefab);
+		}
+		else
+		{
+			gJGUIScene.CopyIndexCacheToPrefabScene(OrdersWindow.item_prefab);
+		}
+		return gJGUIScene;
+	}
+	
+	public virtual void ShowLockHint(int n, object o)
+	{
+		// Hint depends on why the order is locked; type 0 just points the tutorial arrow at order
+		// n.
+		UnlockData unlockData = o as UnlockData;
+		int type = unlockData.last_lock_case.type;
+		if (type == LockDesc.T_CASTLE_LVL)
+		{
+			new SideFairyBubble(GJL.L("ORDER_LOCK_HINT_TXT"), string.Empty, GJL.L("FAIRY_BTN_CASTLE_UP"), ShowCastle, false);
+		}
+		else if (type == LockDesc.T_LVL)
+		{
+			new SideFairyBubble(GJL.L("ORDER_LOCK_LVL_HINT_TXT", unlockData.last_lock_case.need_amount), string.Empty, GJL.L("OK"), null, false);
+		}
+		else if (type == 0)
+		{
+			GameGUI.ShowTutorialArrowGUI("order_" + n);
+		}
+	}
+	
+	public virtual void ShowCastle()
+	{
+		SideFairyBubble.CloseAny();
+		CastleBook.OpenCastleUpgradeQuest();
+	}
+	
+	private void OnRandomItemClick(string random_items)
+	{
+		new SideFairyBubble(GJL.L("RANDON_DROP_DESC"), random_items, GJL.L("OK"), null, false);
+	}
+	
+	public virtual void FillOrder(GJGUIScene item, CityObjectOrder order, bool locked, UnlockData u_data)
+	{
+		List<GameResDescription> resourcesDescription = order.order_income.GetResourcesDescription();
+		List<GameResDescription> resourcesDescription2 = order.order_cost.GetResourcesDescription();
+		GJGUIElement elementByName = item.GetElementByName("lock_obj_txt");
+		GJGUIElement elementByName2 = item.GetElementByName("lock_txt");
+		GJGUIElement elementByName3 = item.GetElementByName("tape");
+		GJGUIElement elementByName4 = item.GetElementByName("back_2");
+		// Lock overlay, tape and lock texts all show exactly when the order is locked.
+		bool visible = (elementByName4.visible = locked);
+		bool visible2 = (elementByName3.visible = visible);
+		bool visible4 = (elementByName.visible = (elementByName2.visible = visible2));
+		if (resourcesDescription.Count > 0)
+		{
+			item.GetElementByName("txt_income2").SetText(string.Empty + resourcesDescription[0].need_amount);
+			item.GetElementByName("icon_income").visible = true;
+			item.GetElementByName("icon_income").SetSprite(resourcesDescription[0].GetShopIconName());
+			item.GetElementByName("txt_income").SetText(GJL.L("INCOME"));
+		}
+		else
+		{
+			item.GetElementByName("txt_income2").SetText(string.Empty);
+			item.GetElementByName("icon_income").visible = false;
+		}
+		item.GetElementByName("txt_price").SetText(GJL.L("PRICE"));
+		int num = order.order_cost.DrawNeedOnSmallIconDialog(item, "price_", false);
+		int num2 = num;
+		// Up to five price slots exist; those past the drawn cost are hidden.
+		while (num < 5)
+		{
+			GJGUIElement elementByName5 = item.GetElementByName("price_i_" + num);
+			GJGUIElement elementByName6 = item.GetElementByName("price_txt_" + num);
+			bool visible3 = (elementByName6.visible = false);
+			elementByName5.visible = visible3;
+			num++;
+		}
+		GJGUIElement elementByName7 = item.GetElementByName("txt_button");
+		GJGUIElement elementByName8 = item.GetElementByName("button");
+		// Start button shows only when the tape is hidden, that is when unlocked.
+		bool visible5 = (elementByName8.visible = !item.GetElementByName("tape").visible);
+		elementByName7.visible = visible5;
+		item.GetElementByName("txt_name").SetText(GJL.L(order.name));
+		item.temp_id = order.id;
+		item.GetElementByName("icon").SetSprite(order.icon_tid, GJGUIEngine.atlas_dict);
+		item.GetElementByName("txt_income").SetText(GJL.L("INCOME"));
+		item.GetElementByName("txt_button").SetText(GJL.L("START_ORDER"));
+		item.GetElementByName("txt_time").SetText(GameGUI.FormatTime(order.order_time));
+		SetRandomItemIcons(item, order.icon_chance);
+		if (locked)
+		{
+			if (u_data != null)
+			{
+				item.GetElementByName("lock_obj_txt").SetText(u_data.last_lock_case.lock_obj_text);
+				item.GetElementByName("lock_txt").SetText(u_data.last_lock_case.lock_text);
+			}
+			else
+			{
+				item.GetElementByName("lock_obj_txt").SetText(string.Empty);
+				item.GetElementByName("lock_txt").SetText(string.Empty);
+			}
+		}
+	}
+	
+	private void OnImprove()
+	{
+		co.Upgrade();
+		Close();
+	}
+	
+	private void OnOrderStart(object o)
+	{
+		// Clear order-only mode first, or the Close below would be ignored.
+		order_only = -1;
+		CityObjectOrder cityObjectOrder = o as CityObjectOrder;
+		UnityEngine.Debug.Log("Order start");
+		co.ChooseOrderToProduct(cityObjectOrder);
+		co.particle_fx_enabled = true;
+		Close();
+		Sound.Play(Sound.SND_START_ORDER);
+	}
+	
+	public static void SetOrderOnlyMode(int id)
+	{
+		if (me == null)
+		{
+			return;
+		}
+		me.order_only = id;
+	}
+	
+	/// <summary>
+	/// In order-only mode the window refuses to close until the required order starts.
+	/// </summary>
+	protected override void Close()
+	{
+		if (order_only != -1)
+		{
+			return;
+		}
+		firs_lock = 0;
+		GameGUI.HideTutorialArrowGUI("close");
+		GameGUI.HideTutorialArrowGUI("order");
+		GameGUI.HideTutorialArrowGUI("ordern");
+		base.Close();
+	}
+	
+	public static void ShowTutorialArrowAtOrderID(int id)
+	{
+		if (me == null || GameGUI.tutorial_arrow_spr == null)
+		{
+			return;
+		}
+		foreach (GJGUIScene item in me.items)
+		{
+			if (item.temp_id == id)
+			{
+				GameGUI.tutorial_arrow_spr.renderer.enabled = true;
+				exSprite spr = item.GetElementByName("button").spr;
+				// Arrow sits at the button's horizontal centre, four scaled units down.
+				GameGUI.tutorial_arrow_spr.transform.position = spr.transform.position + new Vector3((float)(spr.width / 2), ((float)(-4))*(MainGame.prefs.retina_factor), 0f);
+				break;
+			}
+		}
+	}
+	
+	protected override void CloseDone()
+	{
+		GameGUI.scene_main.SetSingleInteractionMode(string.Empty);
+		base.CloseDone();
+		me = null;
+		GameScriptEngine.TextIDEvent("orders_close");
+	}
+}

@@ -1,0 +1,75 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public partial class R_COBuild : GJGameRule
+{
+	public R_COBuild(int[] ge_types) : base()
+	{
+		GJGameObjectTypeGroup group = new GJGameObjectTypeGroup(ge_types);
+		groups.Add(group);
+	}
+	
+    /// <summary>
+    /// Disabled objects, unavailable objects and objects that ignore rules are skipped. The build
+    /// check runs before the tap is handled.
+    /// </summary>
+    public override void Update()
+    {
+		for (int i = 0; i < groups[0].objects.Count; i ++)
+		{
+			GJGameObject obj = groups[0].objects[i];
+			
+			if (obj.ignore_rules)
+			{
+				continue;
+			}
+			
+			
+			CityObject cur_f = obj as CityObject;	
+			
+			if ((cur_f.temporary_disabled)||(!cur_f.is_object_available))
+			{
+				continue;
+			}
+
+			CheckBuild(cur_f, GJCommon.current_timestamp);
+			ShowBuildMenu(cur_f);			
+		}
+    }
+	
+	private void ShowBuildMenu(CityObject cur_co)
+	{
+		// Taps outside the main state are dropped, so they don't fire later.
+		if (!MainGame.IfGlobalStateIs(MainGame.GSTATE_MAIN))
+		{
+			cur_co.UnClick();
+		}
+		else
+		if (!cur_co.is_build)
+		if (cur_co.is_clicked)
+		{
+			cur_co.UnClick();
+			if (!cur_co.IsObjectAvailable()) return;
+			
+			if (cur_co.build_is_in_progress)
+				cur_co.ShowBuildInProgressHint();
+			else
+				cur_co.ShowBuildUpMenu();
+		}
+	}
+	
+	private void OnCheckBuildSuccessed(System.Object obj)
+	{
+		CityObject cur_co = obj as CityObject;
+		
+		cur_co.StartBuildPhase();
+		
+		// The flag is cleared after playing, so the effect plays only once.
+		if (cur_co.need_to_play_finish_build_effect)
+		{
+			cur_co.PlayFinishBuildingEffect();
+			cur_co.need_to_play_finish_build_effect = false;
+		}
+	}
+}

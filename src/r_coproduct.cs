@@ -1,0 +1,57 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public partial class R_COProduct : GJGameRule{
+	public R_COProduct (int[] ge_types)
+	{
+		GJGameObjectTypeGroup ggs1 = new GJGameObjectTypeGroup (ge_types);
+		this.groups.Add (ggs1);
+	}
+	public override void Update(){
+		int now = GJCommon.current_timestamp;		
+		foreach (GJGameObject ggo in groups[0].objects) {
+			if (ggo.ignore_rules)continue;
+			COProduct cop = ggo as COProduct;			
+			// Charmed or temporarily disabled buildings are skipped, so their timers are neither
+			// started nor finished here.
+			if(!cop.is_object_available || cop.is_charmed || cop.temporary_disabled) continue;	
+			this.CheckProduct(cop,now);
+			cop.DrawBuildPhaseAnimation();
+			this.TryCollectProduct(cop,now);	
+		}
+	}
+	//Now check if someone product is ready ;	
+	private void CheckProduct(COProduct cur_prod,int now)
+	{		
+		if (cur_prod .is_craft) {
+			if (cur_prod.SomeOrderInProgress ()) {			
+					cur_prod.CheckReadyOrder ();	
+			}
+		} else { //here simple product
+			//is not craft			
+			if (cur_prod.product_in_progress) {	
+				// -1 means not started yet; the first frame in progress stamps it with the current
+				// time.
+				if(cur_prod.product_start_time==-1)
+					cur_prod.product_start_time=now;
+				// Strict comparison: with start 1000 and order_time 60, completion first shows at
+				// now 1061.
+				if (now - cur_prod.product_start_time > cur_prod.order_in_production.order_time) {
+					cur_prod.product_in_progress=false;
+					cur_prod.DrawOrderCompleteBubble();
+				}
+			} else { //product not in the progress of producing
+				//check if we are in upgrade now
+				if (cur_prod.upgrading) {
+					if (cur_prod.is_upgrade_ready)
+						cur_prod.FinishUpgrade ();
+				} else {//here we already not in the upgrade
+					// The bubble is drawn every frame while the product is ready and no_orb holds.
+					if(cur_prod.product_is_ready && cur_prod.no_orb)
+						cur_prod.DrawOrderCompleteBubble();
+				}
+			}		
+		}
+	}
+}
