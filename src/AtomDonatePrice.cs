@@ -83,13 +83,32 @@ public class AtomDonatePrice
 	}
 
 	/// <summary>
-	/// Runs when the success dialog closes: it grants the offer reward, then consumes the purchase
-	/// and records it for stats and quests.
+	/// Coins and crystals (count plus bonus, times the live bank preset for modifing packs) are
+	/// given at once; a special offer is given when its success dialog closes.
+	/// </summary>
+	public virtual void GiveItToPlayer()
+	{
+		if (this.type == AtomDonatePrice.SPECIAL_OFFERS)
+		{
+			ShowBuySuccessWindowAndDropOnClose(GJL.L("BUY_SUCCESS_OFFER"));
+			return;
+		}
+		GiveItToPlayerOnDialogClose();
+		ShowBuySuccessWindow("+" + amount + " " + GJL.L(this.type == AtomDonatePrice.GOLD ? "RES_COINS" : "RES_CRI"));
+	}
+
+	private int amount => (this.count + this.bonus) * (this.modifing ? GamePresets.GetBestBankModifier() : 1);
+
+	/// <summary>
+	/// Grants the purchase (the offer reward, or the coins or crystals), then consumes it and
+	/// records it for stats and quests.
 	/// </summary>
 	public virtual void GiveItToPlayerOnDialogClose()
 	{
-		SpecialOfferItem offerItem = MainGame.game_data.GetSpecialOfferItemByID(this.prod_id);
-		offerItem.GiveReward(MainGame.player);
+		if (this.type == AtomDonatePrice.SPECIAL_OFFERS)
+			MainGame.game_data.GetSpecialOfferItemByID(this.prod_id).GiveReward(MainGame.player);
+		else
+			MainGame.player.AddResOverCap(this.type == AtomDonatePrice.GOLD ? new GameRes(amount, 0, 0, 0, 0, 0) : new GameRes(0, 0, 0, 0, 0, amount));
 		PlatformSpecific.me.ConsumeProduct(this);
 		StatEngine.OnPaymentDone(this.prod_id);
 		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_PURCHASE, -1);

@@ -279,4 +279,47 @@ void ClosePressed (  ) {
 	  GameGUI.HideTutorialArrowGUI("bank_special_offer");
   }
 
+	/// <summary>
+	/// Fills the price list: crystal packs on the left, gold packs on the right (only when gold is
+	/// sold), the x3 markers of a live preset, and the free-crystals offer. Closing now goes
+	/// through ClosePressed, which clears visible for the preset timers.
+	/// </summary>
+	public virtual void DrawBank () {
+		SetLoadingState(false);
+		scene.GetElementByName("txt_crist").SetText(GJL.L("BANK_CRI"));
+		scene.GetElementByName("txt_gold").SetText(GJL.L("BANK_GOLD"));
+		scene.GetElementByName("txt_arr_l_1").SetText(GJL.L("BANK_BEST_CRI"));
+		scene.GetElementByName("txt_arr_r_1").SetText(GJL.L("BANK_BEST_GOLD"));
+		scene.GetElementByName("txt_arr_r_2").SetText(GJL.L("BANK_POPULAR"));
+		for (int n = 1; n < 5; n++) {
+			DrawPack(MainGame.prices.cri_price, n, "cr", "bonus_l_", "cr_bon_l_");
+			if (MainGame.prices.selling_gold)
+				DrawPack(MainGame.prices.coin_price, n, "g", "bonus_r_", "coin_bon_r_");
+		}
+		DrawX3(MainGame.game_data.GetLivePresetOfType(GamePresets.PRESET_TYPE_X3));
+		DrawSX3(MainGame.game_data.GetLivePresetOfType(GamePresets.PRESET_TYPE_SX3));
+		scene.GetElementByName("txt_sp_offer").SetText(GJL.L("BANK_FREE_CRI"));
+		UpdateSpecialOfferVisibility();
+		scene.GetElementByName("sp_offer").blinking = blink_free_crystals;
+		scene.AddListener("sp_offer", new CallableAction(OnFreeCrystalsClicked));
+		scene.AddListener("close", new CallableAction(ClosePressed));
+	}
+	
+	/// <summary>
+	/// Button n shows price slot 4 - n, as in DrawX3: its store price, the amount and, on the
+	/// three buttons that have one, the bonus. A missing slot hides the button.
+	/// </summary>
+	private void DrawPack (System.Collections.Generic.List<AtomDonatePrice> list, int n, string col, string bonus, string bonus_icon) {
+		AtomDonatePrice p = 4 - n < list.Count ? list[4 - n] : null;
+		scene.GetElementByName("ic_but_" + col + "_" + n).visible = scene.GetElementByName("but_" + col + "_" + n).visible = p != null;
+		scene.GetElementByName("txt_but_" + col + "_" + n).visible = scene.GetElementByName("txt_but_" + col + "n_" + n).visible = p != null;
+		if (n < 4)
+			scene.GetElementByName(bonus + n).visible = scene.GetElementByName("txt_" + bonus + n).visible = scene.GetElementByName(bonus_icon + n).visible = p != null && p.bonus > 0;
+		if (p == null) return;
+		scene.GetElementByName("txt_but_" + col + "_" + n).SetText(p.price_str);
+		scene.GetElementByName("txt_but_" + col + "n_" + n).SetText(p.count.ToString());
+		if (n < 4) scene.GetElementByName("txt_" + bonus + n).SetText("+" + p.bonus);
+		scene.AddListener("but_" + col + "_" + n, new CallableAction(delegate { PlatformSpecific.me.BuyProduct(p.prod_id); }));
+	}
+
 }

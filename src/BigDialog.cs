@@ -51,7 +51,7 @@ public class BigDialog
 		GameGUI.current_window_close = scene.GetElementByName("close");
 		// The modal callback is CloseDone itself, which skips the slide-out, close sound and
 		// ShowHUD done in Close.
-		GJGUIEngine.SetModal(CloseDone);
+		GJGUIEngine.SetModal(new CallableAction(CloseDone));
 		if (auto_start_appear_animation)
 		{
 			StartAppearAnimation();

@@ -28,8 +28,8 @@ public partial class BuildCOWindow
 		// The scene must exist before any element lookup or listener below, and Redraw runs before
 		// the donate listeners are attached.
 		scene = GJGUIEngine.DrawScene("build_co", 0,0,1);
-		scene.AddListener("close", OnClose, true);
-		scene.AddListener("build", delegate { OnBuildClick(); });
+		scene.AddListener("close", new CallableAction(OnClose), true);
+		scene.AddListener("build", new CallableAction(delegate { OnBuildClick(); }));
 		scene.GetElementByName("txt_header").SetText(GJL.L(co.data.all_name));
 
 		scene.GetElementByName("btn_txt").SetText(GJL.L("FINISH_BUILD"));
@@ -44,9 +44,9 @@ public partial class BuildCOWindow
 		Redraw();
 
 
-		scene.AddListener("dbtn_1", OnDonateButtonClicked_1);
-		scene.AddListener("dbtn_2", OnDonateButtonClicked_2);
-		scene.AddListener("dbtn_3", OnDonateButtonClicked_3);
+		scene.AddListener("dbtn_1", new CallableAction(OnDonateButtonClicked_1));
+		scene.AddListener("dbtn_2", new CallableAction(OnDonateButtonClicked_2));
+		scene.AddListener("dbtn_3", new CallableAction(OnDonateButtonClicked_3));
 
 		scene.AnimateFX(GJGUIScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
 		Sound.Play(Sound.SND_OPEN_DIALOG);
@@ -142,9 +142,64 @@ public partial class BuildCOWindow
 		
 		me = null;
 		
-		scene.AnimateFX(GJGUIScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, CloseImmidiate);
+		scene.AnimateFX(GJGUIScene.FX_ZOOM_OUT, GameGUI.APPEAR_HINT_ZOOM_OUT_ANIMATION_TIME, new CallableAction(CloseImmidiate));
 		Sound.Play(Sound.SND_CLOSE_DIALOG_DOWN);
 		}
 
 
+	/// <summary>
+	/// Draws the price of the phase as "held / needed" for each part, the phase time, and a donate
+	/// button on each of the first three parts that is still short, with its crystal price. A part
+	/// with no crystal price (an item that cannot be bought) offers its hint instead.
+	/// </summary>
+	void Redraw()
+		{
+		if(scene == null) return;
+		
+		reslist = res.GetResourcesDescription();
+		donate_prices = new List<int>();
+		res.DrawOnDialog(scene, true);
+		
+		for(int i = 1; i <= 3; i++)
+			{
+			bool short_of = i <= reslist.Count && reslist[i-1].need_more > 0;
+			int price = short_of ? (int)reslist[i-1].buy_need_price : 0;
+			if(i <= reslist.Count) donate_prices.Add(price);
+			
+			scene.GetElementByName("dbtn_" + i).visible = short_of;
+			scene.GetElementByName("dtxt_" + i).visible = short_of;
+			scene.GetElementByName("dtxt_" + i).SetText(price > 0 ? price.ToString() : GJL.L("INFO"));
+			if( !GameGUI.retina_phone ) scene.GetElementByName("buy_" + i).visible = short_of;
+			}
+		
+		// The phase whose price is shown: ShowBuildUpMenu may pass the next phase's price.
+		CityObjectPhase phase = co.GetCurBuildPhase();
+		foreach(CityObjectPhase p in co.data.build_phase)
+			if(p.price == res) phase = p;
+		scene.GetElementByName("txt_time").SetText(GameGUI.FormatTime(phase.phase_time));
+		}
+	
+	/// <summary>
+	/// n is 1-based like the donate buttons. Pays the crystal price of what is still short of
+	/// part n, then OnDonate adds that part and redraws.
+	/// </summary>
+	void OnDonateButtonClicked(int n)
+		{
+		Redraw();
+		if(reslist == null || n > reslist.Count || reslist[n-1].need_more <= 0) return;
+		
+		if(donate_prices[n-1] == 0)
+			{
+			ShowInfo(n);
+			return;
+			}
+		
+		GameRes part = reslist[n-1].ToGameRes(reslist[n-1].need_more);
+		GameRes price = new GameRes(0, 0, 0, 0, 0, donate_prices[n-1]);
+		MainGame.player.SpendRes(price, delegate
+			{
+			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
+			OnDonate(part);
+			}, co.GetPopTextCoords());
+		}
 	}

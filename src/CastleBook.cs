@@ -38,8 +38,8 @@ public class CastleBook : BigDialog
 		
 		DrawScene("castle_book");
 
-		scene.AddListener("expansion", UpgradeStorage);
-		scene.AddListener("improve", UpgradeCastle);
+		scene.AddListener("expansion", new CallableAction(UpgradeStorage));
+		scene.AddListener("improve", new CallableAction(UpgradeCastle));
 		
 		
 		scene.GetElementByName("txt_header_L").SetText(GJL.L("CBOOK_STORAGE"));
@@ -151,12 +151,12 @@ public class CastleBook : BigDialog
 		
 		// Re-registered on every refresh; DrawStorageUpdateInfo clears this listener when the next
 		// storage level is locked, and the next UpdateStats restores it.
-		scene.AddListener("take_away", OnTaxCollect);
+		scene.AddListener("take_away", new CallableAction(OnTaxCollect));
 		
 		// Removing first keeps repeated UpdateStats calls from stacking several autoupdates on one
 		// element.
 		GJGUIEngine.RemoveAutoupdate(scene.GetElementByName("txt_time_2"));
-		GJGUIEngine.AddAutoupdate(scene.GetElementByName("txt_time_2"), UpdateTaxInfo);
+		GJGUIEngine.AddAutoupdate(scene.GetElementByName("txt_time_2"), new CompilerGenerated.ai(UpdateTaxInfo));
 		
 		scene.GetElementByName("take_away").blinking = !(GetTaxFillPart() < 1);
 		scene.GetElementByName("improve").blinking = castle_upgrade_available;
@@ -278,7 +278,7 @@ public class CastleBook : BigDialog
 		scene.GetElementByName("lock_storage").visible = !visible;
 		
 		if(!visible)
-			scene.AddListener("lock_storage", ArrowToCastleUp);
+			scene.AddListener("lock_storage", new CallableAction(ArrowToCastleUp));
 		
 		// Shifts the expansion element 170 to the side while the locked view is shown.
 		if(!visible)

@@ -20,7 +20,7 @@ public class CityObject :  GJIsoCityObject {
     [NonSerialized] public  static int T_JUNK = 3;
     [NonSerialized] public  static int T_TERR_EXPANSION = 4;
     [NonSerialized] public  static int T_FARM = 5;
-    [NonSerialized] public  static int T_DECOR = 6;
+    [NonSerialized] public  const int T_DECOR = 6;
     [NonSerialized] public  static int T_ROAD = 7;
     [NonSerialized] public  static int T_POPHOUSE = 8;
     [NonSerialized] public  static int T_DUMMY = 9;
@@ -488,7 +488,7 @@ public class CityObject :  GJIsoCityObject {
             GJIsoObjectRotation gjr = GetCurrentRealRotation();
             GJParticleEffectDescription part_desc = gjr.GetParticleEffectByName("Build Change");
             if (part_desc != null){
-                 new GJParticleEffect(part_desc, new Vector3(cur_coords.x + gjr.offset_x * GJIsoCityObject.flip_sign, cur_coords.y - gjr.offset_y, GetParticlesZ()));
+                 new GJParticleEffect(part_desc, new Vector3(cur_coords.x + gjr.offset_x * flip_sign, cur_coords.y - gjr.offset_y, GetParticlesZ()));
             }
         }
     }
@@ -611,7 +611,7 @@ public class CityObject :  GJIsoCityObject {
     /// A 4-unit progress bar runs before DoProcessUncharm.
     /// </summary>
     private void OnUncharm(){
-        ProgressBar.Create(this, 4, DoProcessUncharm);
+        ProgressBar.Create(this, 4, new CallableAction(DoProcessUncharm));
         uncharm_processing = true;
         SetObjectTypeCollectionDirty();
     }
@@ -638,7 +638,7 @@ public class CityObject :  GJIsoCityObject {
             // The fade runs on a 0.7 s timer; OnUpdateUncharming destroys the effect when percent
             // reaches 1.
             if(charmed_fx != null){
-                MainGame.me.AddTimer(.7f, OnUpdateUncharming, null);
+                MainGame.me.AddTimer(.7f, new CompilerGenerated.af(OnUpdateUncharming), null);
                 foreach(ParticleEmitter particles in charmed_fx.GetComponentsInChildren(typeof(ParticleEmitter))){
                     particles.emit = false;
                 }

@@ -54,4 +54,40 @@ public class Clouds : GJParticleSystem
         if(fading_alpha != 0)
             UpdateAlpha();
     }
+
+    static Clouds()
+    {
+        // Clouds of each sprite cloud_1..cloud_4, in this order; group 0 is the near layer.
+        MAX_CLOUDS[0] = 2;
+        MAX_CLOUDS[1] = 2;
+        MAX_CLOUDS[2] = 3;
+        MAX_CLOUDS[3] = 3;
+    }
+
+    /// <summary>
+    /// As Birds: the base builds the sprites, then each group takes its sprite from the
+    /// flying_objects atlas. Clouds start anywhere in the padded area and drift right, the near
+    /// ones twice as fast.
+    /// </summary>
+    public Clouds()
+        : base(MAX_CLOUDS[0] + MAX_CLOUDS[1] + MAX_CLOUDS[2] + MAX_CLOUDS[3], string.Empty)
+    {
+        me = this;
+        exAtlas atlas = GJCommon.LoadResource("SpriteAtlases/flying_objects") as exAtlas;
+        int i = 0;
+        for (int group = 0; group < MAX_CLOUDS.Length; group++)
+        {
+            int index = atlas.GetIndexByName("cloud_" + (group + 1));
+            if (index == -1)
+                Debug.LogError("Couldn't find sprite for a cloud: cloud_" + (group + 1));
+            for (int n = 0; n < MAX_CLOUDS[group]; n++, i++)
+            {
+                GJParticle p = particles[i];
+                if (index != -1)
+                    p.spr.SetSprite(atlas, index, false);
+                p.vx = group == 0 ? 0.3f : 0.15f;
+                p.SetRandomPos(PADDING);
+            }
+        }
+    }
 }

@@ -67,10 +67,10 @@ public partial class CollectionsDialog : BigDialog
 		int selected = RedrawItems(collection_id);
 		all_items.SetClipRect(new Rect(0f, 0f, 1f, 1f));
 		OnWindowMoved();
-		scene.SetOnPositionChangedListener(delegate
+		scene.SetOnPositionChangedListener(new CallableAction(delegate
 		{
 			OnWindowMoved();
-		});
+		}));
 		ScrollPane(ITEMS_INTERVAL * selected);
 		StartAppearAnimation();
 		visible = true;
@@ -230,5 +230,58 @@ public partial class CollectionsDialog : BigDialog
 		me = null;
 		visible = false;
 		all_items.Destroy();
+	}
+
+	/// <summary>
+	/// Fills row index: the collection's name and reward, and a slot per item with the count
+	/// held. A slot whose item is lacking gets a buy button at the item's price (none when the
+	/// item has no crystal price); slots past the collection's items are hidden. "pick" trades a
+	/// full set for the reward.
+	/// </summary>
+	public virtual void FillItem(int index, ItemsCollection c)
+	{
+		GJGUIScene item = items[index];
+		item.GetElementByName("txt_header").SetText(GJL.L(c.name));
+		item.GetElementByName("txt_reward").SetText(GJL.L(c.rew_name));
+		item.GetElementByName("icon").SetSprite(c.icon, GJGUIEngine.atlas_dict);
+		item.GetElementByName("txt_pick").SetText(GJL.L("COLLECTION_EXCHANGE"));
+		c.all_ingr_available = true;
+		for (int i = 1; item.IsElementPresent("ic_" + i); i++)
+		{
+			GameItem it = (i <= c.items.Count) ? MainGame.game_data.GetItem(c.items[i - 1]) : null;
+			int count = (it == null) ? 0 : MainGame.player.resources.GetItemsCount(it.id);
+			bool can_buy = it != null && count == 0 && it.buy_res != null && it.buy_res.cri > 0;
+			if (it != null && count == 0)
+			{
+				c.all_ingr_available = false;
+			}
+			item.GetElementByName("ic_" + i).visible = item.GetElementByName("txt_" + i).visible = it != null;
+			item.GetElementByName("buy_" + i).visible = item.GetElementByName("txt_buy_" + i).visible = can_buy;
+			if (it == null)
+			{
+				continue;
+			}
+			item.GetElementByName("ic_" + i).SetSprite(it.icon, GJGUIEngine.atlas_dict);
+			item.GetElementByName("txt_" + i).SetText(count.ToString());
+			if (!can_buy)
+			{
+				continue;
+			}
+			GameRes price = it.buy_res;
+			GameRes one = new GameRes(it.id, 1);
+			item.GetElementByName("txt_buy_" + i).SetText(price.cri.ToString());
+			item.AddListener("buy_" + i, new CallableAction(delegate
+			{
+				MainGame.player.SpendRes(price, delegate
+				{
+					StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
+					BuyIngr(index, one);
+				});
+			}));
+		}
+		item.AddListener("pick", new CallableAction(delegate
+		{
+			Pick(index, c);
+		}));
 	}
 }

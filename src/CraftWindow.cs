@@ -567,4 +567,199 @@ public partial class CraftWindow : BigDialog
 		RecreateClipRect();
 		cur_co.SetObjectTypeCollectionDirty();
 	}
+
+	/// <summary>
+	/// Tab n (1-based) of the same-type buildings: it switches to co, shows how long co's longest
+	/// running craft still takes, and is marked while co is shown. A tab without a building opens
+	/// the shop pointing at this building type, so another one can be built.
+	/// </summary>
+	public virtual void DrawCraftBuildingIcon(int n, COProduct co)
+	{
+		GJGUIElement txt = scene.GetElementByName("tab_txt_" + n);
+		GJGUIEngine.RemoveAutoupdate(txt);
+		scene.GetElementByName("tab_sel_" + n).visible = co != null && co == cur_co;
+		if (co == null)
+		{
+			txt.SetText("+");
+			scene.AddListener("tab_" + n, new CallableAction(delegate { ShowShop(this.co.data.all_id); }));
+			return;
+		}
+		GJGUIEngine.AddAutoupdate(txt, new CompilerGenerated.ai(co.AutoUpdateLongestCraft));
+		scene.AddListener("tab_" + n, new CallableAction(delegate { TabChange(n); }));
+	}
+
+	/// <summary>
+	/// Fills row index for its order. A finished row ("craft_obj_2", the prefab without do_it)
+	/// collects. A running order shows its bar, time left, reward and speed-up price (free in the
+	/// last minute of a long order). An idle one shows up to three ingredients as held/needed,
+	/// with a crystal price to buy the missing part, the reward with the craft time, and the start
+	/// button, or instead the lock reason while unlock_craft locks the order.
+	/// </summary>
+	public virtual void DrawItem(int index)
+	{
+		ProductionOrder prod_order = cur_co.production_list[index];
+		CityObjectOrder order = prod_order.order;
+		GJGUIScene item = items[index];
+		item.temp_id = order.id;
+		item.GetElementByName("txt_name").SetText(GJL.L(order.name));
+		item.GetElementByName("icon").SetSprite(order.icon_tid, GJGUIEngine.atlas_dict);
+		// The row kind follows its prefab, which UpdateProgressBar swaps only after the order has
+		// finished.
+		if (!item.IsElementPresent("do_it"))
+		{
+			item.GetElementByName("txt_collect").SetText(GJL.L("CRAFT_COLLECT"));
+			item.AddListener("collect", new CallableAction(delegate { OnCollect(index); }));
+			return;
+		}
+		ItemsCount reward = order.order_income.GetItemCraftReward();
+		string reward_name = reward == null ? string.Empty : (reward.count > 1 ? reward.count + " x " : string.Empty) + GJL.L(reward.item.name);
+		bool progress = prod_order.order_is_in_progress;
+		ClearAdditionalInfo(item);
+		SetProgressMod(item, progress);
+		if (progress)
+		{
+			bool free = prod_order.CanFastFree();
+			item.GetElementByName("p_txt").SetText(GJL.L("CRAFT_IN_PROGRESS"));
+			item.GetElementByName("p_txt_2").SetText(GJL.L("CRAFT_TIME_LEFT"));
+			item.GetElementByName("p_bar").scale_x = (order.order_time - prod_order.GetProdLeftTime() * 1.0f) / order.order_time;
+			GJGUIElement clock = item.GetElementByName("p_clock_txt");
+			GJGUIEngine.RemoveAutoupdate(clock);
+			GJGUIEngine.AddAutoupdate(clock, new CompilerGenerated.ai(delegate { return GameGUI.FormatTime(prod_order.GetProdLeftTime() + 1); }));
+			item.GetElementByName("p_item_i").visible = item.GetElementByName("p_item_txt").visible = reward != null;
+			if (reward != null)
+			{
+				item.GetElementByName("p_item_i").SetSprite(reward.item.icon, GJGUIEngine.atlas_dict);
+				item.GetElementByName("p_item_txt").SetText(reward_name);
+			}
+			item.GetElementByName("p_but_txt").SetText(GJL.L("CRAFT_FASTEN"));
+			item.GetElementByName("p_but_cri").SetText(string.Empty + order.fasten_price.cri);
+			item.GetElementByName("p_but_free").SetText(GJL.L("CRAFT_FREE"));
+			item.GetElementByName("p_but_cri").visible = item.GetElementByName("p_but_cri_i").visible = !free;
+			item.GetElementByName("p_but_free").visible = free;
+			item.AddListener("p_but", new CallableAction(delegate { Fasten(index); }));
+			return;
+		}
+		List<GameResDescription> need = order.order_cost.GetResourcesDescription();
+		for (int i = 1; i <= 3 && i <= need.Count; i++)
+		{
+			GameResDescription d = need[i - 1];
+			item.GetElementByName("iback_" + i).visible = true;
+			GJGUIElement icon = item.GetElementByName("icon_" + i);
+			icon.visible = true;
+			icon.SetSprite(d.GetLargeIconName(), GJGUIEngine.atlas_dict);
+			GJGUIElement name = item.GetElementByName("name_" + i);
+			name.visible = true;
+			name.SetText(GJL.L(d.name));
+			GJGUIElement cnt = item.GetElementByName("n_" + i);
+			cnt.visible = true;
+			cnt.SetText((d.cur_amount <= d.need_amount ? d.cur_amount : d.need_amount) + "/" + d.need_amount);
+			if (d.type == GameResDescription.T_ITEM)
+			{
+				item.GetElementByName("info_" + i).visible = true;
+				item.AddListener("info_" + i, new CallableAction(delegate { MainGame.game_data.GetItem(d.item_id).ShowHintCO(); }));
+			}
+			// Only what has a crystal price can be bought.
+			if (d.need_more > 0 && d.buy_need_price > 0)
+			{
+				GJGUIElement price = item.GetElementByName("txt_crist_" + i);
+				price.visible = item.GetElementByName("buy_" + i).visible = item.GetElementByName("crist_buy_" + i).visible = true;
+				price.SetText(string.Empty + Mathf.Max(1, (int)d.buy_need_price));
+				item.AddListener("buy_" + i, new CallableAction(delegate { BuyIngredient(d); }));
+			}
+			if (i > 1)
+			{
+				item.GetElementByName("plus_" + (i - 1)).visible = true;
+			}
+		}
+		item.GetElementByName("arrow").visible = true;
+		item.GetElementByName("iback_4").visible = item.GetElementByName("icon_4").visible = item.GetElementByName("name_4").visible = reward != null;
+		if (reward != null)
+		{
+			item.GetElementByName("icon_4").SetSprite(reward.item.icon, GJGUIEngine.atlas_dict);
+			item.GetElementByName("name_4").SetText(reward_name);
+		}
+		item.GetElementByName("time_ic_4").visible = item.GetElementByName("n_4").visible = true;
+		item.GetElementByName("n_4").SetText(GameGUI.FormatTime(order.order_time));
+		UnlockData u = order.unlock_craft;
+		bool locked = u != null && u.IsLocked(MainGame.player);
+		item.GetElementByName("do_it").visible = !locked;
+		item.GetElementByName("txt_do_it").visible = true;
+		item.GetElementByName("txt_do_it").SetText(locked ? u.last_lock_case.lock_full_text : GJL.L("CRAFT_START"));
+		item.AddListener("do_it", new CallableAction(delegate { StartOrder(index); }));
+	}
+
+	/// <summary>
+	/// The order of row n starts once its order_cost is paid; short of it, SpendRes offers the
+	/// rest and starts it after the purchase.
+	/// </summary>
+	private void StartOrder(int n)
+	{
+		COProduct cop = cur_co;
+		ProductionOrder prod_order = cop.production_list[n];
+		if (prod_order.order_is_in_progress || prod_order.is_ready)
+		{
+			return;
+		}
+		MainGame.player.SpendRes(prod_order.order.order_cost, delegate { OnStartPaid(cop, n); });
+	}
+
+	/// <summary>
+	/// A purchase through the resource bubble may come after the window has closed or switched to
+	/// another building: the paid order then starts without redrawing.
+	/// </summary>
+	private void OnStartPaid(COProduct cop, int n)
+	{
+		if (me == this && cop == cur_co)
+		{
+			StartProduction(n);
+			return;
+		}
+		ProductionOrder prod_order = cop.production_list[n];
+		if (prod_order.order_is_in_progress)
+		{
+			return;
+		}
+		prod_order.StartOrder();
+		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_CRAFT_START, prod_order.order.id);
+		cop.SetObjectTypeCollectionDirty();
+		cop.particle_fx_enabled = true;
+	}
+
+	/// <summary>
+	/// Speeds up the running order of row n: free in the last minute of a long order, otherwise
+	/// after paying its fasten_price, as COProduct.Fasten does for the building's own order.
+	/// </summary>
+	private void Fasten(int n)
+	{
+		ProductionOrder prod_order = cur_co.production_list[n];
+		if (!prod_order.order_is_in_progress || prod_order.is_ready)
+		{
+			return;
+		}
+		if (prod_order.CanFastFree())
+		{
+			FastProduction(n);
+			return;
+		}
+		GameRes price = prod_order.order.fasten_price;
+		MainGame.player.SpendRes(price, delegate
+		{
+			StatEngine.OnCriSpend(StatEngine.T_FASTEN_ORDER, price.cri);
+			FastProduction(n);
+		});
+	}
+
+	/// <summary>
+	/// Buys the missing part of ingredient d for its crystal price (at least 1).
+	/// </summary>
+	private void BuyIngredient(GameResDescription d)
+	{
+		GameRes price = new GameRes(0, 0, 0, 0, 0, Mathf.Max(1, (int)d.buy_need_price));
+		GameRes missing = d.ToGameRes(d.need_more);
+		MainGame.player.SpendRes(price, delegate
+		{
+			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
+			BuyCraftRes(missing);
+		});
+	}
 }

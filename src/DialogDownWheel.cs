@@ -134,4 +134,30 @@ public class DialogDownWheel
 		mouse_down_cat_pos = is_horizontal ? new Vector2(Input.mousePosition.x - catpos.pos, Input.mousePosition.y) : new Vector2(Input.mousePosition.x, Input.mousePosition.y - catpos.pos);
 		mouse_down = true;
 	}
+
+	/// <summary>
+	/// The wheel turns the category buttons cat_button_prefix + 0 .. icons_n - 1 of scene (button i
+	/// is category i) on a ring around their parent; listener is called with the category (an int)
+	/// that comes to the selection point. The owner then sets custom_pos_x/y, cat_adjust and
+	/// SetVerticalMode as its layout needs, and SwitchCategory to the category to open on.
+	/// </summary>
+	public DialogDownWheel(GJGUIScene scene, string cat_button_prefix, int icons_n, Boo.Lang.ICallable listener)
+	{
+		this.scene = scene;
+		this.cat_button_prefix = cat_button_prefix;
+		this.icons_n = icons_n;
+		this.listener = listener;
+		is_horizontal = true;
+		catpos = new GJInertia(2f);
+		// One icon is one step: a released wheel settles with a button on the selection point, and
+		// the angle wraps after a full turn of icons_n steps.
+		catpos.SetQuant(RING_POS_SENSITIVITY * RING_ICONS_DISTANCE, 6);
+		catpos.SetCycle(RING_POS_SENSITIVITY * RING_ICONS_DISTANCE * icons_n);
+		for (int i = 0; i < icons_n; i++)
+		{
+			int cat = i;
+			cat_buttons.Add(scene.GetElementByName(cat_button_prefix + i));
+			scene.AddListener(cat_button_prefix + i, new CallableAction(delegate { OnButtonClicked(cat); }));
+		}
+	}
 }

@@ -53,6 +53,18 @@ public partial class DropObject : GJIsoDropObject
     [NonSerialized]
     static public Dictionary<int,Vector2> fly_targets = new Dictionary<int,Vector2>();
 
+    /// <summary>
+    /// Type and count are set before the drop type, so an item drop shows the item's icon.
+    /// </summary>
+    public DropObject(int type, int count)
+    {
+        _type = type;
+        _count = count;
+        drop_object_type = type;
+        dropped_time = GJCommon.ticks_in_seconds;
+        pickup_time = AUTOPICKUP_TIME;
+    }
+
     // callbacks
     protected override void OnDropStopped()
 	{

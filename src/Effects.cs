@@ -427,7 +427,7 @@ public class Rain : GJParticleSystem
         }
     }
 
-    protected override void OnSetCameraOffset(float x, float y)
+    public override void OnSetCameraOffset(float x, float y)
     {
         foreach (GJParticle particle in particles)
         {

@@ -70,9 +70,9 @@ public class ExitApplicationDialog {
 		scene.GetElementByName("txt_button_no").SetText(GJL.L("NO"));
 		
 		//modal denial
-		GJGUIEngine.SetModal(delegate() {
+		GJGUIEngine.SetModal(new ActionCallable(delegate() {
 			OnExitGameDialogClose();
-		});
+		}));
 		//^^ modal denial
 		
 		scene.AnimateFX(GJGUIScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);

@@ -3,6 +3,8 @@ using System;
 [Serializable]
 public class ExpansionQuestDialog : QuestDialog {
 
+	public ExpansionQuestDialog(Quest q) : base(q) {}
+
 	protected override void Refresh() {
 		// The bottom button shows only while the player meets the quest conditions.
 		ShowBottomButton(quest.CheckQuest(MainGame.player));	

@@ -162,4 +162,20 @@ public class GJGameEngine : UnityEngine.MonoBehaviour {
 			UnityRuntimeServices.Update(iterator_call, call);
 		}
 	}
+	public virtual void RestartGame() {}
+	public virtual void OnFinishBuildTestHouse() {}
+	public virtual void BuildCO(int co_id) {}
+	public virtual void BuildRoad(int co_id) {}
+	public virtual void StartMoving() {}
+	public virtual void RotateBuilding() {}
+	public virtual void FinishBuilding() {}
+	public virtual void CancelBuilding() {}
+	public virtual void OnAddRoad() {}
+	public virtual void StartCastleUpgrade(int from_level, int to_level) {}
+	public virtual System.Collections.IEnumerator OnApplicationQuit() { yield break; }
+	public virtual void OnApplicationPause(bool pause) {}
+	public virtual void OnApplicationFocus() {}
+	public virtual void StartFadeIn() {}
+	public virtual void StartFadeOut() {}
+	public virtual void SetBlackSquareAlpha(float a) {}
 }

@@ -1134,6 +1134,14 @@ public class GJIsoCityObject : GJGameObject
 		return result;
 	}
 
+	// The one-argument form starts the new animation's particle effects; without particle_effects they are removed again.
+	public virtual bool PlayAnimation(string name, bool particle_effects)
+	{
+		bool result = this.PlayAnimation(name);
+		if (result && !particle_effects) this.KillParticleEffects();
+		return result;
+	}
+
 	public virtual void PlayAnimation()
 	{
 		this.PlayAnimation(string.Empty);

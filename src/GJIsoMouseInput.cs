@@ -232,12 +232,12 @@ public class GJIsoMouseInput : GJMouseInput
 		}
 	}
 
-	public override void OnPinchStarted()
+	protected override void OnPinchStarted()
 	{
 		camera_size_before_pinch = Camera.main.orthographicSize;
 	}
 
-	public override void OnPinchDistanceChanged(float dist)
+	protected override void OnPinchDistanceChanged(float dist)
 	{
 		if (!enabled_pinching || GJGUIScene.global_dim_square)
 		{
@@ -363,7 +363,7 @@ public class GJIsoMouseInput : GJMouseInput
 		GJIsoEngine.Update();
 	}
 
-	public override void OnMouseWheelUp()
+	protected override void OnMouseWheelUp()
 	{
 		// Wheel zoom is ignored while the global dim is active.
 		if (GJGUIScene.global_dim_square)
@@ -373,7 +373,7 @@ public class GJIsoMouseInput : GJMouseInput
 		ZoomOut();
 	}
 
-	public override void OnMouseWheelDown()
+	protected override void OnMouseWheelDown()
 	{
 		if (GJGUIScene.global_dim_square)
 		{
@@ -381,4 +381,5 @@ public class GJIsoMouseInput : GJMouseInput
 		}
 		ZoomIn();
 	}
+	public virtual void OnBuildingMoved(float x, float y) {}
 }

@@ -304,9 +304,15 @@ public class GJMouseInput  : MonoBehaviour
     {
     }
     
-    protected virtual void  OnMouseOffset (float dx, float dy)
+    public virtual void  OnMouseOffset (float dx, float dy)
     {
     }
+    public virtual void ChangeZoomBy(float dzoom) {}
+    public virtual void StartZoomChange(float new_zoom) {}
+    public virtual void SetZoom(float dz) {}
+    public virtual void ZoomIn() {}
+    public virtual void ZoomOut() {}
+    protected virtual void ProcessCameraAutoMove() {}
 
     /// <summary>
     /// Clears press state, for example after a screen change, so a release of an older press is not

@@ -125,4 +125,34 @@ public partial class GJTextField : object {
 		}
 		
 	}
+	
+	/// <summary>
+	/// Breaks lines at spaces so that none is wider than the element's text_width, keeping the
+	/// explicit newlines; single-line fields are not broken. text_width becomes the widest line.
+	/// The font gives no glyph metrics, so a character counts half the font size, which ends its
+	/// name ("Arial - 24": 12 units), or half the element's text height without one.
+	/// </summary>
+	public virtual string WrapText(string s) {
+		string font = this.el.txt_properties.font_name ?? string.Empty;
+		int size;
+		if (!int.TryParse(font.Substring(font.LastIndexOf(' ') + 1), out size)) size = this.el.text_height;
+		float char_w = size / 2f;
+		string result = string.Empty;
+		int widest = 0;
+		foreach (string para in (s ?? string.Empty).Split('\n')) {
+			string line = string.Empty;
+			foreach (string word in para.Split(' ')) {
+				string next = (line.Length == 0) ? word : line + " " + word;
+				if (this.spr.useMultiline && line.Length != 0 && next.Length * char_w > this.el.text_width) {
+					widest = UnityEngine.Mathf.Max(widest, (int)(line.Length * char_w));
+					result += line + "\n";
+					line = word;
+				} else line = next;
+			}
+			widest = UnityEngine.Mathf.Max(widest, (int)(line.Length * char_w));
+			result += line + "\n";
+		}
+		this.text_width = widest;
+		return result.Substring(0, result.Length - 1);
+	}
 }

@@ -259,6 +259,62 @@ public class GameData : ScriptableObject {
 		Debug.Log("Ref type count after parse = " + ref_types.Count);	
 	}
 	
+	/// <summary>
+	/// Reads payload.offers of the /exclusive/list answer: [{"id", "startDate", "endDate" (unix
+	/// seconds), "image" (file name on SERVER_OFFERS_IMG_URL), "products": [{"productId",
+	/// "reward" (GameRes GJCode)}]}]. An offer replaces the one with the same id in place; new
+	/// ids are appended.
+	/// </summary>
+	public virtual void ReadSpecialOffersFromString (string s) {
+		foreach (Hashtable h in ReadPayloadList(s, "offers")) {
+			SpecialOffer o = new SpecialOffer();
+			o.id = System.Convert.ToString(h["id"]);
+			o.start_date = System.Convert.ToInt32(h["startDate"]);
+			o.end_date = System.Convert.ToInt32(h["endDate"]);
+			o.icon = h["image"] as string;
+			foreach (Hashtable ph in (h["products"] as ArrayList) ?? new ArrayList()) {
+				SpecialOfferItem item = new SpecialOfferItem();
+				item.offer_id = ph["productId"] as string;
+				if (ph["reward"] is string r) item.reward.FromGJCode(r);
+				o.products.Add(item);
+			}
+			int i = offers.FindIndex(x => x.id == o.id);
+			if (i >= 0) offers[i] = o; else offers.Add(o);
+		}
+		Debug.Log("Special offers count after parse = " + offers.Count);
+	}
+	
+	/// <summary>
+	/// Reads payload.presets of the /preset/list answer: [{"id", "startDate", "endDate" (unix
+	/// seconds), "modifier" ("x3" or "sx3"), "endless"}]. A preset replaces the one with the same
+	/// id; new ids are appended.
+	/// </summary>
+	public virtual void ReadGamePresetsFromString (string s) {
+		foreach (Hashtable h in ReadPayloadList(s, "presets")) {
+			GamePresets p = new GamePresets();
+			p.id = System.Convert.ToInt32(h["id"]);
+			p.start_date = System.Convert.ToInt64(h["startDate"]);
+			p.end_date = System.Convert.ToInt64(h["endDate"]);
+			p.modifier = h["modifier"];
+			p.preset_endless = h["endless"] is bool e && e;
+			int i = presets.FindIndex(x => x.id == p.id);
+			if (i >= 0) presets[i] = p; else presets.Add(p);
+		}
+		Debug.Log("Game presets count after parse = " + presets.Count);
+	}
+	
+	/// <summary>
+	/// The list under payload.key of a ref server answer; empty, with an error logged, when the
+	/// answer has none.
+	/// </summary>
+	private static ArrayList ReadPayloadList (string s, string key) {
+		Hashtable root = MiniJSON.jsonDecode(s) as Hashtable;
+		Hashtable payload = root == null ? null : root["payload"] as Hashtable;
+		ArrayList list = payload == null ? null : payload[key] as ArrayList;
+		if (list == null) Debug.LogError("No payload." + key + " in: " + s);
+		return list ?? new ArrayList();
+	}
+	
 	public virtual float GetAtomResPrice (int id) {
 		foreach (CityObjectData d in res_pack) {
 			if (d.all_id == id) {

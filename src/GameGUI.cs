@@ -526,7 +526,7 @@ public class GameGUI : System.Object
 	/// </summary>
 	static private  void  OnDeleteCO()
 	{
-		GJManyResources build_refund = MainGame.building_object.GetCurBuildPhase().all_sell_income;
+		GameRes build_refund = MainGame.building_object.GetCurBuildPhase().all_sell_income;
 		build_refund.ProcessDrop( MainGame.building_object );
 		// The type is saved before RemoveObject, so the population recalculation afterwards still
 		// knows that a pophouse was removed.

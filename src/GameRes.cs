@@ -387,7 +387,7 @@ public class GameRes {
 				p.cur_level = MainGame.game_data.GetLevelFromXP(p.xp);
 				if (old_lvl != p.cur_level) {
 					p.triggers.CheckGameTrigger(GameTrigger.TR_PLAYER_LEVEL);
-					WindowStacker.OpenWindow(delegate {return LevelUpDialog.OpenWindow();});
+					WindowStacker.OpenWindow(delegate { LevelUpDialog.OpenWindow(); });
 				}
 			}
 			foreach (ItemsCount e_i in items) {

@@ -413,6 +413,214 @@ public partial class GameScript
 		}
 		return s;
 	}
+
+	/// <summary>
+	/// The wait state of each event, in the order of GameScriptItem.EVENTS.
+	/// </summary>
+	[NonSerialized]
+	private static int[] EVENT_STATES = new int[] { STATE_WAITING_ENDZOOM, STATE_WAITING_TAP,
+		STATE_WAITING_ENDCAMERASLIDE, STATE_WAITING_ENDCINEMATIC, STATE_WAITING_TEND, STATE_WAITING_UNCHARM,
+		STATE_WAITING_FAIRY, STATE_WAITING_BUILD_PLACE, STATE_WAITING_CASTLE, STATE_WAITING_CASTLE_CLOSE,
+		STATE_WAITING_CASTLE_TAX, STATE_WAITING_CO_HINT, STATE_WAITING_BUILD_2, STATE_WAITING_BUILD_FINISH,
+		STATE_WAITING_OPEN_UNCHARM };
+
+	/// <summary>
+	/// Runs items[pos] and moves pos past it. True goes on with the next item at once; false means
+	/// the script now waits (state, and end_time for timed waits) or has ended. Ids of city objects
+	/// are in param_i (param_i2 != 0: charmed ones only), flags in param_i (0 = off), texts in
+	/// param_s/param_s2, seconds, zoom and x, y (use_param2) in param/param2.
+	/// </summary>
+	private bool DoOneStep()
+	{
+		// The end of a zoom sends no event: Update polls it here until the zoom time is over.
+		if (state == STATE_WAITING_ENDZOOM && GJCommon.ticks_in_seconds < end_time)
+		{
+			return false;
+		}
+		state = 0;
+		if (pos >= items.Count)
+		{
+			GameScriptEngine.TerminateScript(this);
+			return false;
+		}
+		GameScriptItem it = items[pos++];
+		// An item whose condition fails is skipped.
+		if (!IsConditionMet(it))
+		{
+			return true;
+		}
+		int c = it.command;
+		bool on = it.param_i != 0;
+		if (c == GameScriptItem.CMD_GOTO)
+		{
+			if (labels.ContainsKey(it.param_s)) pos = labels[it.param_s];
+			else UnityEngine.Debug.LogError("GameScript " + id + ": no label '" + it.param_s + "'");
+		}
+		else if (c == GameScriptItem.CMD_WAIT)
+		{
+			if (string.IsNullOrEmpty(it.param_s))
+			{
+				state = STATE_WAITING_TIME;
+				end_time = GJCommon.ticks_in_seconds + it.param;
+			}
+			else
+			{
+				// A name that is no event is a text id that the GUI reports ("hud", "back", "orders"...).
+				int ev = Array.IndexOf(GameScriptItem.EVENTS, it.param_s);
+				state = ev == -1 ? STATE_WAITING_TEXT_ID : EVENT_STATES[ev];
+				cur_waiting_str = it.param_s;
+			}
+			return false;
+		}
+		else if (c == GameScriptItem.CMD_FADE_TO_BLACK)
+		{
+			GameGUI.StartCinematicFade(on);
+			state = STATE_WAITING_FADE;
+			return false;
+		}
+		else if (c == GameScriptItem.CMD_SET_ZOOM)
+		{
+			GJIsoEngine.SetZoomFactor(it.param);
+			GJIsoMouseInput.me.SetZoom(GJIsoEngine.GetZoomFactor());
+		}
+		else if (c == GameScriptItem.CMD_ZOOM_TO)
+		{
+			GJIsoMouseInput.me.StartZoomChange(it.param);
+			// The zoom tween runs 1 s (GJIsoMouseInput.ZOOM_TIME); "wait zoom_end" waits for it.
+			end_time = GJCommon.ticks_in_seconds + 1;
+		}
+		else if (c == GameScriptItem.CMD_ENABLE_ZOOM) GJIsoMouseInput.enabled_pinching = on;
+		else if (c == GameScriptItem.CMD_ENABLE_DRAG) GJIsoMouseInput.enabled_dragging = on;
+		else if (c == GameScriptItem.CMD_MAP_ENABLE) GJIsoMouseInput.map_clicks_enabled = on;
+		else if (c == GameScriptItem.CMD_MAP_ONLY) GJIsoMouseInput.map_clicks_only_by_id = it.param_i;
+		else if (c == GameScriptItem.CMD_SET_CAMERA_POS || c == GameScriptItem.CMD_SLIDE_CAMERA_TO)
+		{
+			CityObject co = it.use_param2 ? null : FindCO(it);
+			if (c == GameScriptItem.CMD_SLIDE_CAMERA_TO && co != null) co.ScrollMapToMe(null);
+			else if (c == GameScriptItem.CMD_SLIDE_CAMERA_TO) GJIsoMouseInput.CameraAutoMove((int)it.param, (int)it.param2);
+			else
+			{
+				GJScreenCore.SetMainCameraXY(co != null ? (Vector2)co.spr[0].transform.position : new Vector2(it.param, it.param2));
+				GJIsoMouseInput.Init();
+			}
+		}
+		else if (c == GameScriptItem.CMD_CINEMATIC) GameGUI.StartCinematicAnimation(on);
+		else if (c == GameScriptItem.CMD_HUD_SHOW)
+		{
+			if (on) GameGUI.ShowHUD(); else GameGUI.HideHUD();
+		}
+		else if (c == GameScriptItem.CMD_HUD_ONLY) GameGUI.scene_main.SetSingleInteractionMode(it.param_s);
+		else if (c == GameScriptItem.CMD_FAIRY_SHOW) Fairy.Show(it.param_i);
+		else if (c == GameScriptItem.CMD_FAIRY_HIDE) Fairy.Hide();
+		else if (c == GameScriptItem.CMD_FAIRY_MOVE_TO)
+		{
+			CityObject co = it.use_param2 ? null : FindCO(it);
+			if (co != null) Fairy.MoveTo(co.bubble_pos.x, co.bubble_pos.y + Fairy.ORBITING_Y_SHIFT);
+			else Fairy.MoveTo(it.param, it.param2);
+		}
+		else if (c == GameScriptItem.CMD_SPEECH_SHOW || c == GameScriptItem.CMD_SPEECH_SHOW_DOWN)
+		{
+			new SideFairyBubble(GJL.L(it.param_s), string.Empty, string.Empty, null, c == GameScriptItem.CMD_SPEECH_SHOW_DOWN);
+		}
+		else if (c == GameScriptItem.CMD_SPEECH_HIDE) SideFairyBubble.CloseAny();
+		else if (c == GameScriptItem.CMD_ARROW_CO)
+		{
+			GameGUI.HideAllTutorialArrows();
+			GameGUI.ShowTutorialArrowOnCOID(it.param_i);
+		}
+		else if (c == GameScriptItem.CMD_ARROW_SHOP_CO) GameGUI.ShowTutorialArrowShop(it.param_i);
+		else if (c == GameScriptItem.CMD_ARROW_GUI)
+		{
+			if (string.IsNullOrEmpty(it.param_s)) GameGUI.HideAllTutorialArrows();
+			else GameGUI.ShowTutorialArrowGUI(it.param_s);
+		}
+		else if (c == GameScriptItem.CMD_SHOP_ONLY) GameGUI.only_build_id = it.param_i;
+		else if (c == GameScriptItem.CMD_ORDER_ONLY) OrdersWindow.SetOrderOnlyMode(it.param_i);
+		else if (c == GameScriptItem.CMD_NO_CLOSE) GameGUI.close_enabled = false;
+		else if (c == GameScriptItem.CMD_NO_CLOSE_OFF) GameGUI.close_enabled = true;
+		else if (c == GameScriptItem.CMD_GIVE_QUEST) MainGame.player.quests.AddQuestByID(it.param_i);
+		else if (c == GameScriptItem.CMD_GIVE_ITEM) MainGame.player.AddRes(new GameRes(it.param_i, it.param_i2));
+		else if (c == GameScriptItem.CMD_CHANGE_CO) MainGame.player.GetCurrentMap().ChangeCO(it.param_s);
+		else if (c == GameScriptItem.CMD_SHOW_BACK)
+		{
+			if (string.IsNullOrEmpty(it.param_s)) BackgroundPicture.Hide();
+			else new BackgroundPicture(it.param_s);
+		}
+		else if (c == GameScriptItem.CMD_BACK_MASKOT) CallBackgroundPicture("DoShowMaskot", it.param_s);
+		else if (c == GameScriptItem.CMD_BACK_TEXT) CallBackgroundPicture("DoSetText", GJL.L(it.param_s));
+		else if (c == GameScriptItem.CMD_MASKOT) MaskotWindow.OpenWindow(it.param_i, it.param_s, it.param_s2);
+		else if (c == GameScriptItem.CMD_SIMPLE_WINDOW) new SimpleWindow(GJL.L(it.param_s), GJL.L(it.param_s2), string.Empty, null);
+		else if (c == GameScriptItem.CMD_SAVE) MainGame.player.SetDirty();
+		else if (c == GameScriptItem.CMD_END_TUTORIAL)
+		{
+			MainGame.player.tutorial_active = false;
+			MainGame.player.SetDirty();
+		}
+		else if (c == GameScriptItem.CMD_TAPJOY_TRIGGER) MainGame.OnTutorialEndTrigger();
+		else UnityEngine.Debug.LogError("GameScript " + id + ": unknown command " + it);
+		return true;
+	}
+
+	/// <summary>
+	/// COND_QUEST_COMPLETE reads IsQuestComplete(param_1), COND_QUEST_PROGRESS
+	/// IsQuestObjectiveComplete(param_1, param_2), as 1 or 0 compared with condition_need.
+	/// </summary>
+	private bool IsConditionMet(GameScriptItem it)
+	{
+		if (it.condition == 0)
+		{
+			return true;
+		}
+		PlayerQuests q = MainGame.player.quests;
+		int quest_id = (int)it.condition_param_1;
+		bool b = it.condition == GameScriptItem.COND_QUEST_COMPLETE ? q.IsQuestComplete(quest_id) : q.IsQuestObjectiveComplete(quest_id, (int)it.condition_param_2);
+		float v = b ? 1 : 0;
+		int sign = it.condition_sign;
+		if (sign == GameScriptItem.COND_SIGN_EQUAL) return v == it.condition_need;
+		if (sign == GameScriptItem.COND_SIGN_NOT_EQUAL) return v != it.condition_need;
+		if (sign == GameScriptItem.COND_SIGN_MORE) return v > it.condition_need;
+		return v < it.condition_need;
+	}
+
+	/// <summary>
+	/// The city object with id param_i nearest the camera; charmed ones only when param_i2 != 0.
+	/// </summary>
+	private CityObject FindCO(GameScriptItem it)
+	{
+		CityObject co = MainGame.player.GetCurrentMap().FindObjectOfType(CityObject.T_ANY_TYPE, it.param_i, it.param_i2 != 0 ? new OnlyCharmedCondition(this) : null);
+		if (co == null)
+		{
+			UnityEngine.Debug.LogError("GameScript " + id + ": no city object id = " + it.param_i);
+		}
+		return co;
+	}
+
+	/// <summary>
+	/// The mascot and the text of the background picture have no public entry: its private
+	/// DoShowMaskot and DoSetText are called by name.
+	/// </summary>
+	private static void CallBackgroundPicture(string method, string arg)
+	{
+		typeof(BackgroundPicture).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { arg });
+	}
+
+	/// <summary>
+	/// OnlyCharmed as the special condition of PlayerMap.FindObjectOfType.
+	/// </summary>
+	private class OnlyCharmedCondition : Boo.Lang.ICallable
+	{
+		private readonly GameScript script;
+
+		public OnlyCharmedCondition(GameScript script)
+		{
+			this.script = script;
+		}
+
+		public object Call(object[] args)
+		{
+			return script.OnlyCharmed(args[0] as CityObject);
+		}
+	}
 }
 
 [Serializable]

@@ -399,4 +399,122 @@ public class InventoryDialog : BigDialog
 		all_items.Destroy();
 		GameGUI.inv = null;
 	}
+
+	/// <summary>
+	/// Draws the "inventory" window: ITEM_COLS x ITEM_ROWS "inventory_item" slots from "back" and
+	/// a spare column for each side (ditems) that fills the edge while the strip scrolls, clipped
+	/// to the strip, and the category wheel on the buttons cat_0..cat_4 around "wheel", turned to
+	/// the category shown last.
+	/// </summary>
+	public InventoryDialog()
+	{
+		me = this;
+		DrawScene("inventory", false);
+		if (item_scene_prefab == null)
+		{
+			item_scene_prefab = GJGUIEngine.GetSceneByName("inventory_item");
+		}
+		GJGUIElement back = scene.GetElementByName("back");
+		x0 = back.x + ITEMS_X;
+		y0 = back.y + ITEMS_Y;
+		dlg_rect = new Rect(x0, y0, ITEM_COLS * ITEM_WIDTH, ITEM_ROWS * ITEM_HEIGHT);
+		GJGUIElement ring = scene.GetElementByName("wheel");
+		cat_rect = new Rect(ring.x, ring.y, ring.width, ring.height);
+		items = new List<GJGUIScene>();
+		ditems = new List<GJGUIScene>();
+		all_items = new GJGUIScenesGroup();
+		xpos = new GJInertia(2f);
+		// A released strip settles on whole columns.
+		xpos.SetQuant(ITEM_WIDTH, 6);
+		int n = ITEM_COLS * ITEM_ROWS;
+		for (int i = 0; i < n + 2 * ITEM_ROWS; i++)
+		{
+			GJGUIScene it = item_scene_prefab.Clone();
+			// Spare slots come in pairs, one for each side, one row down per pair; ScrollPane sets
+			// every x.
+			int row = i < n ? i % ITEM_ROWS : (i - n) / 2;
+			GJGUIEngine.DrawScene(it, x0, y0 + row * ITEM_HEIGHT, 0.5f);
+			scene.LinkScene(it);
+			all_items.Add(it);
+			if (i >= n)
+			{
+				ditems.Add(it);
+				continue;
+			}
+			items.Add(it);
+			int k = i;
+			it.AddListener("button_use", new CallableAction(delegate
+			{
+				// Empty slots are hidden but their buttons stay in place.
+				if (!items[k].visible) return;
+				OnItemUse(k);
+				Redraw();
+			}));
+			it.AddListener("button_sell", new CallableAction(delegate { OnItemSell(k); }));
+		}
+		all_items.SetClipRect(new Rect(0f, 0f, 1f, 1f));
+		// Taken out again in CloseDone.
+		all_items.AddSpriteToClipping(GameGUI.tutorial_arrow_spr);
+		OnWindowMoved();
+		scene.SetOnPositionChangedListener(new CallableAction(OnWindowMoved));
+		wheel = new DialogDownWheel(scene, "cat_", CATEGORIES_N, new CompilerGenerated.af(delegate(float cat) { SwitchCategory((int)cat); }));
+		wheel.custom_pos_x = RING_POS_X;
+		wheel.custom_pos_y = RING_POS_Y;
+		wheel.cat_adjust = WHEEL_CAT_ADJUST;
+		if (!WHEEL_IS_HORIZONTAL)
+		{
+			wheel.SetVerticalMode();
+		}
+		wheel.SwitchCategory(cur_cat);
+		StartAppearAnimation();
+		Sound.Play(Sound.SND_OPEN_INVENTORY);
+		visible = true;
+	}
+
+	/// <summary>
+	/// The clip rect follows "back" in world units (y up) while the window slides: the strip with
+	/// ITEMS_X_RECT_PADDING at the sides and CUT_RECT_PADDING above and below.
+	/// </summary>
+	private void OnWindowMoved()
+	{
+		if (scene == null)
+		{
+			return;
+		}
+		Vector3 p = scene.GetElementByName("back").go.transform.position;
+		all_items.ChangeClipRect(new Rect(p.x + ITEMS_X - ITEMS_X_RECT_PADDING, p.y - ITEMS_Y + CUT_RECT_PADDING, ITEM_COLS * ITEM_WIDTH + 2 * ITEMS_X_RECT_PADDING, ITEM_ROWS * ITEM_HEIGHT + 2 * CUT_RECT_PADDING));
+	}
+
+	/// <summary>
+	/// Sells one of the item in slot n for its sell_coins.
+	/// </summary>
+	private void OnItemSell(int n)
+	{
+		if (!items[n].visible)
+		{
+			return;
+		}
+		GameItem item = MainGame.game_data.GetItem(items[n].temp_id);
+		MainGame.player.SpendRes(new GameRes(item.id, 1), delegate
+		{
+			AddItemPrice(item.sell_coins);
+			Redraw();
+		});
+	}
+
+	/// <summary>
+	/// After a use or a sale the category is read again (an item used up leaves it), keeping the
+	/// scroll within the new range. Nothing is redrawn once the window is closing.
+	/// </summary>
+	private void Redraw()
+	{
+		if (scene == null || closing_window)
+		{
+			return;
+		}
+		float p = xpos.pos;
+		SwitchCategory(cur_cat);
+		xpos.SetRangeAndPos((float)minxshift, 0f, Mathf.Max(p, (float)minxshift));
+		ScrollPane((int)xpos.pos);
+	}
 }

@@ -67,8 +67,8 @@ public class LevelUpDialog : BigDialog
 	public virtual void LevelUpFireworks()
 	{
 		Particles.LevelUpFireworks();
-		GJGameEngine._me.AddTimer(1f, null, Particles.LevelUpFireworks);
-		GJGameEngine._me.AddTimer(2f, null, Particles.LevelUpFireworks);
+		GJGameEngine._me.AddTimer(1f, null, new CallableAction(Particles.LevelUpFireworks));
+		GJGameEngine._me.AddTimer(2f, null, new CallableAction(Particles.LevelUpFireworks));
 	}
 	
 	protected override void Close()

@@ -172,7 +172,7 @@ public partial class MainGame : GJGameEngine
 		waiting_for_first_start_init = false;
 		ExternalGFX.Reset();
 		GJScreenCore.Init();
-		GJIsoEngine.sprite_pack_initer = InitSpritePack;
+		GJIsoEngine.sprite_pack_initer = new ArgCallable<string, GJIsoPack>(InitSpritePack);
 		PlatformSpecific.CreateInstanse();
 		StatEngine.me = new StatEngine();
 		prefs = new GamePreferences();
@@ -933,7 +933,7 @@ public partial class MainGame : GJGameEngine
 			break;
 		case 6:
 			logo.Destroy();
-			new Preloader(DoMainLoad, 10, AssetsVer.CheckForUpdate);
+			new Preloader(new ArgCallable<int, bool>(DoMainLoad), 10, new CallableAction(AssetsVer.CheckForUpdate));
 			StartFadeIn();
 			break;
 		}
@@ -1103,6 +1103,135 @@ public partial class MainGame : GJGameEngine
 		}
 		Sound.OnLateUpdate();
 		OnLateUpdate();
+	}
+
+	/// <summary>
+	/// The game's loader, run by the Preloader once a frame for its 10 stages; a stage returns true
+	/// when it is done. The order is the one the parts depend on: data, GUI, the player, sprite
+	/// packs, grids and rules (before any object is added), the map, the quest systems, the HUD,
+	/// sound and weather, and last the services.
+	/// </summary>
+	private bool DoMainLoad(int stage)
+	{
+		switch (stage)
+		{
+		case 0:
+			// game_data and the locales come from AssetsVer, which may still be fetching bundles.
+			if (!AssetsVer.all_done) return false;
+			Preloader.InitTextField();
+			break;
+		case 1:
+			LoadGUIAssetBundle();
+			GameGUI.LoadGUIScenes();
+			InitDummyResources();
+			GJTextField.general_prefab = PopupText.prefab;
+			QuestBar.back_atlas = GJGUIEngine.atlas_dict.GetAtlasForSprite("qi_back");
+			QuestBar.back_spr_n = QuestBar.back_atlas.GetIndexByName("qi_back");
+			QuestBar.timer_atlas = GJGUIEngine.atlas_dict.GetAtlasForSprite("qi_timer");
+			QuestBar.timer_spr_n = QuestBar.timer_atlas.GetIndexByName("qi_timer");
+			break;
+		case 2:
+			player = new Player();
+			player_is_just_created = !player.Load();
+			if (player_is_just_created) player.CreatePlayer();
+			Preloader.InitTextFieldID(player.unique_id);
+			break;
+		case 3:
+			GJIsoPack.SetDynamicAtlasListener(new CallableFunc<string, GJIsoPack, string>(OnSetDynamicAtlasListener));
+			GJIsoEngine.InitSpritePacks(new string[] { "isoobjs_1" });
+			break;
+		case 4:
+			InitRoadMask();
+			BuildGrid.Init();
+			BonusGrid.Init();
+			InitMainGameRules();
+			break;
+		case 5:
+			PlayerMap map = player.GetCurrentMap();
+			if (player_is_just_created) map.CreateFromIsoMap(GJCommon.LoadResource("GJ_Iso_Maps/map1") as GJIsoMap);
+			else map.PlaceSavedObjects();
+			map.InitMap();
+			map.GenerateJunk(player.last_save_time);
+			PlayerMap.CreateGrassPlane();
+			player.RecalcPopulation();
+			break;
+		case 6:
+			game_data.InitAllTriggersFromData();
+			game_data.InitAllCollections();
+			player.quests.InitQuestSystem();
+			player.achievments.InitAchSystem();
+			break;
+		case 7:
+			GameGUI.InitMainScene();
+			RegisterHUDListeners();
+			GameGUI.UpdateHeaderStats();
+			QuestBar.Redraw();
+			WalkingChars.Init();
+			break;
+		case 8:
+			Sound.Init();
+			game_options.LoadOptions();
+			Sound.PlayAmbient();
+			Sound.PlayMusic();
+			Clouds.Create();
+			Rain.Create();
+			Birds.Create();
+			Seagulls.Create();
+			GJIsoMouseInput.Init();
+			GJIsoEngine.SetOnObjectClickedListener(new ArgCallable<GJIsoCityObject, object>(delegate(GJIsoCityObject co) { OnGlobalCOClicked(co); return null; }));
+			break;
+		case 9:
+			game_starting = false;
+			game_init_done = true;
+			player.quests.DoFinalQuestsInit();
+			sponsor_pay = new GJSponsorPay(player.unique_id);
+			if (player_is_just_created) StatEngine.OnPlayerCreated();
+			StatEngine.OnSessionStarted();
+			RefFactory.OnInit();
+			GJSocial.Init();
+			if (player_is_just_created && player.tutorial_active && game_data.script_ids.Count > 0)
+				GameScriptEngine.ExecuteScriptByID(game_data.script_ids[0]);
+			player.is_new = false;
+			player.SerializeAndSave();
+			break;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The HUD buttons of "game_scene" and the handlers they open.
+	/// </summary>
+	private void RegisterHUDListeners()
+	{
+		GJGUIScene hud = GameGUI.scene_main;
+		hud.AddListener("shop", new CallableAction(GameGUI.ShowShop));
+		hud.AddListener("castle", new CallableAction(GameGUI.ShowStorage));
+		hud.AddListener(hud.IsElementPresent("inventory") ? "inventory" : "ic_right_hc", new CallableAction(GameGUI.ShowInventory));
+		hud.AddListener("bar_cri", new CallableAction(BankWindow.ShowBank));
+		hud.AddListener("b_snd", new CallableAction(Sound.SwitchSound));
+		hud.AddListener("b_music", new CallableAction(Sound.SwitchMusic));
+		hud.AddListener("b_ach", new CallableAction(GameGUI.ShowAch));
+		hud.AddListener("b_coll", new CallableAction(GameGUI.ShowCollections));
+		hud.AddListener("b_options", new CallableAction(GameGUI.OptionsShowHide));
+		hud.AddListener("b_edit", new CallableAction(OnObjModifyClicked));
+		hud.AddListener("b_ref", new CallableAction(OnMain2));
+		hud.AddListener("so_b_1", new CallableAction(delegate { GameGUI.OnSpecialOfferPressed(); new SpecialOfferDialog(); }));
+	}
+
+	// Hands a one-argument method to code that calls it through ICallable with the argument as args[0].
+	private class ArgCallable<A, R> : Boo.Lang.ICallable
+	{
+		private readonly Func<A, R> f;
+		public ArgCallable(Func<A, R> f) { this.f = f; }
+		public object Call(object[] args) { return f((A)args[0]); }
+	}
+
+	// The same for a two-argument method.
+	private class CallableFunc<A, B, R> : Boo.Lang.ICallable
+	{
+		private readonly Func<A, B, R> f;
+		public CallableFunc(Func<A, B, R> f) { this.f = f; }
+		public object Call(object[] args) { return f((A)args[0], (B)args[1]); }
 	}
 
 	private static GJIsoPack InitSpritePack(string resource_name)

@@ -242,4 +242,136 @@ public partial class OrdersWindow : BigDialog
 		me = null;
 		GameScriptEngine.TextIDEvent("orders_close");
 	}
+
+	/// <summary>
+	/// Orders of an idle product building ("orders"), ITEM_COLS x ITEM_ROWS a page: its orders in
+	/// data order, then the improve slot ("orders_improve") when a next upgrade exists. An order
+	/// shows locked while it needs a higher upgrade than the building has, or while unlock_craft
+	/// locks it; "prev"/"next" turn the pages.
+	/// </summary>
+	public OrdersWindow(COProduct co)
+	{
+		me = this;
+		this.co = co;
+		// Not in order-only mode until a script asks for it; Close refuses otherwise.
+		order_only = -1;
+		items = new List<GJGUIScene>();
+		DrawScene("orders", false);
+		if (item_prefab == null)
+		{
+			item_prefab = GJGUIEngine.GetSceneByName("order_item");
+		}
+		if (item_up_prefab == null)
+		{
+			item_up_prefab = GJGUIEngine.GetSceneByName("orders_improve");
+		}
+		scene.GetElementByName("txt_header").SetText(GJL.L(co.data.all_name));
+		scene.AddListener("prev", new CallableAction(delegate { DrawPage(page - 1); }));
+		scene.AddListener("next", new CallableAction(delegate { DrawPage(page + 1); }));
+		DrawPage(0);
+		StartAppearAnimation();
+		Sound.Play(Sound.SND_OPEN_ORDERS);
+	}
+
+	/// <summary>
+	/// Replaces the slots with page p (clamped to the pages there are).
+	/// </summary>
+	private void DrawPage(int p)
+	{
+		foreach (GJGUIScene it in items)
+		{
+			scene.UnlinkScene(it);
+			GJGUIEngine.RemoveScene(it);
+		}
+		items.Clear();
+		List<CityObjectOrder> orders = co.data.product_order_list;
+		CityObjectPhase next = co.GetUpgrade(co.cur_upgrade + 1);
+		int slots = ITEM_ROWS * ITEM_COLS;
+		int total = orders.Count + (next != null ? 1 : 0);
+		page = Mathf.Clamp(p, 0, Mathf.Max(0, (total - 1) / slots));
+		for (int i = page * slots; i < total && i < (page + 1) * slots; i++)
+		{
+			int k = i - page * slots;
+			GJGUIScene item = SetItem(i == orders.Count, k % ITEM_COLS, k / ITEM_COLS);
+			if (i == orders.Count) FillImprove(item, next);
+			else FillOrderItem(item, orders[i]);
+		}
+		scene.GetElementByName("prev").visible = page > 0;
+		scene.GetElementByName("next").visible = (page + 1) * slots < total;
+	}
+
+	/// <summary>
+	/// Start pays order_cost first, then OnOrderStart runs. A locked order's overlay tells why; an
+	/// order waiting for an upgrade has a lock of type 0, whose hint points at the improve slot
+	/// (temp_id -1).
+	/// </summary>
+	private void FillOrderItem(GJGUIScene item, CityObjectOrder order)
+	{
+		UnlockData u = order.unlock_craft;
+		if (order.upgrade > co.cur_upgrade)
+		{
+			u = new UnlockData();
+			u.last_lock_case = new LockDesc(0);
+			// A type 0 lock has no object text, so the texts are written here.
+			FillOrder(item, order, true, null);
+			item.GetElementByName("lock_txt").SetText(u.last_lock_case.lock_text);
+		}
+		else
+		{
+			bool locked = u != null && u.IsLocked(MainGame.player);
+			FillOrder(item, order, locked, u);
+			if (!locked)
+			{
+				item.AddListener("button", new CallableAction(delegate
+				{
+					// Taps during the slide-in or the close are ignored, so nothing is paid twice.
+					if (!dialog_shown) return;
+					MainGame.player.SpendRes(order.order_cost, delegate { OnOrderStart(order); });
+				}));
+				return;
+			}
+		}
+		item.AddListener("back_2", new CallableAction(delegate { ShowLockHint(-1, u); }));
+	}
+
+	/// <summary>
+	/// The next upgrade's price and time; the button pays the price, then OnImprove starts it.
+	/// </summary>
+	private void FillImprove(GJGUIScene item, CityObjectPhase next)
+	{
+		item.temp_id = -1;
+		item.GetElementByName("txt_name").SetText(GJL.L("ORDERS_IMPROVE"));
+		item.GetElementByName("txt_price").SetText(GJL.L("PRICE"));
+		item.GetElementByName("txt_time").SetText(GameGUI.FormatTime(next.phase_time));
+		item.GetElementByName("txt_button").SetText(GJL.L("IMPROVE"));
+		for (int num = next.price.DrawNeedOnSmallIconDialog(item, "price_", false); num < 5; num++)
+		{
+			item.GetElementByName("price_i_" + num).visible = item.GetElementByName("price_txt_" + num).visible = false;
+		}
+		item.AddListener("button", new CallableAction(delegate
+		{
+			if (!dialog_shown) return;
+			MainGame.player.SpendRes(next.price, OnImprove);
+		}));
+	}
+
+	/// <summary>
+	/// ids: the items the order may drop besides its income, as item ids separated by commas (the
+	/// order's icon_chance, empty for none). Their icons fill rnd_1, rnd_2... of the row and the
+	/// rest are hidden; tapping one tells about the random drop, showing all of them.
+	/// </summary>
+	public virtual void SetRandomItemIcons(GJGUIScene item, string ids)
+	{
+		string[] list = string.IsNullOrEmpty(ids) ? new string[0] : ids.Split(',');
+		for (int n = 1; item.IsElementPresent("rnd_" + n); n++)
+		{
+			GJGUIElement icon = item.GetElementByName("rnd_" + n);
+			icon.visible = n <= list.Length;
+			if (icon.visible)
+			{
+				icon.SetSprite(MainGame.game_data.GetItem(int.Parse(list[n - 1])).icon, GJGUIEngine.atlas_dict);
+				item.AddListener("rnd_" + n, new CallableAction(delegate { OnRandomItemClick(ids); }));
+			}
+		}
+	}
 }

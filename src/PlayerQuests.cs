@@ -337,4 +337,78 @@ public partial class PlayerQuests
 		ProcessRemoveQuestAndComplete (quest);
 		StatEngine.OnQuestStatus (quest.id, true);
 	}
+
+	/// <summary>
+	/// A new quest starts its local timer now; "have" objectives that are already met count at
+	/// once.
+	/// </summary>
+	public virtual void  AddQuest ( QuestDescription desc ){
+		var q = new Quest (desc);
+		q.start_time = GJCommon.current_timestamp;
+		quests.Add (q);
+		q.OnQuestAdded ();
+		MainGame.player.SetDirty ();
+		if (MainGame.game_starting) {
+			return;
+		}
+		MainGame.player.triggers.CheckGameTrigger (GameTrigger.TR_QUEST_TAKEN, q.id);
+		if (desc.script_start != -1) {
+			GameScriptEngine.ExecuteScriptByID (desc.script_start);
+		}
+		q.CheckStartObjectives ();
+	}
+
+	/// <summary>
+	/// The quest is recorded as done, its reward given and the complete dialog queued.
+	/// </summary>
+	public virtual void  ProcessRemoveQuestAndComplete ( Quest quest ){
+		quest_done.Add (quest.id);
+		RemoveQuest (quest);
+		quest.GiveReward ();
+		QuestDescription desc = quest.description;
+		WindowStacker.OpenWindow (new CompilerGenerated.Callable (delegate { QuestCompleteDialog.OpenWindow (desc); }));
+		MainGame.player.triggers.CheckGameTrigger (GameTrigger.TR_QUEST_COMPLETE, quest.id);
+		MainGame.player.SetDirty ();
+	}
+
+	/// <summary>
+	/// Adds count (one when 0) to every objective of this type whose targets hold id (-1 matches
+	/// any); "have" objectives read the player's state instead. Quests that become complete are
+	/// finished, achievements open their new grade. Nothing is counted while the game loads.
+	/// </summary>
+	public virtual void  CheckQuestObjective ( int type, int id, int count ){
+		if (MainGame.game_starting) {
+			return;
+		}
+		if (!is_achievments) {
+			MainGame.player.achievments.CheckQuestObjective (type, id, count);
+		}
+		var finished = new List<Quest> ();
+		foreach (var q in new List<Quest> (quests)) {
+			var objs = q.description.objectives;
+			var changed = false;
+			for (int i = 0; i < objs.Count; i++) {
+				if (objs [i].type != type || q.progress [i] == QuestObjective.IS_DONATED) {
+					continue;
+				}
+				if (id != -1 && objs [i].target_id.Count > 0 && !objs [i].IsObjectTarget (id)) {
+					continue;
+				}
+				q.progress [i] += count > 0 ? count : 1;
+				changed = true;
+				if (is_achievments && q.ach_ready [i] == 0 && q.IsObjectiveReady (i)) {
+					q.ach_ready [i] = 1;
+					NewAchievement.OpenWindow (i, q);
+				}
+			}
+			if (changed && !is_achievments && !q.is_finished && q.CheckQuest (MainGame.player)) {
+				q.is_finished = true;
+				finished.Add (q);
+			}
+		}
+		if (finished.Count > 0) {
+			FinishQuest (finished);
+		}
+		MainGame.player.SetDirty ();
+	}
 }

@@ -360,7 +360,7 @@ public class Quest
 			// A zero bubble position means the bubble could not be placed yet, so the check is
 			// retried in a late update.
 			if(exp_obj.bubble_pos == Vector2.zero)
-				GJGameEngine.AddLateUpdateCall(CheckForExpansionOrb);
+				GJGameEngine.AddLateUpdateCall(new CallableAction(CheckForExpansionOrb));
 		}
 	}
 

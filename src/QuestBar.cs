@@ -150,7 +150,7 @@ public class QuestBar
 		// The bar is not rebuilt while the quest-complete dialog is open; it retries once the
 		// dialog closes.
 		if ( QuestCompleteDialog.me != null ) {
-			QuestCompleteDialog.me.AddOnClosedListener( Redraw );
+			QuestCompleteDialog.me.AddOnClosedListener( new CallableAction(Redraw) );
 			Debug.Log("Adding AddOnClosedListener");
 			return;
 		}

@@ -72,4 +72,29 @@ public partial class R_COBuild : GJGameRule
 			cur_co.need_to_play_finish_build_effect = false;
 		}
 	}
+	
+	/// <summary>
+	/// A new object (step 0, never started) starts its first phase at once. A phase in progress
+	/// ends once more than its phase_time has passed, as in the other rules: start 1000 with 60 s
+	/// ends at 1061. Until then its build frames follow the time done.
+	/// </summary>
+	private void CheckBuild(CityObject cur_co, int now)
+	{
+		if (cur_co.is_build)
+			return;
+		
+		if (cur_co.build_is_in_progress)
+		{
+			if (now - cur_co.build_phase_start_time > cur_co.phase_build_time)
+			{
+				cur_co.build_is_in_progress = false;
+				MainGame.player.SetDirty();
+				CityObjectHint.OnRemoved(cur_co);
+			}
+			else
+				cur_co.DrawBuildPhaseAnimation();
+		}
+		else if (cur_co.build_step == 0 && cur_co.build_phase_start_time == -1)
+			OnCheckBuildSuccessed(cur_co);
+	}
 }

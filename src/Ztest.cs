@@ -109,15 +109,15 @@ public class GameResDescription {
 	[System.NonSerialized]
 	public static int T_CRI = 2;
 	[System.NonSerialized]
-	public static int T_COINS = 3;
+	public const int T_COINS = 3;
 	[System.NonSerialized]
-	public static int T_FOOD = 4;
+	public const int T_FOOD = 4;
 	[System.NonSerialized]
-	public static int T_AMBER = 5;
+	public const int T_AMBER = 5;
 	[System.NonSerialized]
-	public static int T_WOOD = 6;
+	public const int T_WOOD = 6;
 	[System.NonSerialized]
-	public static int T_ORE = 7;
+	public const int T_ORE = 7;
 	[System.NonSerialized]
 	public static int T_POPULATION = 8;
 	[System.NonSerialized]

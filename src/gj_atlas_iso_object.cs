@@ -47,6 +47,16 @@ public partial class GJIsoObjectRotation
 	}
 
 	/// <summary>
+	/// The inverse of SerializeDataGrid: '+' at index y*3+x marks cell (x,y) occupied.
+	/// </summary>
+	private void DeserializeDataGrid()
+	{
+		_data_grid = new bool[3, 3];
+		for (int i = 0; i < 9 && i < data_grid_ser.Length; i++)
+			_data_grid[i % 3, i / 3] = data_grid_ser[i] == '+';
+	}
+
+	/// <summary>
 	/// Built from data_grid_ser on first read.
 	/// </summary>
 	public virtual bool[,] data_grid

@@ -54,4 +54,32 @@ public partial class R_COProduct : GJGameRule{
 			}		
 		}
 	}
+	// A tap on a built product: craft buildings open the craft window, a ready product is
+	// collected if the storage takes it, a running order or upgrade shows the hint, an idle
+	// building opens the orders. Unfinished buildings keep their tap for R_COBuild.
+	private void TryCollectProduct(COProduct cur_prod, int now)
+	{
+		if (!MainGame.IfGlobalStateIs(MainGame.GSTATE_MAIN)) {
+			cur_prod.UnClick();
+			return;
+		}
+		if (!cur_prod.is_build_ready || !cur_prod.is_clicked) return;
+		cur_prod.UnClick();
+		if (!cur_prod.IsObjectAvailable()) return;
+		if (cur_prod.is_craft)
+			cur_prod.ShowCraftMenu();
+		else if (cur_prod.product_is_ready)
+			MainGame.player.TryStorage(cur_prod.order_in_production.universal_drop.res, new CallableAction(delegate { CollectProduct(cur_prod, now); }), null, true);
+		else if (cur_prod.product_in_progress || cur_prod.upgrading)
+			new CityObjectHint(cur_prod);
+		else
+			cur_prod.ShowOrderMenu();
+	}
+	// The ready flag goes first: CollectProductIncome clears the order it drops from.
+	private void CollectProduct(COProduct cur_prod, int now)
+	{
+		cur_prod.product_is_ready = false;
+		cur_prod.CollectProductIncome(now);
+		cur_prod.SetBubble(string.Empty);
+	}
 }

@@ -326,7 +326,7 @@ public class RefFactory
       return;
 
      auto_ping_on = true;
-     MainGame.me.AddTimer(AUTO_PING_PERIOD, null, AutoPing);
+     MainGame.me.AddTimer(AUTO_PING_PERIOD, null, new CallableAction(AutoPing));
   }
 
   static public void Update() 

@@ -1,0 +1,25 @@
+// Stand-in for UnityEngine.Random: Range(int, int) excludes max, Range(float, float) includes it;
+// `seed` (settable) makes a run repeatable.
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static int seedValue = System.Environment.TickCount;
+		static System.Random rng = new System.Random(seedValue);
+
+		public static int seed
+		{
+			get => seedValue;
+			set { seedValue = value; rng = new System.Random(value); }
+		}
+
+		public static int Range(int min, int max)
+		{
+			if (min < max) return (int)(min + rng.NextInt64((long)max - min));
+			return min > max ? (int)(min - rng.NextInt64((long)min - max)) : min;
+		}
+
+		// A value of [0, 1] with both ends included.
+		public static float Range(float min, float max) => min + (max - min) * (rng.Next(0x1000001) / (float)0x1000000);
+	}
+}
