@@ -147,19 +147,18 @@ public class GJIsoCityObjectList {
 	static int CompareObjectsSimple ( GJIsoCityObject a, GJIsoCityObject b )
 	{
 		// Primary key is the diagonal depth x + y + size_x truncated to int, so objects on the
-		// same diagonal tie and fall back to y - x.
+		// same diagonal tie and fall back to y - x; equal keys compare equal, as List.Sort needs.
 		int x = (int)(a._y + a._x + a.size_x);
 		int y = (int)(b._y + b._x + b.size_x);
 		if ( x != y ) return ( x <= y ) ? -1 : 1;
-		return ( (a._y - a._x) <= (b._y - b._x) ) ? -1 : 1;
+		return Math.Sign( (a._y - a._x) - (b._y - b._x) );
 	}
 	
 	static int CompareObjectsByPos ( GJIsoCityObject a, GJIsoCityObject b )
 	{
-		// Never returns 0, even for an object against itself; y dominates x because x is assumed
-		// far below 500000.
-		return ( a._y * 500000 + a._x >= b._y * 500000 + b._x )
-				? -1 : 1;
+		// Descending; equal keys compare equal, as List.Sort needs. y dominates x because x is
+		// assumed far below 500000.
+		return Math.Sign( (b._y * 500000 + b._x) - (a._y * 500000 + a._x) );
 	}
 
 
