@@ -264,10 +264,12 @@ public partial class DropObject : GJIsoDropObject
 
     /// <summary>
     /// The fly target must be set before base.Collect so that the drop flies to its counter.
-    /// Collectible items use the collection target instead of the item target.
+    /// Collectible items use the collection target instead of the item target. A drop already
+    /// flying (or gone) was credited and is not collected again.
     /// </summary>
     public override void Collect()
     {
+        if(_is_flying || is_dead) return;
         if(DropObject.fly_targets.ContainsKey(drop_object_type))
         {
              if(drop_object_type == DropObject.DO_ITEM)

@@ -1171,6 +1171,7 @@ public partial class MainGame : GJGameEngine
 		case 8:
 			Sound.Init();
 			game_options.LoadOptions();
+			GameGUI.UpdateSoundOnTriggers();
 			Sound.PlayAmbient();
 			Sound.PlayMusic();
 			Clouds.Create();
@@ -1209,7 +1210,9 @@ public partial class MainGame : GJGameEngine
 		hud.AddListener(hud.IsElementPresent("inventory") ? "inventory" : "ic_right_hc", new CallableAction(GameGUI.ShowInventory));
 		hud.AddListener("bar_cri", new CallableAction(BankWindow.ShowBank));
 		hud.AddListener("b_snd", new CallableAction(Sound.SwitchSound));
+		hud.AddListener("sound_off", new CallableAction(Sound.SwitchSound));
 		hud.AddListener("b_music", new CallableAction(Sound.SwitchMusic));
+		hud.AddListener("music_off", new CallableAction(Sound.SwitchMusic));
 		hud.AddListener("b_ach", new CallableAction(GameGUI.ShowAch));
 		hud.AddListener("b_coll", new CallableAction(GameGUI.ShowCollections));
 		hud.AddListener("b_options", new CallableAction(GameGUI.OptionsShowHide));

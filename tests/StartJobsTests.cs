@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using Xunit;
+
+// The start: a new city with its HUD, moving around the map, leaving and coming back.
+public class StartJobsTests
+{
+	[Fact]
+	public void NewCityShowsItsHudWithTheStartResources()
+	{
+		var run = HostRun.Start("wait 14\nscreen\nquit\n");
+		var screen = Shown.Screens(run.Output).Single();
+		Assert.Contains(screen, s => s.Name == "Level_1b_castle");
+		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "300" && s.Y > 700);
+		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "1" && s.X < 60 && s.Y > 700);
+		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "10" && s.X > 600 && s.Y > 700);
+		Assert.StartsWith("300}40}40}5}10}10}0}", run.Prefs["player_save"]);
+	}
+
+	[Fact]
+	public void DraggingMovesTheMapAndTheWheelZooms()
+	{
+		var run = HostRun.Start("wait 14\nscreen\ndrag 600 300 500 250\nwait 2\nscreen\nwheel 1\nwait 2\nscreen\nwheel -1\nwheel -1\nwait 2\nscreen\nquit\n");
+		var screens = Shown.Screens(run.Output);
+		Shown Castle(int i) => screens[i].Single(s => s.Name == "Level_1b_castle");
+		float Span(int i) => Math.Abs(screens[i].Single(s => s.Name == "house_small").X - Castle(i).X);
+		Assert.True(Castle(1).X < Castle(0).X - 50 && Castle(1).Y < Castle(0).Y - 25);
+		Assert.True(Span(2) > Span(1));
+		Assert.True(Span(3) < Span(2));
+	}
+
+	[Fact]
+	public void LeavingWithTheBackKeySavesTheCityThatTheNextStartLoads()
+	{
+		var first = HostRun.Start("wait 25\nclick 452 354\nwait 7\nkey escape\nwait 1\nclick 412 268\nwait 2\n");
+		string saved = first.Prefs["player_save"];
+		Assert.StartsWith("310}", saved);
+		var second = HostRun.Start("wait 14\nscreen\nquit\n", first.PrefsFile);
+		var screen = Shown.Screens(second.Output).Single();
+		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "310" && s.Y > 700);
+		Assert.Contains(screen, s => s.Name == "house_small" && s.X == 452 && s.Y == 354);
+		Assert.StartsWith("310}", second.Prefs["player_save"]);
+	}
+}
