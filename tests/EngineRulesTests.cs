@@ -34,3 +34,46 @@ public class EngineRulesTests
 		Assert.True(GJTween.GetZoomInBounceParameter(0.8f) > 1f);
 	}
 }
+
+// How a city object's animation steps through its frames: it loops, or stops on its last
+// frame and reports the end when a follow-up animation is waiting.
+public class AnimationStepTests
+{
+	static GJIsoObjectAnimation TwoFrames(string after)
+	{
+		var layer = new GJIsoObjectLayer();
+		layer.frames.Add(new GJIsoObjectFrame { time = 0.05f, cycles = 1 });
+		layer.frames.Add(new GJIsoObjectFrame { time = 0.05f, cycles = 1 });
+		var a = new GJIsoObjectAnimation { play_after_end = after, do_play_after_end = true };
+		a.layers.Add(layer);
+		return a;
+	}
+
+	static bool StepAfter(GJIsoObjectAnimationProgress p, int ms)
+	{
+		System.Threading.Thread.Sleep(ms);
+		GJCommon.UpdateTicks();
+		return p.Step();
+	}
+
+	[Fact]
+	public void AnAnimationWithAFollowUpStopsOnItsLastFrameAndOneWithoutLoops()
+	{
+		GJCommon.UpdateTicks();
+		var once = new GJIsoObjectAnimationProgress();
+		once.Init(TwoFrames("normal"));
+		var loop = new GJIsoObjectAnimationProgress();
+		loop.Init(TwoFrames(""));
+		Assert.True(once.is_anim && loop.is_anim);
+		Assert.False(once.Step());
+		Assert.True(StepAfter(once, 70) & loop.Step());
+		Assert.Equal(1, once.layer_frame[0]);
+		Assert.Equal(1, loop.layer_frame[0]);
+		Assert.False(once.IsReachedEnd());
+		StepAfter(once, 70);
+		loop.Step();
+		Assert.Equal(1, once.layer_frame[0]);
+		Assert.True(once.IsReachedEnd());
+		Assert.Equal(0, loop.layer_frame[0]);
+	}
+}
