@@ -2,7 +2,7 @@
 // the game's servers, builds the scene the engine would load (the cameras, the black planes, the
 // objects carrying MainGame, MouseInput, BuildGrid and BonusGrid), then runs frames at about 30 a
 // second in real time while it reads commands from standard input, one a line:
-//   wait SECONDS | click X Y | drag X1 Y1 X2 Y2 | wheel DELTA | key escape | screen | quit
+//   wait SECONDS | click X Y | drag X1 Y1 X2 Y2 | wheel DELTA | key escape | type TEXT | screen | quit
 // Points are screen pixels with the origin at the bottom left, as Input.mousePosition.
 // `screen` stands in for the renderer: a line per visible sprite or text, at its centre.
 // End of input quits as `quit` does. The game is only reached through the engine stand-in.
@@ -138,6 +138,10 @@ public static class Program
 				break;
 			case "key" when a.Length > 1 && a[1] == "escape":
 				Input.SetKeyDown(KeyCode.Escape);
+				Frame();
+				break;
+			case "type": // into the on-screen keyboard that is open
+				if (!TouchScreenKeyboard.Type(line.Substring(4).Trim())) Console.WriteLine("no keyboard open");
 				Frame();
 				break;
 			case "wheel":

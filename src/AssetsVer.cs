@@ -321,7 +321,7 @@ public class AssetsVer {
 
 	/// <summary>
 	/// Expected format is "name:ver;...|x|x|lastBuild|androidLink". Only parts 0, 3 and 4 are read.
-	/// An empty string leaves assets empty.
+	/// An empty string leaves assets empty; fewer than four parts leave LAST_BUILD_VERSION as it was.
 	/// </summary>
 	public virtual void FromGJCode(string s) {
 		assets.Clear();
@@ -340,7 +340,7 @@ public class AssetsVer {
 				assets.Add(pair[0], float.Parse(pair[1]));
 			}
 		}
-		if (parts.Length >= 2) {
+		if (parts.Length >= 4) {
 			LAST_BUILD_VERSION = float.Parse(parts[3]);
 			if (parts.Length >= 5) {
 				ANDROID_DOWNLOAD_LINK = parts[4];

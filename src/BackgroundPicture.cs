@@ -114,7 +114,7 @@ public BackgroundPicture (string picture_name) {
 		maskot.SetX(pos);
 	}
 
-	private static void DoSetText (string t) {
+	public static void DoSetText (string t) {
 		// Text is ignored once the backdrop is gone, because text and scene may already be
 		// removed.
 		if (me == null || !visible)
@@ -135,7 +135,7 @@ public BackgroundPicture (string picture_name) {
 	
 
 	
-	private static void DoShowMaskot (string pic_name) {
+	public static void DoShowMaskot (string pic_name) {
 		if (pic_name == string.Empty)
 			return;
 		

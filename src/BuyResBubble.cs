@@ -17,6 +17,15 @@ public class BuyResBubble : SideFairyBubble
 
 	public Vector2 pos_popup;
 
+	/// <summary>
+	/// Offers what is missing for its crystal price; the button buys it.
+	/// </summary>
+	protected override void Draw()
+	{
+		string missing = string.Join(", ", res_to_buy.GetResourcesDescription().ConvertAll(d => d.popup_text));
+		Show(GJL.L("BUY_RES_TXT", missing), string.Empty, GJL.L("BUY_RES_BTN", price.cri), OnBuyRes, false);
+	}
+
 	private void OnBuyRes()
 	{
 		StorOk();

@@ -236,7 +236,8 @@ public class COProduct : CityObject {
             }
              else {
                 if( this.CanFastFree() ) this.FastProduction();
-                 else MainGame.player.SpendRes( order_in_production.fasten_price, new CallableAction( FastProduction ), GetDropCoords() );
+                 // The price is kept for FastProduction's stat here too.
+                 else { StatEngine.temp_price = order_in_production.fasten_price.cri; MainGame.player.SpendRes( order_in_production.fasten_price, new CallableAction( FastProduction ), GetDropCoords() ); }
             }
         } else base.Fasten();
     }

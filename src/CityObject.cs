@@ -596,6 +596,8 @@ public class CityObject :  GJIsoCityObject {
     public virtual void Charm(){
         _is_charmed = true;
         SetCharmedEffect(true);
+        // The saved code of the object's type list is redone only when it is marked dirty.
+        SetObjectTypeCollectionDirty();
     }
     
     /// <summary>
@@ -690,6 +692,7 @@ public class CityObject :  GJIsoCityObject {
         GetCurBuildPhase().all_uncharm_income.ProcessDrop(this);
         
         last_action_time = GJCommon.current_timestamp;
+        SetObjectTypeCollectionDirty();
         
         MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_UNCHARM, data.all_id);
         Sound.Play(Sound.SND_UNCHARM);

@@ -65,7 +65,8 @@ public class GJGUIScenesGroup {
 		go.transform.position = pos;
 	}
 	public virtual void Destroy() {
-		foreach (exPlane a in planes){
+		// A second Destroy finds planes null (as UnityScript, iterating null does nothing).
+		if (planes != null) foreach (exPlane a in planes){
 			exclipping.RemovePlane(a);
 		}
 		if ((go == null)) return;

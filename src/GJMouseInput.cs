@@ -209,6 +209,9 @@ public class GJMouseInput  : MonoBehaviour
                pinch_started = false;
                
                mouse_last_pos = Input.mousePosition;
+               // The press point is the pointer until a move is reported: the edge scroll of a held
+               // object reads it on the press frame.
+               cur_mouse_pos = Input.mousePosition;
                
                // OnMouseDown gets coordinates divided by screen size and cam_size_divider, while
                // click and move get raw pixels.

@@ -136,14 +136,15 @@ public class GJParticleSystem
 	}
 
 	/// <summary>
-	/// Steps the dialog fade (FADE_TIME seconds from 0 to 1) and ends it at 0 or 1.
+	/// Steps the dialog fade (FADE_TIME seconds from 0 to 1) and ends it at the end it runs to
+	/// (0 fading out, 1 fading in), not at the end it starts from.
 	/// </summary>
 	public virtual void UpdateAlpha()
 	{
 		fade = fade_from + fading_alpha * (GJCommon.ticks_in_seconds - fade_start_time) / FADE_TIME;
-		if (fade <= 0f || fade >= 1f)
+		if (fading_alpha < 0 ? fade <= 0f : fade >= 1f)
 		{
-			fade = fade <= 0f ? 0f : 1f;
+			fade = fading_alpha < 0 ? 0f : 1f;
 			fading_alpha = 0;
 		}
 		ApplyAlpha();

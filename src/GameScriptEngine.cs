@@ -538,7 +538,12 @@ public partial class GameScript
 		else if (c == GameScriptItem.CMD_ORDER_ONLY) OrdersWindow.SetOrderOnlyMode(it.param_i);
 		else if (c == GameScriptItem.CMD_NO_CLOSE) GameGUI.close_enabled = false;
 		else if (c == GameScriptItem.CMD_NO_CLOSE_OFF) GameGUI.close_enabled = true;
-		else if (c == GameScriptItem.CMD_GIVE_QUEST) MainGame.player.quests.AddQuestByID(it.param_i);
+		else if (c == GameScriptItem.CMD_GIVE_QUEST)
+		{
+			// Adding a quest does not redraw the bar (CheckTriggerQuest redraws it itself).
+			MainGame.player.quests.AddQuestByID(it.param_i);
+			QuestBar.Redraw();
+		}
 		else if (c == GameScriptItem.CMD_GIVE_ITEM) MainGame.player.AddRes(new GameRes(it.param_i, it.param_i2));
 		else if (c == GameScriptItem.CMD_CHANGE_CO) MainGame.player.GetCurrentMap().ChangeCO(it.param_s);
 		else if (c == GameScriptItem.CMD_SHOW_BACK)
@@ -546,8 +551,8 @@ public partial class GameScript
 			if (string.IsNullOrEmpty(it.param_s)) BackgroundPicture.Hide();
 			else new BackgroundPicture(it.param_s);
 		}
-		else if (c == GameScriptItem.CMD_BACK_MASKOT) CallBackgroundPicture("DoShowMaskot", it.param_s);
-		else if (c == GameScriptItem.CMD_BACK_TEXT) CallBackgroundPicture("DoSetText", GJL.L(it.param_s));
+		else if (c == GameScriptItem.CMD_BACK_MASKOT) BackgroundPicture.DoShowMaskot(it.param_s);
+		else if (c == GameScriptItem.CMD_BACK_TEXT) BackgroundPicture.DoSetText(GJL.L(it.param_s));
 		else if (c == GameScriptItem.CMD_MASKOT) MaskotWindow.OpenWindow(it.param_i, it.param_s, it.param_s2);
 		else if (c == GameScriptItem.CMD_SIMPLE_WINDOW) new SimpleWindow(GJL.L(it.param_s), GJL.L(it.param_s2), string.Empty, null);
 		else if (c == GameScriptItem.CMD_SAVE) MainGame.player.SetDirty();
@@ -593,15 +598,6 @@ public partial class GameScript
 			UnityEngine.Debug.LogError("GameScript " + id + ": no city object id = " + it.param_i);
 		}
 		return co;
-	}
-
-	/// <summary>
-	/// The mascot and the text of the background picture have no public entry: its private
-	/// DoShowMaskot and DoSetText are called by name.
-	/// </summary>
-	private static void CallBackgroundPicture(string method, string arg)
-	{
-		typeof(BackgroundPicture).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { arg });
 	}
 
 	/// <summary>

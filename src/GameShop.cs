@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Build shop: the city objects sold in the shop, one category at a time (buttons cat_0 to
-/// cat_4), as a horizontally scrolled strip of "shop_item" rows clipped to ITEM_COLS columns.
-/// Picking an unlocked object closes the shop and starts placing it on the map; locked objects
-/// show why. The info button of a row opens the "shop_info" panel.
+/// Build shop: the city objects sold in the shop, one category at a time (chosen on the wheel of
+/// buttons cat_0 to cat_4 around "wheel"), as a horizontally scrolled strip of "shop_item" rows
+/// clipped to ITEM_COLS columns. Picking an unlocked object closes the shop and starts placing it
+/// on the map; locked objects show why. The info button of a row opens the "shop_info" panel.
 /// </summary>
 [Serializable]
 public class GameShop : BigDialog
@@ -101,6 +101,10 @@ public class GameShop : BigDialog
 
 	private CityObjectData build_obj;
 
+	private DialogDownWheel wheel;
+
+	private bool mouse_down_cat;
+
 	/// <summary>
 	/// highlight_id: -1 reopens the last category; a positive id (tutorial) opens its category,
 	/// scrolls to it and points the tutorial arrow at it; below -1 opens the category of object
@@ -121,11 +125,10 @@ public class GameShop : BigDialog
 		}
 		back = scene.GetElementByName("back");
 		items_rect = new Rect(back.x + ITEMS_X, back.y + ITEMS_Y, ITEM_COLS * ITEM_WIDTH, ITEM_HEIGHT);
-		for (int i = 0; i < CATEGORIES_N; i++)
-		{
-			int n = i;
-			scene.AddListener("cat_" + i, new CallableAction(delegate { SwitchCategory(n); }));
-		}
+		wheel = new DialogDownWheel(scene, "cat_", CATEGORIES_N, new CompilerGenerated.af(delegate(float c) { SwitchCategory((int)c); }));
+		wheel.custom_pos_x = RING_POS_X;
+		wheel.custom_pos_y = RING_POS_Y;
+		if (!WHEEL_IS_HORIZONTAL) wheel.SetVerticalMode();
 		int cat = cur_cat;
 		CityObjectData d = highlight_id == -1 ? null : MainGame.game_data.GetCOD(highlight_id < 0 ? -highlight_id : highlight_id);
 		if (d != null)
@@ -133,7 +136,7 @@ public class GameShop : BigDialog
 			cat = GetCategory(d);
 		}
 		scene.SetOnPositionChangedListener(new CallableAction(OnWindowMoved));
-		SwitchCategory(cat);
+		wheel.SwitchCategory(cat);
 		if (d != null)
 		{
 			int idx = objs.IndexOf(d);
@@ -275,6 +278,8 @@ public class GameShop : BigDialog
 			secs += d.build_phase[i].phase_time;
 		}
 		info.GetElementByName("txt_time").SetText(GJL.L("SHOP_BUILD_TIME", GameGUI.FormatTime(secs)));
+		// Text fields are made at the screen centre and take their place on the first update.
+		info.UpdatePosition();
 		Sound.Play(Sound.SND_SHOP_INFO_CLICKED);
 	}
 
@@ -327,12 +332,17 @@ public class GameShop : BigDialog
 		{
 			me.ScrollPane((int)me.xpos.pos);
 		}
+		if (!me.mouse_down_cat && me.wheel.Update()) me.wheel.RedrawCategoryButtons();
 	}
 
 	public virtual void OnMouseDown()
 	{
-		if (closing_window || !items_rect.Contains(GJGUIEngine.MousePos()))
+		if (closing_window) return;
+		if (!items_rect.Contains(GJGUIEngine.MousePos()))
 		{
+			// A press beside the strip turns the wheel.
+			mouse_down_cat = true;
+			wheel.OnMouseDown();
 			return;
 		}
 		mouse_down = true;
@@ -343,6 +353,7 @@ public class GameShop : BigDialog
 
 	public virtual void OnMouseMove(float x, float y)
 	{
+		if (mouse_down_cat) was_dragged = wheel.OnMouseMove(was_dragged, x, y);
 		if (!mouse_down)
 		{
 			return;
@@ -356,8 +367,9 @@ public class GameShop : BigDialog
 
 	public virtual void OnMouseUp()
 	{
-		mouse_down = was_dragged = false;
+		mouse_down = mouse_down_cat = was_dragged = false;
 		xpos.MouseUp();
+		wheel.OnMouseUp();
 	}
 
 	protected override void Close()
@@ -377,7 +389,12 @@ public class GameShop : BigDialog
 		CityObjectData d = build_obj;
 		build_obj = null;
 		if (d == null) return;
-		if (d.all_type == CityObject.T_ROAD) MainGame.me.BuildRoad(d.all_id);
-		else MainGame.me.BuildCO(d.all_id);
+		// At the end of the frame: this runs inside the slide-out, which still places the shop's
+		// elements after it, and the build's buttons would reuse their objects.
+		GJGameEngine.AddLateUpdateCall(new CallableAction(delegate
+		{
+			if (d.all_type == CityObject.T_ROAD) MainGame.me.BuildRoad(d.all_id);
+			else MainGame.me.BuildCO(d.all_id);
+		}));
 	}
 }

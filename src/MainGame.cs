@@ -695,6 +695,8 @@ public partial class MainGame : GJGameEngine
 			castle_upgrade_animating = false;
 			GJGameEngine.is_enabled = true;
 			StatEngine.OnGameAttribute("castle_up", "castle_up", castle_upgrade_to_level, true);
+			// The new castle is on the map: its window tells the new level.
+			WindowStacker.OpenWindow(delegate { new CastleUpDialog(); });
 			break;
 		}
 	}
@@ -803,10 +805,12 @@ public partial class MainGame : GJGameEngine
 
 	private static void ClearNotifications()
 	{
+		LocalNotifications.CancelAll();
 	}
 
 	private void CreateLocalNotification(string body, string button, int seconds_shift)
 	{
+		LocalNotifications.Schedule(body, button, seconds_shift);
 	}
 
 	public static void CollectAllDrop()

@@ -419,12 +419,12 @@ public class MouseInput : GJIsoMouseInput
         // Records whether this press began over the held object. Drag, pan and the edge scroll in
         // Update all depend on it until the next mouse up.
         mouse_down_over_building_obj = cursor_is_over_building_obj;
-        // In road mode the press only starts a road and does not reach the base handler or the
-        // GUI. Returning false in both branches gives the same result whether or not a road can
-        // start here.
+        // In road mode a press off the GUI only starts a road and does not reach the base
+        // handler; one on the road menu starts none under it. Returning false in both branches
+        // gives the same result whether or not a road can start here.
         if (MainGame.IfGlobalStateIs(MainGame.GSTATE_OBJ_BUILDING_ROAD))
         {
-            if (MainGame.player.GetCurrentMap().CanMakeRoadTo((int)isoCoord.x, (int)isoCoord.y))
+            if (!base.OnMouseDown(x, y) && MainGame.player.GetCurrentMap().CanMakeRoadTo((int)isoCoord.x, (int)isoCoord.y))
             {
                 MainGame.player.GetCurrentMap().road_builder.StartNewRoad((int)isoCoord.x, (int)isoCoord.y);
                 return false;

@@ -391,7 +391,9 @@ public partial class PlayerQuests
 				if (objs [i].type != type || q.progress [i] == QuestObjective.IS_DONATED) {
 					continue;
 				}
-				if (id != -1 && objs [i].target_id.Count > 0 && !objs [i].IsObjectTarget (id)) {
+				// Storage is reported with the zero-based level, its target is one-based (see
+				// QuestObjective.GetCurrentProgress): any storage report re-checks it.
+				if (id != -1 && objs [i].target_id.Count > 0 && !objs [i].IsObjectTarget (id) && type != QuestObjective.ACT_HAVE_STORAGE) {
 					continue;
 				}
 				q.progress [i] += count > 0 ? count : 1;

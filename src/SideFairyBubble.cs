@@ -71,7 +71,8 @@ public class SideFairyBubble
 		{
 			GJGUIEngine.SetModal(new CallableAction(CloseDone));
 		}
-		scene.AnimateFX(GJGUIScene.FX_ZOOM_IN, GameGUI.APPEAR_HINT_ZOOM_ANIMATION_TIME);
+		// Shown without the zoom-in: an FX pauses the game and dims the map under it, which a bubble
+		// that is no dialog must not do (CloseAny would also leave the game paused).
 	}
 
 	/// <summary>

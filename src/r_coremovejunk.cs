@@ -13,9 +13,9 @@ public class R_CORemoveJunk : GJGameRule{
 	
 	public override void Update(){
 		List<GJGameObject> ggs = groups[0].objects;	
-		// Each frame takes a third of the group from cur_counter on. With 10 objects that is 3,
-		// and with fewer than 3 it is none.
-		int len = (int)cur_counter + (ggs.Count / split_parts);
+		// Each frame takes a third of the group from cur_counter on, rounded up: with 10 objects
+		// that is 4, and with 1 or 2 it is 1.
+		int len = (int)cur_counter + (ggs.Count + split_parts - 1) / split_parts;
 		while(cur_counter < len) {
 			if(cur_counter>=ggs.Count){ 
 				// The end of the list wraps back to the start for the next frame.
