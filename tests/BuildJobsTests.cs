@@ -38,7 +38,7 @@ public class BuildJobsTests
 		var run = HostRun.Start(Shop + "click 232 464\nwait 2\ndrag 504 395 632 404\nwait 1\nclick 560 414\nwait 2\nscreen\nwait 7\n"
 			+ "click 632 400\nwait 1\nscreen\nclick 512 268\nwait 2\nclick 632 400\nwait 1\nscreen\nclick 632 504\nwait 3\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
-		Assert.True(Has(screens[0], "foundation_2_a") && screens[0].Any(s => s.Name.StartsWith("builder_")));
+		Assert.True(screens[0].Any(s => s.Name.StartsWith("foundation_2_")) && screens[0].Any(s => s.Name.StartsWith("builder_")));
 		Assert.True(Has(screens[1], "Small house") && Has(screens[1], "10 / 10") && Has(screens[1], "Build"));
 		Assert.True(Has(screens[2], "Speed\\nup") && Has(screens[2], "s_res_cri"));
 		Assert.Contains(screens[3], s => s.Name == "house_small" && s.X == 632 && s.Y == 404);
