@@ -72,7 +72,9 @@ public class SideFairyBubble
 			GJGUIEngine.SetModal(new CallableAction(CloseDone));
 		}
 		// Shown without the zoom-in: an FX pauses the game and dims the map under it, which a bubble
-		// that is no dialog must not do (CloseAny would also leave the game paused).
+		// that is no dialog must not do (CloseAny would also leave the game paused). The texts,
+		// drawn at the screen centre, are moved into the bubble here instead of by the FX.
+		scene.UpdatePosition();
 	}
 
 	/// <summary>

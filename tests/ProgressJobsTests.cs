@@ -95,10 +95,11 @@ public class ProgressJobsTests
 		var run = HostRun.Start("wait 14\nscreen\nclick 34 734\nwait 1\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Assert.True(Has(screens[0], "fairy") && Has(screens[0], "tutorial_arrow_down"));
-		Assert.Contains(screens[0], s => s.Name.StartsWith("Welcome"));
-		Assert.DoesNotContain(screens[0], s => s.Name == "qi_fairy");
+		// The speech sits in its bubble at the bottom of the screen.
+		Assert.Contains(screens[0], s => s.Name.StartsWith("Welcome") && s.Y < 120);
+		Assert.DoesNotContain(screens[0], s => s.Name == "qi_storage");
 		Assert.False(Has(screens[1], "fairy") || Has(screens[1], "tutorial_arrow_down"));
-		Assert.Contains(screens[1], s => s.Name == "qi_fairy" && s.X == 50 && s.Y == 628);
+		Assert.Contains(screens[1], s => s.Name == "qi_storage" && s.X == 50 && s.Y == 628);
 		string[] save = Save(run);
 		// Tutorial over, no script left running; the castle quest came with its level trigger.
 		Assert.Equal("0", save[^1]);

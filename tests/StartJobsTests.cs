@@ -15,6 +15,8 @@ public class StartJobsTests
 		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "1" && s.X < 60 && s.Y > 700);
 		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "10" && s.X > 600 && s.Y > 700);
 		Assert.StartsWith("300}40}40}5}10}10}0}", run.Prefs["player_save"]);
+		// Every scene, prefab and sprite that the start asks for is there.
+		Assert.DoesNotContain("not found", run.Output);
 	}
 
 	[Fact]
