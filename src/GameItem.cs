@@ -64,6 +64,8 @@ public class GameItem
 		if (id >= ID_CITY_OBJECT)
 		{
 			InventoryDialog.CloseInventory();
+			// Placed with the HUD hidden, as from the shop; the placement shows it again.
+			GameGUI.HideHUD();
 			MainGame.SetGlobalState(MainGame.GSTATE_INV_BUILDING);
 			MainGame.me.BuildCO(id - ID_CITY_OBJECT);
 			return;

@@ -314,8 +314,8 @@ public partial class PlayerQuests
 	}
 
 	/// <summary>
-	/// The expired id is recorded before the quest is removed. It stays recorded even if
-	/// RemoveQuest cannot find the quest.
+	/// The expired id is recorded before the quest is removed. A quest no longer taken is
+	/// neither recorded nor removed again.
 	/// </summary>
 	public virtual void  ProcessRemoveQuestExpired ( Quest quest ){
 		if (MainGame.game_starting) {//apply_quest_data will be called later. and then function OnLevelReadyForInit call.
@@ -323,6 +323,9 @@ public partial class PlayerQuests
 		}
 		if (quest == null) {
 			Debug.LogError ("ProcessRemoveQuestExpired: quest is null!");
+			return;
+		}
+		if (!QuestIsAlreadyTake (quest.id)) {
 			return;
 		}
 		quest_expired.Add (quest.id);
@@ -400,7 +403,8 @@ public partial class PlayerQuests
 				changed = true;
 				if (is_achievments && q.ach_ready [i] == 0 && q.IsObjectiveReady (i)) {
 					q.ach_ready [i] = 1;
-					NewAchievement.OpenWindow (i, q);
+					int grade = i;
+					WindowStacker.OpenWindow (delegate { NewAchievement.OpenWindow (grade, q); });
 				}
 			}
 			if (changed && !is_achievments && !q.is_finished && q.CheckQuest (MainGame.player)) {

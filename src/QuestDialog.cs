@@ -312,7 +312,7 @@ public class QuestDialog : BigDialog
 		q.OnQuestComplete();
 		q.is_finished = true;
 		Close();
-		MainGame.player.quests.ProcessRemoveQuestAndComplete(q);
+		MainGame.player.quests.OnQuestFinished(q);
 	}
 
 	public virtual GJGUIScene GetItem(int n)

@@ -74,7 +74,8 @@ public partial class R_COBuild : GJGameRule
 	}
 	
 	/// <summary>
-	/// A new object (step 0, never started) starts its first phase at once. A phase in progress
+	/// A new object (step 0, never started) is charged its first phase once and starts it when
+	/// paid; unpaid, it waits for the build window (start time 0: asked). A phase in progress
 	/// ends once more than its phase_time has passed, as in the other rules: start 1000 with 60 s
 	/// ends at 1061. Until then its build frames follow the time done.
 	/// </summary>
@@ -95,6 +96,9 @@ public partial class R_COBuild : GJGameRule
 				cur_co.DrawBuildPhaseAnimation();
 		}
 		else if (cur_co.build_step == 0 && cur_co.build_phase_start_time == -1)
-			OnCheckBuildSuccessed(cur_co);
+		{
+			cur_co.build_phase_start_time = 0;
+			MainGame.player.SpendRes(cur_co.GetCurBuildPhase().price, delegate { OnCheckBuildSuccessed(cur_co); }, cur_co.GetPopTextCoords());
+		}
 	}
 }

@@ -39,12 +39,29 @@ public class BuildJobsTests
 			+ "click 632 400\nwait 1\nscreen\nclick 512 268\nwait 2\nclick 632 400\nwait 1\nscreen\nclick 632 504\nwait 3\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Assert.True(screens[0].Any(s => s.Name.StartsWith("foundation_2_")) && screens[0].Any(s => s.Name.StartsWith("builder_")));
+		// The first phase (20 coins) is paid at placement, the second (10 coins, 5 wood) in the window.
+		Assert.Contains(screens[0], s => s.Name == "280" && s.Y > 700);
 		Assert.True(Has(screens[1], "Small house") && Has(screens[1], "10 / 10") && Has(screens[1], "Build"));
 		Assert.True(Has(screens[2], "Speed\\nup") && Has(screens[2], "s_res_cri"));
 		Assert.Contains(screens[3], s => s.Name == "house_small" && s.X == 632 && s.Y == 404);
 		Assert.Contains(screens[3], s => s.Name == "9" && s.Y > 700);
-		Assert.StartsWith("290}35}40}5}10}9}", Res(run));
+		Assert.StartsWith("270}35}40}5}10}9}", Res(run));
 		Assert.Matches(@"\|100:-4:2:1:0:2:2:1:1:1:-?\d+:\d+:2:", Map(run));
+	}
+
+	[Fact]
+	public void ACityThatCannotPayTheFirstPhaseIsToldOnceAndTheHouseWaits()
+	{
+		var first = HostRun.Start("wait 14\nquit\n");
+		first.Prefs["player_save"] = "15" + first.Prefs["player_save"].Substring(3);
+		System.IO.File.WriteAllText(first.PrefsFile, System.Text.Json.JsonSerializer.Serialize(first.Prefs));
+		var run = HostRun.Start(Shop + "click 232 464\nwait 2\ndrag 504 395 632 404\nwait 1\nclick 560 414\nwait 2\nscreen\nclick 690 112\nwait 2\nscreen\nquit\n", first.PrefsFile);
+		var screens = Shown.Screens(run.Output);
+		Assert.Contains(screens[0], s => s.Name == "Not enough: 5 coins.");
+		Assert.DoesNotContain(screens[1], s => s.Name.StartsWith("Not enough"));
+		Assert.StartsWith("15}", Res(run));
+		// Placed but not started: start time 0, build step 0, not in progress.
+		Assert.Matches(@"\|100:-4:2:(-?\d+:){7}0:-?\d+:0:\d+:0:", Map(run));
 	}
 
 	[Fact]
@@ -94,11 +111,13 @@ public class BuildJobsTests
 	{
 		var run = HostRun.Start(Shop + "click 651 166\nwait 3\nclick 232 464\nwait 2\ndrag 512 384 632 404\nwait 1\nclick 560 424\nwait 2\n"
 			+ EditMenu + "click 569 50\nwait 1\nclick 632 404\nwait 1\nclick 647 50\nwait 2\nclick 974 434\nwait 2\nclick 608 249\nwait 3\nscreen\n"
-			+ "click 309 505\nwait 1\nclick 237 505\nwait 1\nscreen\nclick 237 505\nwait 2\ndrag 472 364 632 404\nwait 1\nclick 560 424\nwait 2\nscreen\nquit\n");
+			+ "click 309 505\nwait 1\nclick 237 505\nwait 1\nscreen\nclick 237 505\nwait 2\nscreen\ndrag 472 364 632 404\nwait 1\nclick 560 424\nwait 2\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Assert.True(Has(screens[0], "Berry pie") && Has(screens[0], "Flowers") && !Has(screens[0], "flowers"));
 		Assert.True(!Has(screens[1], "Berry pie") && Has(screens[1], "drop_food"));
-		Assert.Contains(screens[2], s => s.Name == "flowers" && s.X == 632 && s.Y == 404);
+		// Placed from the inventory as from the shop: the HUD is hidden until the object is placed.
+		Assert.True(Has(screens[2], "btn_ok") && !Has(screens[2], "btn_shop") && !Has(screens[2], "btn_inventory"));
+		Assert.Contains(screens[3], s => s.Name == "flowers" && s.X == 632 && s.Y == 404);
 		Assert.StartsWith("290}40}50}5}10}10}0}", Res(run));
 		Assert.DoesNotContain("^", Res(run));
 		Assert.Matches(@"(^|[|#])600:-4:2:", Map(run));

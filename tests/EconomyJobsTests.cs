@@ -76,6 +76,7 @@ public class EconomyJobsTests
 		Assert.True(Has(screens[0], "Candles", 368, 523) && Has(screens[0], "3/3", 358, 407));
 		Assert.True(Has(screens[1], "Collect", 708, 451));
 		Assert.True(Has(screens[2], "Start", 758, 431));
+		Assert.DoesNotContain("exclipping is null", run.Output);
 		Assert.Equal(new[] { 315, 37, 40, 5, 10, 10, 1 }, Res(run));
 		Assert.EndsWith("1^0^0^-1{2^0^0^-1", string.Join(":", Obj(run, 310, 5, -3)));
 	}

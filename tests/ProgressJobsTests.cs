@@ -31,7 +31,7 @@ public class ProgressJobsTests
 		string[] quests = Save(run)[2].Split('#');
 		Assert.Equal("1", quests[0]);
 		Assert.DoesNotContain("|2^", quests[1]);
-		Assert.Contains("|2", quests[2]);
+		Assert.Equal("|2", quests[2]);
 		Assert.StartsWith("170}48}", Save(run)[0]);
 	}
 
@@ -73,7 +73,7 @@ public class ProgressJobsTests
 	public void TheCastleBookUpgradesTheChestTheStorageAndTheCastle()
 	{
 		// A second cottage (the map has one) brings the population to the next chest level.
-		var run = HostRun.Start(Tap + "click 890 60\nwait 2\nclick 572 494\nwait 2\ndrag 512 384 712 284\nwait 1\nclick 640 284\nwait 4\n"
+		var run = HostRun.Start(Tap + "click 890 60\nwait 2\nclick 572 494\nwait 2\ndrag 512 384 712 284\nwait 1\nclick 640 284\nwait 7\n"
 			+ "click 712 284\nwait 2\nclick 512 268\nwait 16\nscreen\nclick 724 532\nwait 2\n"
 			+ "click 974 514\nwait 2\nclick 312 260\nwait 2\nclick 724 532\nwait 2\nclick 974 514\nwait 2\nscreen\n"
 			+ "click 712 170\nwait 2\nscreen\nclick 742 194\nwait 3\nclick 724 532\nwait 2\nscreen\nclick 724 532\nwait 1\nquit\n");
@@ -84,8 +84,8 @@ public class ProgressJobsTests
 		Assert.True(Has(screens[2], "1/1") && Has(screens[2], "50/50") && Has(screens[2], "Upgrade"));
 		Assert.True(Has(screens[3], "Your castle is now level 2.") && Has(screens[3], "Castle_02"));
 		string[] save = Save(run);
-		// 300 - 25 cottage - 200 storage - 50 castle
-		Assert.StartsWith("25}", save[0]);
+		// 300 - 40 cottage (its two phases, 25 and 15) - 200 storage - 50 castle
+		Assert.StartsWith("10}35}", save[0]);
 		Assert.Equal(new[] { "1", "1", "1" }, save[8..11]);
 	}
 

@@ -11,6 +11,7 @@ namespace UnityEngine
 	public static class EngineLoop
 	{
 		internal static readonly List<GameObject> live = new List<GameObject>();
+		internal static readonly List<Object> destroyed = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
 		public static IEnumerable<GameObject> LiveObjects => live.ToArray();
@@ -25,6 +26,8 @@ namespace UnityEngine
 				if (!b.started && Runs(b)) { b.started = true; Send(b, "Start"); Send(b, "Main"); }
 			foreach (var b in all)
 				if (b.started && Runs(b)) Send(b, "Update");
+			foreach (var o in destroyed.ToArray()) Object.DestroyNow(o);
+			destroyed.Clear();
 			Input.EndFrame();
 		}
 

@@ -36,7 +36,14 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) => Alive(o);
 
+		// As the engine: the object goes at the end of the frame, after its updates; until then it
+		// and its components compare as alive.
 		public static void Destroy(Object obj)
+		{
+			if (Alive(obj)) EngineLoop.destroyed.Add(obj);
+		}
+
+		internal static void DestroyNow(Object obj)
 		{
 			if (!Alive(obj)) return;
 			obj.dead = true;
