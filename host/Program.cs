@@ -1,5 +1,5 @@
-// The host: does the engine's part and no more. It sets the screen size, starts the stand-in of
-// the game's servers, builds the scene the engine would load (the cameras, the black planes, the
+// The host: does the engine's part and no more. It starts the stand-in of the game's servers,
+// builds the scene the engine would load (the cameras, the black planes, the
 // objects carrying MainGame, MouseInput, BuildGrid and BonusGrid), then runs frames at about 30 a
 // second in real time while it reads commands from standard input, one a line:
 //   wait SECONDS | click X Y | drag X1 Y1 X2 Y2 | wheel DELTA | key escape | type TEXT | screen | quit
@@ -23,13 +23,6 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		string size = Environment.GetEnvironmentVariable("HOST_SCREEN");
-		if (!string.IsNullOrEmpty(size))
-		{
-			string[] wh = size.Split('x');
-			Screen.width = int.Parse(wh[0]);
-			Screen.height = int.Parse(wh[1]);
-		}
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Start());
 		BuildScene();

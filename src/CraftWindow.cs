@@ -694,35 +694,12 @@ public partial class CraftWindow : BigDialog
 	/// </summary>
 	private void StartOrder(int n)
 	{
-		COProduct cop = cur_co;
-		ProductionOrder prod_order = cop.production_list[n];
+		ProductionOrder prod_order = cur_co.production_list[n];
 		if (prod_order.order_is_in_progress || prod_order.is_ready)
 		{
 			return;
 		}
-		MainGame.player.SpendRes(prod_order.order.order_cost, delegate { OnStartPaid(cop, n); });
-	}
-
-	/// <summary>
-	/// A purchase through the resource bubble may come after the window has closed or switched to
-	/// another building: the paid order then starts without redrawing.
-	/// </summary>
-	private void OnStartPaid(COProduct cop, int n)
-	{
-		if (me == this && cop == cur_co)
-		{
-			StartProduction(n);
-			return;
-		}
-		ProductionOrder prod_order = cop.production_list[n];
-		if (prod_order.order_is_in_progress)
-		{
-			return;
-		}
-		prod_order.StartOrder();
-		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_CRAFT_START, prod_order.order.id);
-		cop.SetObjectTypeCollectionDirty();
-		cop.particle_fx_enabled = true;
+		MainGame.player.SpendRes(prod_order.order.order_cost, delegate { StartProduction(n); });
 	}
 
 	/// <summary>

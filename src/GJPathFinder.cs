@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class GJPathFinder
 {
-	private static int[] DX = new int[] { 1, 0, -1, 0, 1, 1, -1, -1 };
-	private static int[] DY = new int[] { 0, 1, 0, -1, 1, -1, 1, -1 };
+	private static int[] DX = new int[] { 1, 0, -1, 0 };
+	private static int[] DY = new int[] { 0, 1, 0, -1 };
 
 	protected byte[,] grid;
 	protected GJIsoRoadMap road_map;
@@ -18,7 +18,6 @@ public class GJPathFinder
 	protected int offset_x;
 	protected int offset_y;
 	protected int free_value;
-	protected bool straight_only;
 
 	protected int goal_x;
 	protected int goal_y;
@@ -28,8 +27,8 @@ public class GJPathFinder
 	protected HashSet<int> closed;
 
 	/// <summary>
-	/// straight_only: steps along x or y only (what walkers and roads can follow); otherwise
-	/// diagonal steps are allowed too, without cutting a blocked corner.
+	/// Steps go along x or y only, what walkers and roads can follow; every caller passes
+	/// straight_only true.
 	/// </summary>
 	public GJPathFinder(byte[,] grid, GJIsoRoadMap road_map, int width, int height, int offset_x, int offset_y, int free_value, bool straight_only)
 	{
@@ -40,7 +39,6 @@ public class GJPathFinder
 		this.offset_x = offset_x;
 		this.offset_y = offset_y;
 		this.free_value = free_value;
-		this.straight_only = straight_only;
 	}
 
 	public virtual void StartNewSearch(int x1, int y1, int x2, int y2, int max_iterations)
@@ -84,15 +82,13 @@ public class GJPathFinder
 				return path;
 			}
 			closed.Add(Key(cur.x, cur.y));
-			for (int d = 0; d < (straight_only ? 4 : 8); d++)
+			for (int d = 0; d < 4; d++)
 			{
 				int nx = cur.x + DX[d];
 				int ny = cur.y + DY[d];
 				if (!IsFree(nx, ny) || closed.Contains(Key(nx, ny)))
 					continue;
-				if (d >= 4 && !(IsFree(nx, cur.y) && IsFree(cur.x, ny)))
-					continue;
-				int g = cur._g + (d < 4 ? 10 : 14);
+				int g = cur._g + 10;
 				GJPathFinderNode node;
 				if (!nodes.TryGetValue(Key(nx, ny), out node))
 				{
@@ -122,13 +118,11 @@ public class GJPathFinder
 	}
 
 	/// <summary>
-	/// Manhattan distance for straight steps, octile distance with diagonals; 10 per straight step.
+	/// Manhattan distance, 10 per step.
 	/// </summary>
 	protected virtual int Heuristic(int x, int y)
 	{
-		int dx = System.Math.Abs(goal_x - x);
-		int dy = System.Math.Abs(goal_y - y);
-		return straight_only ? 10 * (dx + dy) : 10 * (dx + dy) - 6 * System.Math.Min(dx, dy);
+		return 10 * (System.Math.Abs(goal_x - x) + System.Math.Abs(goal_y - y));
 	}
 
 	protected virtual int Key(int x, int y)

@@ -7,7 +7,6 @@ using UnityEngine;
 /// </summary>
 public static class GJTween
 {
-	public const int TWEEN_LINEAR = 0;
 	public const int TWEEN_EASE_IN = 1;
 	public const int TWEEN_EASE_OUT = 2;
 

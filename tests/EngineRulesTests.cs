@@ -28,7 +28,6 @@ public class EngineRulesTests
 	{
 		Assert.Equal(2.5f, GJTween.GetEasedParameter(GJTween.TWEEN_EASE_IN, 2, 0, 10, 0.5f), 3);
 		Assert.Equal(7.5f, GJTween.GetEasedParameter(GJTween.TWEEN_EASE_OUT, 2, 0, 10, 0.5f), 3);
-		Assert.Equal(5f, GJTween.GetEasedParameter(GJTween.TWEEN_LINEAR, 2, 0, 10, 0.5f), 3);
 		Assert.Equal(10f, GJTween.GetEasedParameter(GJTween.TWEEN_EASE_OUT, 2, 0, 10, 1.2f), 3);
 		Assert.Equal(1f, GJTween.GetZoomInBounceParameter(1f), 3);
 		Assert.True(GJTween.GetZoomInBounceParameter(0.8f) > 1f);

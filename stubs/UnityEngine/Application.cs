@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
 
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum DeviceType { Desktop }
 
 	public static class Application
 	{

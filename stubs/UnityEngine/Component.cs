@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: a part of a GameObject; the
 // engine messages of MonoBehaviours are sent by EngineLoop.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -9,7 +7,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject?.transform;
 		public Renderer renderer => gameObject?.renderer;
-		public Camera camera => gameObject?.camera;
 
 		public override string name
 		{
@@ -17,8 +14,6 @@ namespace UnityEngine
 			set { if ((object)gameObject != null) gameObject.name = value; }
 		}
 
-		public Component GetComponent(Type t) => gameObject?.GetComponent(t);
-		public T GetComponent<T>() where T : Component => gameObject?.GetComponent<T>();
 		public Component GetComponent(string type) => gameObject?.GetComponent(type);
 	}
 

@@ -1,5 +1,5 @@
 // Host-facing frame loop (not Unity's API): the live scene objects and the engine messages
-// (Awake, Start/Main, Update, OnEnable, OnApplicationPause/Focus/Quit), found by reflection.
+// (Awake, Start/Main, Update, OnEnable, OnApplicationQuit), found by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,8 +28,6 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		public static void Pause(bool paused) => Broadcast("OnApplicationPause", paused);
-		public static void Focus() => Broadcast("OnApplicationFocus", true);
 		public static void Quit() => Broadcast("OnApplicationQuit");
 
 		static void Broadcast(string message, params object[] args)

@@ -49,8 +49,6 @@ namespace UnityEngine
 			else if (obj is Component c) c.gameObject?.components.Remove(c);
 		}
 
-		public static Object Instantiate(Object original) => Clone(original);
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			var o = Clone(original);

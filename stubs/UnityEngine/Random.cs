@@ -1,17 +1,9 @@
-// Stand-in for UnityEngine.Random: Range(int, int) excludes max, Range(float, float) includes it;
-// `seed` (settable) makes a run repeatable.
+// Stand-in for UnityEngine.Random: Range(int, int) excludes max, Range(float, float) includes it.
 namespace UnityEngine
 {
 	public static class Random
 	{
-		static int seedValue = System.Environment.TickCount;
-		static System.Random rng = new System.Random(seedValue);
-
-		public static int seed
-		{
-			get => seedValue;
-			set { seedValue = value; rng = new System.Random(value); }
-		}
+		static readonly System.Random rng = new System.Random();
 
 		public static int Range(int min, int max)
 		{

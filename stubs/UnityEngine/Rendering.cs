@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB32 = 5 }
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point, Bilinear }
 
 	public class Renderer : Component
 	{
@@ -15,8 +15,6 @@ namespace UnityEngine
 		int ownerId;
 
 		public bool enabled { get; set; } = true;
-
-		public Material sharedMaterial { get => shared; set { shared = value; ownerId = 0; } }
 
 		// As Unity: the first get gives this renderer its own copy of the shared material (a clone
 		// made by Instantiate gets its own as well).
@@ -27,7 +25,7 @@ namespace UnityEngine
 				if (ownerId != GetInstanceID()) { shared = shared == null ? new Material((Shader)null) : new Material(shared); ownerId = GetInstanceID(); }
 				return shared;
 			}
-			set => sharedMaterial = value;
+			set { shared = value; ownerId = 0; }
 		}
 	}
 

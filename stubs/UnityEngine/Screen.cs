@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Screen: the screen size and dpi, set by the host.
+// Stand-in for UnityEngine.Screen: the screen size and dpi.
 namespace UnityEngine
 {
 	public static class Screen

@@ -11,7 +11,5 @@ namespace UnityEngine
 			EngineLoop.Send(o, "OnEnable");
 			return o;
 		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
 	}
 }

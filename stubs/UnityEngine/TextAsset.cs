@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine.TextAsset: the bytes of a Resources file, and their text.
-using System.Text;
-
+// Stand-in for UnityEngine.TextAsset: the bytes of a Resources file.
 namespace UnityEngine
 {
 	public class TextAsset : Object
@@ -8,6 +6,5 @@ namespace UnityEngine
 		internal TextAsset(byte[] bytes) => this.bytes = bytes;
 
 		public byte[] bytes { get; }
-		public string text => Encoding.UTF8.GetString(bytes);
 	}
 }

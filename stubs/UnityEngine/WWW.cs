@@ -62,11 +62,9 @@ namespace UnityEngine
 
 	public class WWWForm
 	{
-		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-
 		public Hashtable headers => new Hashtable { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
-		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+		public void AddField(string fieldName, string value) { }
 	}
 
 	public class AssetBundle : Object

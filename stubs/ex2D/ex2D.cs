@@ -75,7 +75,7 @@ public class exSprite : exSpriteBase
 	// Draws with the atlas's material again.
 	public void ResetSprite()
 	{
-		if (atlas != null && renderer != null) renderer.sharedMaterial = atlas.material;
+		if (atlas != null && renderer != null) renderer.material = atlas.material;
 	}
 
 	public void Clear()
@@ -87,7 +87,7 @@ public class exSprite : exSpriteBase
 
 public class exSpriteFont : exSpriteBase
 {
-	public enum TextAlign { Left, Center, Right }
+	public enum TextAlign { }
 
 	public string text = "";
 	public exBitmapFont fontInfo;
