@@ -195,11 +195,6 @@ public partial class BuildCOWindow
 			}
 		
 		GameRes part = reslist[n-1].ToGameRes(reslist[n-1].need_more);
-		GameRes price = new GameRes(0, 0, 0, 0, 0, donate_prices[n-1]);
-		MainGame.player.SpendRes(price, delegate
-			{
-			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
-			OnDonate(part);
-			}, co.GetPopTextCoords());
+		MainGame.player.BuyWithCrystals(donate_prices[n-1], delegate { OnDonate(part); }, co.GetPopTextCoords());
 		}
 	}

@@ -270,14 +270,7 @@ public partial class CollectionsDialog : BigDialog
 			GameRes price = it.buy_res;
 			GameRes one = new GameRes(it.id, 1);
 			item.GetElementByName("txt_buy_" + i).SetText(price.cri.ToString());
-			item.AddListener("buy_" + i, new CallableAction(delegate
-			{
-				MainGame.player.SpendRes(price, delegate
-				{
-					StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
-					BuyIngr(index, one);
-				});
-			}));
+			item.AddListener("buy_" + i, new CallableAction(delegate { MainGame.player.BuyWithCrystals(price.cri, delegate { BuyIngr(index, one); }); }));
 		}
 		item.AddListener("pick", new CallableAction(delegate
 		{

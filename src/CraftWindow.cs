@@ -731,12 +731,7 @@ public partial class CraftWindow : BigDialog
 	/// </summary>
 	private void BuyIngredient(GameResDescription d)
 	{
-		GameRes price = new GameRes(0, 0, 0, 0, 0, Mathf.Max(1, (int)d.buy_need_price));
 		GameRes missing = d.ToGameRes(d.need_more);
-		MainGame.player.SpendRes(price, delegate
-		{
-			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, price.cri);
-			BuyCraftRes(missing);
-		});
+		MainGame.player.BuyWithCrystals(Mathf.Max(1, (int)d.buy_need_price), delegate { BuyCraftRes(missing); });
 	}
 }

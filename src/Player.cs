@@ -160,6 +160,18 @@ public class Player : PlayerCounters
 	}
 
 	/// <summary>
+	/// Buys a missing part for cri crystals, recorded as a resource purchase; on_bought adds it.
+	/// </summary>
+	public virtual void BuyWithCrystals(int cri, OnSpendSuccess on_bought, Vector2 popup_pos = default(Vector2))
+	{
+		SpendRes(new GameRes(0, 0, 0, 0, 0, cri), delegate
+		{
+			StatEngine.OnCriSpend(StatEngine.T_BUY_RESOURSES, cri);
+			on_bought();
+		}, popup_pos);
+	}
+
+	/// <summary>
 	/// Enough: the price is taken (unless need_spend_res is false), shown as popups and
 	/// on_success runs. Short of crystals only: the bank opens. Short of an item that has no
 	/// crystal price: its hint shows. Otherwise the bubble offers the missing part for crystals
