@@ -12,9 +12,8 @@ public class BuildJobsTests
 	const string Shop = "wait 14\nclick 890 60\nwait 2\n";
 	const string EditMenu = "click 798 42\nwait 2\n";
 
-	static string Res(HostRun run) => run.Prefs["player_save"].Split('\n')[0];
-	static string Map(HostRun run) => run.Prefs["player_save"].Split('\n')[1];
-	static bool Has(List<Shown> screen, string name) => screen.Any(s => s.Name == name);
+	static string Res(HostRun run) => Save(run)[0];
+	static string Map(HostRun run) => Save(run)[1];
 	static Shown At(List<Shown> screen, string name) => screen.Single(s => s.Name == name);
 
 	[Fact]

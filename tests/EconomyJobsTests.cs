@@ -15,16 +15,12 @@ public class EconomyJobsTests
 	// Builds the shop's item at (x,494) of the first page on the free spot right of the castle.
 	const string BuildFromShop = "click 890 60\nwait 2\nclick {0} 494\nwait 2\ndrag 512 384 652 394\nwait 1\nclick 580 394\nwait 8\nclick 652 394\nwait 2\n";
 
-	static string[] Save(HostRun run) => run.Prefs["player_save"].Split('\n');
-
 	// coins, wood, food, amber, ore, crystals, xp
 	static int[] Res(HostRun run) => Save(run)[0].Split('}').Take(7).Select(int.Parse).ToArray();
 
 	// The saved fields of the map object with this id at x,y (before '$': type, built, ... charmed; after: its own).
 	static string[] Obj(HostRun run, int id, int x, int y) =>
 		Regex.Match(Save(run)[1], $"(?<=^|[#|]){id}:{x}:{y}:[^|#]*").Value.Split(':', '$');
-
-	static bool Has(List<Shown> screen, string name, float x, float y) => screen.Any(s => s.Name == name && s.X == x && s.Y == y);
 
 	static bool Hud(List<Shown> screen, string text, float x) => Has(screen, text, x, 734);
 

@@ -48,10 +48,10 @@ public class AnimationStepTests
 		return a;
 	}
 
+	// Moves the frame clock on by exactly ms, as a frame of that length would.
 	static bool StepAfter(GJIsoObjectAnimationProgress p, int ms)
 	{
-		System.Threading.Thread.Sleep(ms);
-		GJCommon.UpdateTicks();
+		GJCommon.ticks_in_seconds += ms / 1000f;
 		return p.Step();
 	}
 

@@ -1,7 +1,9 @@
+global using static RunReaders;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 // Runs the host program as a player would: a process of its own with a command script on its
@@ -56,4 +58,15 @@ public record Shown(string Kind, string Name, float X, float Y)
 		}
 		return screens;
 	}
+}
+
+// What the tests read of a run: its saved player, split in its parts, and whether a screen shows a
+// sprite or text by that name (at that point).
+public static class RunReaders
+{
+	public static string[] Save(HostRun run) => run.Prefs["player_save"].Split('\n');
+
+	public static bool Has(List<Shown> screen, string name) => screen.Any(s => s.Name == name);
+
+	public static bool Has(List<Shown> screen, string name, float x, float y) => screen.Any(s => s.Name == name && s.X == x && s.Y == y);
 }

@@ -11,7 +11,7 @@ public class MapJobsTests
 {
 	const string Begin = "wait 14\nclick 850 250\nwait 1\n";
 
-	static string[] Map(HostRun run) => run.Prefs["player_save"].Split('\n')[1].Split('#');
+	static string[] Map(HostRun run) => Save(run)[1].Split('#');
 
 	static string[] Items(string section) => section.Split('|', StringSplitOptions.RemoveEmptyEntries);
 

@@ -12,21 +12,21 @@ public class ProgressJobsTests
 	// Then the level up, the quest complete and the new achievement windows are closed.
 	const string Level2 = Quest1 + "click 724 552\nwait 2\nclick 724 532\nwait 2\nclick 724 552\nwait 2\n";
 
-	static string[] Save(HostRun run) => run.Prefs["player_save"].Split('\n');
-
-	static bool Has(System.Collections.Generic.List<Shown> screen, string name) => screen.Any(s => s.Name == name);
-
 	[Fact]
-	public void AQuestIsGivenProgressesAndCompletesWithItsReward()
+	public void AQuestIsGivenProgressesAndCompletesWithItsRewardWhoseXpOpensTheLevelUpWindowThatGivesItsReward()
 	{
 		var run = HostRun.Start(Tap + "click 50 628\nwait 2\nscreen\nclick 812 604\nwait 1\nclick 532 254\nwait 4\nclick 50 628\nwait 2\nscreen\n"
-			+ "click 812 604\nwait 1.5\nclick 974 514\nwait 2\nclick 312 260\nwait 2\nclick 724 532\nwait 2\nclick 724 552\nwait 2\nscreen\n"
+			+ "click 812 604\nwait 1.5\nclick 974 514\nwait 2\nclick 312 260\nwait 2\nclick 724 532\nwait 2\nscreen\nclick 724 552\nwait 2\nscreen\n"
 			+ "click 724 532\nwait 2\nclick 724 552\nwait 4\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Assert.Contains(screens[0], s => s.Name == "A bigger storage");
 		Assert.Equal(2, screens[0].Count(s => s.Name == "0/1"));
 		Assert.True(Has(screens[1], "1/1") && Has(screens[1], "0/1"));
-		Assert.True(Has(screens[2], "Quest complete!") && Has(screens[2], "50") && Has(screens[2], "25"));
+		Assert.True(Has(screens[2], "Level up!") && Has(screens[2], "2") && Has(screens[2], "20"));
+		Assert.True(Has(screens[3], "Quest complete!") && Has(screens[3], "50") && Has(screens[3], "25"));
+		// 28 xp (3 trees, 25 quest) reached level 2, whose 20 coins are in the 170 checked below:
+		// 300 - 10 trees - 200 storage + 50 quest + 20 level up + 10 achievement.
+		Assert.Equal("40}5}10}10}28", string.Join("}", Save(run)[0].Split('}')[2..7]));
 		// Quest 1 done, quest 2 (given by the level 2 trigger, 8 s to live) expired.
 		string[] quests = Save(run)[2].Split('#');
 		Assert.Equal("1", quests[0]);
@@ -44,16 +44,6 @@ public class ProgressJobsTests
 		Assert.True(Has(screens[0], "New achievement!") && Has(screens[0], "Quest master") && Has(screens[0], "10"));
 		Assert.True(Has(screens[1], "Achievements") && Has(screens[1], "Quest master") && Has(screens[1], "1 / 2"));
 		Assert.Equal("100:0:1:0", Save(run)[4]);
-	}
-
-	[Fact]
-	public void XpPastTheThresholdOpensTheLevelUpWindowThatGivesItsReward()
-	{
-		var run = HostRun.Start(Quest1 + "screen\nclick 724 552\nwait 2\nquit\n");
-		var screen = Shown.Screens(run.Output).Single();
-		Assert.True(Has(screen, "Level up!") && Has(screen, "2") && Has(screen, "20"));
-		// 300 - 10 trees - 200 storage + 50 quest + 20 level up
-		Assert.StartsWith("160}48}40}5}10}10}28}", Save(run)[0]);
 	}
 
 	[Fact]

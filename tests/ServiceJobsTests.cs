@@ -29,10 +29,6 @@ public class ServiceJobsTests
 		return file;
 	}
 
-	internal static string[] Save(HostRun run) => run.Prefs["player_save"].Split('\n');
-
-	internal static bool Has(List<Shown> screen, string name, float x, float y) => screen.Any(s => s.Name == name && s.X == x && s.Y == y);
-
 	[Fact]
 	public void TheBankListsTheServersPricesAndAnUnpaidPurchaseGivesNothing()
 	{
@@ -172,10 +168,10 @@ public class ServiceSettingsJobsTests
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_SERVER_OFFERS", null); }
 		var screens = Shown.Screens(run.Output);
-		Assert.True(ServiceJobsTests.Has(screens[0], "Triple packs!", 512, 189) && ServiceJobsTests.Has(screens[0], "bank_x3", 507, 308));
-		Assert.True(ServiceJobsTests.Has(screens[1], "offer_1.png", 70, 116) && ServiceJobsTests.Has(screens[1], "so_button", 70, 34));
+		Assert.True(Has(screens[0], "Triple packs!", 512, 189) && Has(screens[0], "bank_x3", 507, 308));
+		Assert.True(Has(screens[1], "offer_1.png", 70, 116) && Has(screens[1], "so_button", 70, 34));
 		Assert.Contains(screens[1], s => s.Name.StartsWith("23 h 59 min") && s.X == 70 && s.Y == 72);
-		Assert.True(ServiceJobsTests.Has(screens[2], "500", 175, 449) && ServiceJobsTests.Has(screens[2], "50", 289, 449) && ServiceJobsTests.Has(screens[2], "0.99", 232, 379));
+		Assert.True(Has(screens[2], "500", 175, 449) && Has(screens[2], "50", 289, 449) && Has(screens[2], "0.99", 232, 379));
 		Assert.True(run.Output.Contains("BuyProduct offer_pack_1") && run.Output.Contains("Purchase not completed: offer_pack_1"));
 	}
 
@@ -189,7 +185,7 @@ public class ServiceSettingsJobsTests
 		finally { Environment.SetEnvironmentVariable("GAME_SERVER_LAST_BUILD", null); }
 		var screen = Shown.Screens(run.Output)[0];
 		Assert.Contains(screen, s => s.Name == "A new version of the game is available.");
-		Assert.True(ServiceJobsTests.Has(screen, "Download", 512, 268));
+		Assert.True(Has(screen, "Download", 512, 268));
 		Assert.Matches("OpenURL: http://127.0.0.1:[0-9]+/builds/2", run.Output);
 		Assert.True(run.Prefs.ContainsKey("assets_ver"));
 	}
