@@ -236,10 +236,15 @@ public partial class CollectionsDialog : BigDialog
 	/// Fills row index: the collection's name and reward, and a slot per item with the count
 	/// held. A slot whose item is lacking gets a buy button at the item's price (none when the
 	/// item has no crystal price); slots past the collection's items are hidden. "pick" trades a
-	/// full set for the reward.
+	/// full set for the reward. A dialog closed meanwhile (an item's hint window replaces it) is
+	/// not filled: its rows' objects have gone back to be reused.
 	/// </summary>
 	public virtual void FillItem(int index, ItemsCollection c)
 	{
+		if (me != this)
+		{
+			return;
+		}
 		GJGUIScene item = items[index];
 		item.GetElementByName("txt_header").SetText(GJL.L(c.name));
 		item.GetElementByName("txt_reward").SetText(GJL.L(c.rew_name));

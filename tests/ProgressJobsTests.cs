@@ -60,6 +60,15 @@ public class ProgressJobsTests
 	}
 
 	[Fact]
+	public void ExchangingWithoutTheRingTellsWhereItComesFrom()
+	{
+		var run = HostRun.Start(Tap + "click 982 42\nwait 1\nclick 982 174\nwait 2\nclick 752 477\nwait 2\nscreen\nquit\n");
+		var screen = Shown.Screens(run.Output).Single();
+		Assert.True(Has(screen, "Ring", 512, 512) && Has(screen, "Comes from: Rock.") && !Has(screen, "Exchange"));
+		Assert.StartsWith("300}", Save(run)[0]);
+	}
+
+	[Fact]
 	public void TheCastleBookUpgradesTheChestTheStorageAndTheCastle()
 	{
 		// A second cottage (the map has one) brings the population to the next chest level.
