@@ -110,7 +110,8 @@ public class EconomyJobsTests
 	[Fact]
 	public void ABuiltPopHouseBringsPeopleAndAPopHouseEventIsFulfilled()
 	{
-		var run = HostRun.Start(Start + string.Format(BuildFromShop, 572) + "click 512 268\nwait 9\nscreen\nclick 724 532\nwait 2\n"
+		// The last phase takes 3-4 s and its population drops are picked up 5 s after they fall.
+		var run = HostRun.Start(Start + string.Format(BuildFromShop, 572) + "click 512 268\nwait 11\nscreen\nclick 724 532\nwait 2\n"
 			+ "click 552 364\nwait 1\nscreen\nclick 552 464\nwait 10\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Assert.Equal(5, run.Output.Split("DrawPopUp: population").Length - 1);
