@@ -33,9 +33,9 @@ namespace UnityEngine
 
 		public static void Quit() => Broadcast("OnApplicationQuit");
 
-		static void Broadcast(string message, params object[] args)
+		static void Broadcast(string message)
 		{
-			foreach (var b in Behaviours()) if (Runs(b)) Send(b, message, args);
+			foreach (var b in Behaviours()) if (Runs(b)) Send(b, message);
 		}
 
 		static List<MonoBehaviour> Behaviours() => live.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
@@ -44,20 +44,20 @@ namespace UnityEngine
 
 		// Calls the message if the object's type declares it (any visibility, as Unity does); an
 		// IEnumerator result is run to its end; an exception is logged, as Unity does.
-		internal static void Send(object target, string message, params object[] args)
+		internal static void Send(object target, string message)
 		{
 			var key = (target.GetType(), message);
 			if (!methods.TryGetValue(key, out var m))
 			{
 				for (var t = target.GetType(); t != null && m == null; t = t.BaseType)
 					m = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length <= args.Length && !x.IsGenericMethodDefinition);
+						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition);
 				methods[key] = m;
 			}
 			if (m == null) return;
 			try
 			{
-				if (m.Invoke(target, args.Take(m.GetParameters().Length).ToArray()) is IEnumerator e)
+				if (m.Invoke(target, null) is IEnumerator e)
 					while (e.MoveNext()) { }
 			}
 			catch (Exception e) { Debug.LogError(e is TargetInvocationException t ? t.InnerException : e); }
