@@ -58,7 +58,7 @@ public class MapJobsTests
 		Assert.Equal("", map[5]);
 		Assert.Equal("", map[7]);
 		Assert.DoesNotContain(Items(map[4]), o => o.StartsWith("1046:"));
-		Assert.StartsWith("300#", run.Prefs["player_save"].Split('\n')[2]);
+		Assert.StartsWith("300#", Save(run)[2]);
 		Assert.Contains("\"quest\":\"300\", \"finished\":true", run.Output);
 		Assert.StartsWith("315}", run.Prefs["player_save"]);
 	}

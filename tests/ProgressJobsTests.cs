@@ -24,15 +24,14 @@ public class ProgressJobsTests
 		Assert.True(Has(screens[1], "1/1") && Has(screens[1], "0/1"));
 		Assert.True(Has(screens[2], "Level up!") && Has(screens[2], "2") && Has(screens[2], "20"));
 		Assert.True(Has(screens[3], "Quest complete!") && Has(screens[3], "50") && Has(screens[3], "25"));
-		// 28 xp (3 trees, 25 quest) reached level 2, whose 20 coins are in the 170 checked below:
-		// 300 - 10 trees - 200 storage + 50 quest + 20 level up + 10 achievement.
-		Assert.Equal("40}5}10}10}28", string.Join("}", Save(run)[0].Split('}')[2..7]));
 		// Quest 1 done, quest 2 (given by the level 2 trigger, 8 s to live) expired.
 		string[] quests = Save(run)[2].Split('#');
 		Assert.Equal("1", quests[0]);
 		Assert.DoesNotContain("|2^", quests[1]);
 		Assert.Equal("|2", quests[2]);
-		Assert.StartsWith("170}48}", Save(run)[0]);
+		// 28 xp (3 trees, 25 quest) reached level 2, whose 20 coins are in the 170:
+		// 300 - 10 trees - 200 storage + 50 quest + 20 level up + 10 achievement.
+		Assert.StartsWith("170}48}40}5}10}10}28}", Save(run)[0]);
 	}
 
 	[Fact]
