@@ -23,10 +23,9 @@ public class GJIsoCityObjectList {
 	{
 		if ( !empty )
 		{
-			// The tail is taken from objs, not from last, so this assumes the list order still
-			// matches the chain order.
-			obj.prev = objs[_count - 1];
-			objs[_count - 1].next = obj;
+			// The tail of the chain, which walkers relink without touching objs.
+			obj.prev = last;
+			last.next = obj;
 		}
 		else
 		{

@@ -76,3 +76,25 @@ public class AnimationStepTests
 		Assert.Equal(0, loop.layer_frame[0]);
 	}
 }
+
+// The chain of map objects that taps and drawing go through, as walkers relink it in place.
+public class MapChainTests
+{
+	[Fact]
+	public void AnObjectAddedAfterAWalkerMovedKeepsEveryObjectInTheChain()
+	{
+		var map = new GJIsoCityObjectList();
+		var castle = new GJIsoCityObject();
+		var walker = new GJIsoCityObject();
+		var house = new GJIsoCityObject();
+		map.Add(castle);
+		map.Add(walker);
+		// The walker steps in front of the castle, as GJIsoEngine.ResortSingleObject moves it.
+		map.RemoveTemporary(walker);
+		map.InsertBackAfter(null, walker);
+		map.Add(house);
+		var chain = new List<GJIsoCityObject>();
+		for (var co = map.first; co != null; co = co._next) chain.Add(co);
+		Assert.Equal(new[] { walker, castle, house }, chain);
+	}
+}
