@@ -996,9 +996,9 @@ public class CityObject :  GJIsoCityObject {
     public virtual void ShowBuildUpMenu(){
         if (!build_is_in_progress && !is_build){
             int bs = build_step;
-            // When a build transition or the first frame is showing, the next phase's price
-            // applies.
-            if ( cur_anim_name.IndexOf("-") != -1 || cur_anim_name == "build_0") ++bs; 
+            // When a build transition or the first frame of a started first phase is showing, the
+            // next phase's price applies; a first phase that waits unpaid (start time 0) shows its own.
+            if ( cur_anim_name.IndexOf("-") != -1 || (cur_anim_name == "build_0" && build_phase_start_time > 0)) ++bs; 
             GameGUI.ShowBuildCOWindow(this, data.build_phase[bs].price);
         }
     }

@@ -94,7 +94,7 @@ public class GameItem
 		{
 			return false;
 		}
-		new SimpleWindow(GJL.L(name), GJL.L("ITEM_HINT_CO", GJL.L(d.all_name)), GJL.L("OK"), null).SetItem(string.Empty, this);
+		new SimpleWindow(GJL.L(name), GJL.L("ITEM_HINT_CO", GJL.L(d.all_name)), GJL.L("OK"), null, false, true).SetItem(string.Empty, this);
 		return true;
 	}
 }

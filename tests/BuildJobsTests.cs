@@ -49,18 +49,22 @@ public class BuildJobsTests
 	}
 
 	[Fact]
-	public void ACityThatCannotPayTheFirstPhaseIsToldOnceAndTheHouseWaits()
+	public void ACityThatCannotPayTheFirstPhaseIsToldOnceAndTheHouseWaitsWithTheFirstPhaseInItsWindow()
 	{
 		var first = HostRun.Start("wait 14\nquit\n");
-		first.Prefs["player_save"] = "15" + first.Prefs["player_save"].Substring(3);
+		first.Prefs["player_save"] = "10" + first.Prefs["player_save"].Substring(3);
 		System.IO.File.WriteAllText(first.PrefsFile, System.Text.Json.JsonSerializer.Serialize(first.Prefs));
-		var run = HostRun.Start(Shop + "click 232 464\nwait 2\ndrag 504 395 632 404\nwait 1\nclick 560 414\nwait 2\nscreen\nclick 690 112\nwait 2\nscreen\nquit\n", first.PrefsFile);
+		// After the refusal, the rent of the old house (452,354) brings 10 coins; the waiting house
+		// is tapped below its builder, and Build is pressed with 20 coins.
+		var run = HostRun.Start(Shop + "click 232 464\nwait 2\ndrag 504 395 632 404\nwait 1\nclick 560 414\nwait 2\nscreen\nclick 690 112\nwait 2\n"
+			+ "click 632 372\nwait 1\nscreen\nclick 740 532\nwait 2\nclick 452 354\nwait 8\nclick 632 372\nwait 1\nclick 512 268\nwait 2\nquit\n", first.PrefsFile);
 		var screens = Shown.Screens(run.Output);
-		Assert.Contains(screens[0], s => s.Name == "Not enough: 5 coins.");
+		Assert.Contains(screens[0], s => s.Name == "Not enough: 10 coins.");
 		Assert.DoesNotContain(screens[1], s => s.Name.StartsWith("Not enough"));
-		Assert.StartsWith("15}", Res(run));
-		// Placed but not started: start time 0, build step 0, not in progress.
-		Assert.Matches(@"\|100:-4:2:(-?\d+:){7}0:-?\d+:0:\d+:0:", Map(run));
+		Assert.True(Has(screens[1], "10 / 20") && Has(screens[1], "3 s"));
+		Assert.StartsWith("0}", Res(run));
+		// Step 0 started by Build: a start time, build step 0, in progress.
+		Assert.Matches(@"\|100:-4:2:(-?\d+:){7}[1-9]\d*:-?\d+:0:\d+:1:", Map(run));
 	}
 
 	[Fact]

@@ -61,9 +61,11 @@ public class ProgressJobsTests
 	[Fact]
 	public void ExchangingWithoutTheRingTellsWhereItComesFrom()
 	{
-		var run = HostRun.Start(Tap + "click 982 42\nwait 1\nclick 982 174\nwait 2\nclick 752 477\nwait 2\nscreen\nquit\n");
-		var screen = Shown.Screens(run.Output).Single();
-		Assert.True(Has(screen, "Ring", 512, 512) && Has(screen, "Comes from: Rock.") && !Has(screen, "Exchange"));
+		var run = HostRun.Start(Tap + "click 982 42\nwait 1\nclick 982 174\nwait 2\nclick 752 477\nwait 2\nscreen\nclick 512 268\nwait 2\nscreen\nquit\n");
+		var screens = Shown.Screens(run.Output);
+		Assert.True(Has(screens[0], "Ring", 512, 512) && Has(screens[0], "Comes from: Rock.") && !Has(screens[0], "Exchange"));
+		// OK brings the whole HUD back, the open options where they were.
+		Assert.True(Has(screens[1], "btn_shop") && Has(screens[1], "btn_edit") && Has(screens[1], "btn_inventory") && Has(screens[1], "300", 522, 734) && Has(screens[1], "btn_music", 982, 360));
 		Assert.StartsWith("300}", Save(run)[0]);
 	}
 
