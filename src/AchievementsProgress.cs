@@ -133,6 +133,7 @@ public partial class AchievementsProgress
 			curr.uploaded = true;
 			UnityRuntimeServices.Update(enumerator, curr);
 		}
+		MainGame.player.achievment_progress.is_dirty = true;
 	}
     
 	private void /* void */ ReportAchievementToGameCenter (AchievementsProgressItem /* AchievementsProgressItem */ a)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 [System.Serializable]
 public class AchievementsProgressItem
@@ -14,11 +15,12 @@ public class AchievementsProgressItem
 	}
 
 	/// <summary>
-	/// Format is id:state:percent:uploaded, with uploaded written as 1 or 0.
+	/// Format is id:state:percent:uploaded, with uploaded written as 1 or 0. The percent is written
+	/// with a dot in every locale, since the list of items is joined with commas.
 	/// </summary>
 	public virtual string ToGJCode()
 	{
-		return id + ":" + state + ":" + percent + ":" + ((uploaded) ? "1" : "0");
+		return id + ":" + state + ":" + percent.ToString(CultureInfo.InvariantCulture) + ":" + ((uploaded) ? "1" : "0");
     }
 
     public virtual void FromGJCode( string s )
@@ -33,11 +35,10 @@ public class AchievementsProgressItem
 			return;
 		}
 
-		// Parse throws on non-numeric fields, and float parsing follows the current culture, like
-		// the float written above.
+		// Parse throws on non-numeric fields; the float is read with a dot, as it is written above.
 		id = int.Parse( arr[0] );
 		state = int.Parse( arr[1] );
-		percent = float.Parse( arr[2] );
+		percent = float.Parse( arr[2], CultureInfo.InvariantCulture );
 		// The fourth field is optional, so three-field strings load with uploaded false.
 		uploaded = arr.Length > 3 && arr[3] == "1";
     }

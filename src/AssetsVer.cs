@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -314,7 +315,7 @@ public class AssetsVer {
 			if (text.Length > 0) {
 				text += ";";
 			}
-			text = text + item + ":" + assets[item];
+			text = text + item + ":" + assets[item].ToString(CultureInfo.InvariantCulture);
 		}
 		return text;
 	}
@@ -335,13 +336,13 @@ public class AssetsVer {
 		for (int j = items.Length; i < j; i++) {
 			if (items[i].Length != 0) {
 				string[] pair = items[i].Split(":"[0]);
-				// A duplicate name throws, and so does an entry with no ':'. float.Parse uses the
-				// current culture.
-				assets.Add(pair[0], float.Parse(pair[1]));
+				// A duplicate name throws, and so does an entry with no ':'. Versions are read with a
+				// dot in every locale.
+				assets.Add(pair[0], float.Parse(pair[1], CultureInfo.InvariantCulture));
 			}
 		}
 		if (parts.Length >= 4) {
-			LAST_BUILD_VERSION = float.Parse(parts[3]);
+			LAST_BUILD_VERSION = float.Parse(parts[3], CultureInfo.InvariantCulture);
 			if (parts.Length >= 5) {
 				ANDROID_DOWNLOAD_LINK = parts[4];
 			}

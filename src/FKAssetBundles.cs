@@ -22,6 +22,8 @@ public class FKAssetBundles {
     }
     private static void OnGameBalanceLoaded() {
         Debug.Log("Result: "+www.error);
+        // A failed download keeps the balance data already loaded.
+        if(!string.IsNullOrEmpty(www.error)) return;
         // Null if the bundle lacks "GameBalanceData" or it is not a GameData.
         MainGame.game_data = www.assetBundle.Load("GameBalanceData") as GameData;
     }

@@ -145,12 +145,12 @@ public partial class MainGame : GJGameEngine
 			AssetsVer.GAME_DATA_BUILD_VERSION = cfg.balance_ver;
 			if (cfg.test_server)
 			{
-				RefFactory.SERVER_URL = "http://test.gameserver.example:6669";
+				RefFactory.SERVER_URL = "https://test.gameserver.example:6669";
 				RefFactory.SERVER_OFFERS_IMG_URL = "http://static.test.gameserver.example/";
 			}
 			else
 			{
-				RefFactory.SERVER_URL = "http://mobile.gameserver.example";
+				RefFactory.SERVER_URL = "https://mobile.gameserver.example";
 				RefFactory.SERVER_OFFERS_IMG_URL = "http://admin.gameserver.example/images/";
 			}
 		}
@@ -200,9 +200,9 @@ public partial class MainGame : GJGameEngine
 	}
 
 	/// <summary>
-	/// Polls the product list request without blocking. A finished request is parsed first. A new
-	/// request starts only when no update is pending, and the random query value stops a cached
-	/// copy from being returned.
+	/// Polls the product list request without blocking. A finished request is parsed, and no new
+	/// one is started by that call. A new request starts only when no update is pending, and the
+	/// random query value stops a cached copy from being returned.
 	/// </summary>
 	public static void ConectToServer()
 	{
@@ -215,6 +215,7 @@ public partial class MainGame : GJGameEngine
 				return;
 			}
 			GetProdIdFromServer();
+			return;
 		}
 		if (!need_prod_update)
 		{

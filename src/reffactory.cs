@@ -32,7 +32,7 @@ public class RefFactory
 
   [NonSerialized] private static int AUTO_PING_PERIOD = 180;
 
-  [NonSerialized] public static string SERVER_URL = "http://sys1.game-backend.example:8888";
+  [NonSerialized] public static string SERVER_URL = "https://sys1.game-backend.example:8888";
   [NonSerialized] public static string SERVER_OFFERS_IMG_URL = SERVER_URL == "http://mobile.game-backend.example" ? "http://admin.game-backend.example/images/" : "http://static.test.app.game-static.example/";
 
   [NonSerialized] private static WWW www;
@@ -349,6 +349,8 @@ public class RefFactory
             MainGame.player.ref_reg = true;
             Login ();
           }
+          else
+            cur_state = NEED_REGISTRATION;
         } 
         else 
           cur_state = NEED_REGISTRATION;
@@ -553,7 +555,8 @@ public class RefFactory
             cur_state = OK;
             MainGame.player.ref_code = dict ["inviteRefcode"];
             OnProfileGet(used_codes);
-            GetSpecialOffersInfo ();
+            if (cur_state != WAIT_ACCEPT)
+              GetSpecialOffersInfo ();
           } 
           else
             cur_state = NEED_LOGIN;
@@ -601,6 +604,7 @@ public class RefFactory
             www = null;
             need_accept = false;
             cur_state = OK;
+            GetSpecialOffersInfo ();
           }
           else
             OnRefUseError (dict["code"]);

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -113,10 +115,32 @@ public class ServiceJobsTests
 		Assert.Equal(1.5f, vers.assets["gfx"]);
 		Assert.Equal(last, AssetsVer.LAST_BUILD_VERSION);
 	}
+
+	[Fact]
+	public void VersionsAndAchievementProgressReadBackUnderACommaDecimalLocale()
+	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var vers = new AssetsVer();
+			vers.FromGJCode("gfx:1.5");
+			Assert.Equal(1.5f, vers.assets["gfx"]);
+			Assert.Equal("gfx:1.5", vers.ToGJCode());
+			var progress = new AchievementsProgress();
+			progress.SetAchievementProgress(1, 0, 0.5f);
+			progress.SetAchievementProgress(2, 0, 1f);
+			var back = new AchievementsProgress();
+			back.FromGJCode(progress.ToGJCode());
+			Assert.Equal(new[] { 0.5f, 1f }, back.items.Select(i => i.percent));
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
 }
 
 // Jobs whose stand-in answers depend on a setting of the server (an environment variable that
-// the host inherits), and the paid purchase, which only this process may set: they run alone.
+// the host inherits), the paid purchase, which only this process may set, and the server requests
+// made here from the game's classes, which share their statics: they run alone.
 [CollectionDefinition("server settings", DisableParallelization = true)]
 public class ServerSettingsCollection { }
 
@@ -153,6 +177,53 @@ public class ServiceSettingsJobsTests
 		MainGame.cache_purchases.ProcessQueue();
 		Assert.Equal(285, MainGame.player.cri);
 		Assert.Equal("", PlayerPrefs.GetString(SavedPurchase.SAVE_KEY));
+	}
+
+	[Fact]
+	public void AFinishedPriceListIsReadOnceAndNotAskedForAgain()
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Start());
+		MainGame.prices = new DonatePrices();
+		PlatformSpecific.CreateInstanse();
+		MainGame.ConectToServer();
+		for (int i = 0; i < 500 && !MainGame.prod_www.isDone; i++) Thread.Sleep(20);
+		MainGame.ConectToServer();
+		Assert.True(MainGame.prices.has_prod_id);
+		Assert.False(MainGame.need_prod_update);
+	}
+
+	// The friend's use of the owner's code is seen at the owner's next login: the owner's reward
+	// window opens and the server is told it was taken, before the offers are asked for.
+	[Fact]
+	public void AFriendsUseOfTheCodeIsAcceptedAtTheOwnersNextLogin()
+	{
+		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "prefs_" + Guid.NewGuid().ToString("N") + ".json"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", GameServer.Start());
+		MainGame.game_data = Resources.Load("GameBalanceData") as GameData;
+		MainGame.prefs = new GamePreferences();
+		GJGUIEngine.Init(null, GJex2D.CreateEx2DSprite("GUI Prefab"), 1024, 768);
+		GJGUIEngine.LoadAtlas("SpriteAtlases/gui_atlas");
+		GJGUIEngine.LoadScene("simple_window");
+		GJTextField.general_prefab = Resources.Load(MainGame.prefs.popup_prefab_name) as GameObject;
+		GameGUI.hud_visible = false;
+		new GameObject("Main Game").AddComponent<MainGame>();
+		var owner = new Player();
+		owner.CreatePlayer();
+		var friend = new Player();
+		friend.CreatePlayer();
+		void Answered() { for (int i = 0; i < 500 && RefFactory.cur_state != RefFactory.OK; i++) { Thread.Sleep(20); RefFactory.Update(); } }
+		void LogIn(Player p) { MainGame.player = p; RefFactory.cur_state = RefFactory.NEED_LOGIN; RefFactory.OnInit(); Answered(); }
+		LogIn(owner);
+		LogIn(friend);
+		RefFactory.UseRef(owner.ref_code);
+		Answered();
+		Assert.Equal("", RefFactory.sending_code);
+		// A reward window is left open: the friend's is on another phone, the owner's ends with the test.
+		GJGUIEngine.UnsetModal();
+		LogIn(owner);
+		GJGUIEngine.UnsetModal();
+		Assert.Equal(RefFactory.OK, RefFactory.cur_state);
+		Assert.False(RefFactory.need_accept);
 	}
 
 	[Fact]
