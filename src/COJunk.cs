@@ -145,6 +145,7 @@ public class COJunk : CityObject
 		if (rlt<0)
 		{
 			CityObjectHint.Hide();
+			return("00:00");
 		}
 		return(GJL.L(GameGUI.FormatTime(rlt+1)));
 	}

@@ -215,8 +215,8 @@ public class COPopHouse : CityObject
 			}
 		}
 
-		// Outside the main state while an object is being placed, the house is deselected.
-		if (!MainGame.IfGlobalStateIs(MainGame.GSTATE_MAIN) && !RuntimeServices.EqualityOperator(MainGame.building_object, null))
+		// Outside the main state, or while an object is being placed, the house is deselected.
+		if (!MainGame.IfGlobalStateIs(MainGame.GSTATE_MAIN) || !RuntimeServices.EqualityOperator(MainGame.building_object, null))
 		{
 			UnClick();
 		}
@@ -337,9 +337,9 @@ public class COPopHouse : CityObject
 		COPopHouse house = this;
 		
 		cur_minievent.drop_uni.ProcessDrop(this, income_bonus);
+		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_COMPLETE_MINI_EVENT, cur_minievent_id);
 		house.GenerateMiniEvent(); 
 
-		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_COMPLETE_MINI_EVENT, cur_minievent_id);
 		GameScriptEngine.Tend(id);
 
 		SetObjectTypeCollectionDirty();

@@ -374,10 +374,10 @@ public class COProduct : CityObject {
     
     private void OnUnCollectProduct() {
         progressing = false;
-        DrawOrderCompleteBubble();
         this.SetObjectTypeCollectionDirty();
-        // After this order is shown, other ready crafts are checked and can replace the bubble.
-        CheckReadyOrder();
+        // A ready craft shows its own bubble; with none, CheckReadyOrder clears the bubble and
+        // this order's bubble is drawn after it.
+        if( !CheckReadyOrder() ) DrawOrderCompleteBubble();
     }
     
     public virtual void DrawOrderAnimation() {

@@ -288,7 +288,7 @@ public class CityObject :  GJIsoCityObject {
     //coordinates functions
     public virtual bool IsObjectInArea(CityObject obj, int rad){
         // This grows obj's rectangle by rad on all sides and tests this object's four corners
-        // against it; an overlap with no corner inside is not found.
+        // against it, then its cells, so an overlap with no corner inside is found too.
         Rect buf_zone = new Rect(obj.x - rad, obj.y - rad, 2*rad+ obj.size_x, 2*rad+ obj.size_y);
         
         bool check_res = buf_zone.Contains(new Vector2(this.x, this.y));
@@ -301,6 +301,9 @@ public class CityObject :  GJIsoCityObject {
         
         if (!check_res)
             check_res = buf_zone.Contains(new Vector2(this.x, this.y + size_y-1));
+        
+        if (!check_res)
+            check_res = this.x < buf_zone.xMax && this.x + size_x > buf_zone.xMin && this.y < buf_zone.yMax && this.y + size_y > buf_zone.yMin;
         
         return check_res;
     }

@@ -388,10 +388,9 @@ public class MouseInput : GJIsoMouseInput
             }
             if (found)
             {
-                // The nudge is relative to the last cell the drag reached. This runs before that
-                // cell is reset at the end of this method, so the order of these two steps
-                // matters.
-                this.OnBuildingMovedIsoCoords(prev_mouse_iso_road_coord + new Vector2(offsetX, offsetY));
+                // The nudge is relative to the object's own cell, which the fit checks above
+                // were shifted from; the last cell of a drag is the far sentinel after a pan.
+                this.OnBuildingMovedIsoCoords(new Vector2(MainGame.building_object.x, MainGame.building_object.y) + new Vector2(offsetX, offsetY));
             }
         }
         // Both resets run on every mouse up, even when the method returns early above. The next

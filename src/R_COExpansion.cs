@@ -14,15 +14,15 @@ public class R_COExpansion : GJGameRule
 	}
 	
     /// <summary>
-    /// Work is spread over frames. Each call checks about a sixth of the objects, resuming at
-    /// cur_counter. For example, 20 objects give 3 per call, and reaching the end resets the
-    /// counter to 0.
+    /// Work is spread over frames. Each call checks a sixth of the objects, rounded up, resuming
+    /// at cur_counter. For example, 20 objects give 4 per call and 1 to 6 give 1, and reaching the
+    /// end resets the counter to 0.
     /// </summary>
     public override void Update()
     {
 		List<GJGameObject> ar = groups[0].objects;
 		
-		int process_count = cur_counter + ar.Count / split_parts;
+		int process_count = cur_counter + (ar.Count + split_parts - 1) / split_parts;
 		
 		while (cur_counter < process_count)
 		{

@@ -46,7 +46,7 @@ public class R_CORent : GJGameRule
   }
   // tries to collect rent
   void TryCollectRent( COHouse cur_house, int now ) {
-    if( !MainGame.IfGlobalStateIs( MainGame.GSTATE_MAIN ) && MainGame.building_object != null )
+    if( !MainGame.IfGlobalStateIs( MainGame.GSTATE_MAIN ) || MainGame.building_object != null )
       cur_house.UnClick();
     if( cur_house.is_build_ready && cur_house.is_clicked && cur_house.IsObjectAvailable() )
       if( cur_house.rent_ready )

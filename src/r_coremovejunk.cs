@@ -33,7 +33,6 @@ public class R_CORemoveJunk : GJGameRule{
 				
 			int now = GJCommon.current_timestamp;						
 			this.StartRemoving(cur_co);
-			cur_counter++;
 		}
 	}		
 	private void StartRemoving(COJunk cur_co)

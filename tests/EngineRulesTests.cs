@@ -23,6 +23,35 @@ public class EngineRulesTests
 		Assert.Empty(rent.groups[0].objects);
 	}
 
+	// A piece of junk that only records that its removal was started.
+	class Junk : COJunk
+	{
+		public bool removing;
+		public override bool removing_is_in_progress { get => removing; set => removing = value; }
+		public override bool IsObjectAvailable() => true;
+	}
+
+	[Fact]
+	public void TheJunkAndFogRulesTakeEveryTappedObjectOnTheirPass()
+	{
+		// Four pieces of junk are checked two a frame: both tapped ones of the first two start.
+		var junk = new R_CORemoveJunk(new[] { GEOT.T_CO_JUNK });
+		var pieces = new List<Junk> { new Junk(), new Junk(), new Junk(), new Junk() };
+		junk.groups[0].objects.AddRange(pieces);
+		pieces[0].Click();
+		pieces[1].Click();
+		junk.Update();
+		Assert.True(pieces[0].removing && pieces[1].removing);
+		// A single fog block is checked too: outside the main state its tap is cleared.
+		var fog = new R_COExpansion(new[] { GEOT.T_CO_EXPANSION });
+		var block = new COExpansion();
+		fog.groups[0].objects.Add(block);
+		block.Click();
+		MainGame.SetGlobalState(MainGame.GSTATE_MAP_EDITING);
+		try { fog.Update(); } finally { MainGame.SetGlobalState(MainGame.GSTATE_MAIN); }
+		Assert.False(block.is_clicked);
+	}
+
 	[Fact]
 	public void EasingCurvesStartSlowOrEndSlowAndStayInRange()
 	{
