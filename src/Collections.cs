@@ -274,8 +274,8 @@ public class UniversalDropItem
             GameTrigger get_real_trigger = MainGame.player.triggers.GetTrigger(trigger);
             if (RuntimeServices.EqualityOperator(get_real_trigger, null))
             {
-                // The lookup result is passed here only when it is null.
-                get_real_trigger = MainGame.player.triggers.TryToAddTrigerIfItAlreadyExistThenJustLink(get_real_trigger);
+                // A trigger the player's set does not hold yet is added to it.
+                get_real_trigger = MainGame.player.triggers.TryToAddTrigerIfItAlreadyExistThenJustLink(trigger);
             }
             return get_real_trigger;
         }

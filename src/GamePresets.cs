@@ -8,11 +8,8 @@ public class GamePresets {
 	[System.NonSerialized]
 	public static int PRESET_TYPE_X3 = 1;
 	
-	/// <summary>
-	/// Shares the value 1 with PRESET_TYPE_X3, so type alone cannot tell "x3" from "sx3".
-	/// </summary>
 	[System.NonSerialized]
-	public static int PRESET_TYPE_SX3 = 1;
+	public static int PRESET_TYPE_SX3 = 2;
 	
 	
 	public int id;

@@ -405,11 +405,15 @@ public class GameRes {
 	/// <param name="substractors">Substractors.</param>
 	public virtual bool IsEnough(List<GameResDescription> substractors) {
 		bool res = true;
+		GameRes total = new GameRes();
 		foreach (GameResDescription e_grd in substractors) {
 			// The check stops at the first description that fails, so later entries are not
-			// evaluated. Each entry is tested on its own against the full amounts, not against a
-			// running total.
-			if (res) res = IsEnough(e_grd.ToGameRes());
+			// evaluated. Each entry is added to a running total, so two costs of one kind are
+			// tested together.
+			if (res) {
+				total.Add(e_grd.ToGameRes());
+				res = IsEnough(total);
+			}
 		}
 		return res;
 	}
@@ -443,7 +447,8 @@ public class GameRes {
 	public virtual void AddItem(ItemsCount item) {
 		bool added = false;
 		ItemsCount to_remove = null;
-		foreach (ItemsCount e_i in items) {
+		// The stored list is changed, not the copy that items gives when there are item bonuses.
+		foreach (ItemsCount e_i in _items) {
 			if (item.item.id == e_i.item.id) {
 				e_i.count += item.count;
 				added = true;
@@ -454,10 +459,10 @@ public class GameRes {
 				break;
 			}
 		}
-		if (to_remove!= null) items.Remove(to_remove);
+		if (to_remove!= null) _items.Remove(to_remove);
 		// An id that is not present is added as a new entry only when the count is positive. A
 		// negative count for an unknown id is ignored.
-		if (!added && item.count > 0) items.Add(new ItemsCount(item.item.id, item.count));
+		if (!added && item.count > 0) _items.Add(new ItemsCount(item.item.id, item.count));
 	}
 	
 	/// <summary>
@@ -530,12 +535,12 @@ public class GameRes {
 		// Deal with items
 		foreach (ItemsCount e_i in substractor.items) {
 			int i = 0;
-			foreach (ItemsCount in_i in items) {
+			foreach (ItemsCount in_i in _items) {
 				if (e_i.item.id == in_i.item.id) {
 					in_i.count -= e_i.count;
 					// An entry is removed only when its count reaches exactly zero. RemoveAt is
 					// safe here because the loop breaks right after it.
-					if (in_i.count == 0) items.RemoveAt(i);
+					if (in_i.count == 0) _items.RemoveAt(i);
 					break;
 				}
 				i++;
@@ -560,12 +565,12 @@ public class GameRes {
 		if (coins != 0) s += "coins = " + coins;
 		// The length 9 is the length of "[GameRes " with nothing appended, so a comma is added
 		// only after the first field.
-		if (cri != 0) s += (s.Length < 9 ? string.Empty : ", ") + "cri = " + cri;
-		if (this._wood != 0) s += (s.Length < 9 ? string.Empty : ", ") + "wood = " + _wood;
-		if (this._food != 0) s += (s.Length < 9 ? string.Empty : ", ") + "food = " + _food;
-		if (this._amber != 0) s += (s.Length < 9 ? string.Empty : ", ") + "amber = " + _amber;
-		if (this._ore != 0) s += (s.Length < 9 ? string.Empty : ", ") + "ore = " + _ore;
-		if (this._items.Count > 0) s += (s.Length < 9 ? string.Empty : ", ") + "items: " + _items.Count;
+		if (cri != 0) s += (s.Length <= 9 ? string.Empty : ", ") + "cri = " + cri;
+		if (this._wood != 0) s += (s.Length <= 9 ? string.Empty : ", ") + "wood = " + _wood;
+		if (this._food != 0) s += (s.Length <= 9 ? string.Empty : ", ") + "food = " + _food;
+		if (this._amber != 0) s += (s.Length <= 9 ? string.Empty : ", ") + "amber = " + _amber;
+		if (this._ore != 0) s += (s.Length <= 9 ? string.Empty : ", ") + "ore = " + _ore;
+		if (this._items.Count > 0) s += (s.Length <= 9 ? string.Empty : ", ") + "items: " + _items.Count;
 		s += "]";
 		
 		return s;
@@ -657,11 +662,11 @@ public class GameRes {
 				try {
 					ic.FromGJCode(e_s);
 				} catch (System.Exception item_ex) {
+					// An item that fails to parse is logged and left out.
 					Debug.LogError("Error parsing " + s_inp + ", s_i = " + e_s + "\n" + item_ex);
+					continue;
 				}
-				// If an item fails to parse, it is still added in whatever state it reached, and
-				// the error is logged.
-				items.Add(ic);
+				_items.Add(ic);
 			}
 			if (ss.Length > 1) ParseItemsBonusFromString(ss[1], _item_bonus);
 			else if (ss_set.Length > 1) ParseItemsBonusFromString(ss_set[1], _item_bonus, true);

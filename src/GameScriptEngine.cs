@@ -152,6 +152,8 @@ public partial class GameScript
 	{
 		active = false;
 		state = 0;
+		// A script queued again later starts from its first item.
+		pos = 0;
 		// -1 means no item-use quest check is pending. Any other value is passed as the objective
 		// argument when the script ends.
 		if (check_item_use_after_end != -1)
@@ -366,7 +368,11 @@ public partial class GameScript
 			|| cur_state == STATE_WAITING_FADE
 			|| cur_state == STATE_WAITING_TEXT_ID
 			|| cur_state == STATE_WAITING_FAIRY
-			|| cur_state == STATE_WAITING_OPEN_UNCHARM)
+			|| cur_state == STATE_WAITING_OPEN_UNCHARM
+			|| cur_state == STATE_WAITING_CO_HINT
+			|| cur_state == STATE_WAITING_BUILD_1
+			|| cur_state == STATE_WAITING_BUILD_2
+			|| cur_state == STATE_WAITING_BUILD_FINISH)
 		{
 			return;
 		}
@@ -401,9 +407,10 @@ public partial class GameScript
 		s = s.Replace("\n\n", "\n");
 		s = s.Replace("\t", " ");
 		s = s.Replace("&quot;", "\"");
-		// Both replacements turn non-breaking or odd space characters into plain spaces, so the
-		// space collapse below also removes them.
-		s = s.Replace(Convert.ToChar(49824).ToString(), " ");
+		// Both replacements turn a non-breaking space, as its two UTF-8 bytes (0xC2 0xA0, read
+		// one by one) or as one character, into a plain space, so the space collapse below also
+		// removes them.
+		s = s.Replace(Convert.ToChar(0xC2).ToString() + Convert.ToChar(160), " ");
 		s = s.Replace(Convert.ToChar(160).ToString(), " ");
 		// A single Replace pass leaves runs of three or more spaces partly collapsed, so it
 		// repeats until no double space remains.
@@ -678,9 +685,15 @@ public class GameScriptEngine
 			else
 			{
 				id = int.Parse(pos_pair[0]);
-				// GetScriptByID returns null for an unknown id, and the next line calls a method
-				// on the result. int.Parse also throws on non-numeric text.
+				// A script id that the game data no longer holds is logged and skipped. int.Parse
+				// throws on non-numeric text.
 				scr = GetScriptByID(id);
+				if (scr == null)
+				{
+					UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode: no script id = ", (object)id));
+					index += 1;
+					continue;
+				}
 				scr.SetPosAfterLoad(int.Parse(pos_pair[1]));
 				GameScriptEngine.running.Add(scr);
 			}
@@ -827,12 +840,12 @@ public class GameScriptEngine
 	{
 		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", (object)script));
 		script.OnTerminate();
-		// After removal, the new head of the queue starts from position 0 through the
-		// parameterless OnExecute.
+		// After removal, the new head of the queue starts at its pos: 0, or the checkpoint of a
+		// script restored from a save.
 		GameScriptEngine.running.Remove(script);
 		if (GameScriptEngine.running.Count > 0)
 		{
-			GameScriptEngine.running[0].OnExecute();
+			GameScriptEngine.running[0].OnExecute(GameScriptEngine.running[0].pos);
 		}
 	}
 

@@ -1669,8 +1669,6 @@ public class PlayerMap
         Debug.Log("ChangeCO " + from_id  + " -> " + new_id + " (build_step = " + new_build_phase + "). Total " + c_list.Count + " objects.");
         foreach (CityObject c_obj in c_list)
         {
-            RemoveObject(c_obj);
-            
             CityObjectData cod = MainGame.game_data.GetCOD(new_id);
 
             if (cod == null)
@@ -1678,6 +1676,8 @@ public class PlayerMap
                 Debug.LogError("ChangeCO error! No object with new_id = " + new_id + " found in game balance!");
                 continue;
             }
+            
+            RemoveObject(c_obj);
             
             CityObject new_obj = PlaceBuilding(cod, new Vector3(c_obj.x, c_obj.y, c_obj.rotation), true, new_build_phase);
         }

@@ -181,15 +181,16 @@ public partial class PlayerQuests
 	}
 
 	/// <summary>
-	/// Returns true for any quest still held in the active list, whatever its progress.
+	/// True for a quest already done, or one still held whose objectives are all met (a quest
+	/// completed by hand waits in the list until then).
 	/// </summary>
 	public virtual bool  IsQuestComplete ( int quest_id ){
 		foreach (var q in quests) {
 			if (q.description.id == quest_id) {
-				return true;
+				return q.is_finished;
 			}
 		}
-		return false;
+		return quest_done.Contains (quest_id);
 	}
 
 	/// <summary>

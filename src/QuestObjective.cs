@@ -126,6 +126,7 @@ public class QuestObjective{
 			type == ACT_FINISH_BUILD ||
 			type == ACT_REMOVE_JUNK ||
 			type == ACT_SUPPLY_BUSINESS ||
+			type == ACT_COLLECT_COMMUNITY ||
 			type == ACT_UNCHARM ||
 			type == ACT_TEND_CO ||
 			type == ACT_USE_ITEM ||

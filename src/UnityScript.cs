@@ -187,6 +187,12 @@ public class CityExpansionData
             while (coutn > 0)
             {
                 GJIsoObjectPlaced gen = GenerateJunk();
+                // A roll past the weights, or an unknown id, places no piece this time.
+                if (gen == null)
+                {
+                    coutn--;
+                    continue;
+                }
                 GJIsoObject temp_j = GJIsoEngine.GetGJIsoObject(gen.obj_id);
                 int temp_s = temp_j.size_x * temp_j.size_y;
                 if (size >= count_size + temp_s)

@@ -221,7 +221,8 @@ res = this.need_amount + " " + (i==null?string.Empty:GJL.L(i.name));
 			if (resType == T_CRI) { return Mathf.Ceil(need_more*1);}
 			if (resType == T_ITEM) {
 var i = MainGame.game_data.GetItem(item_id);
-// Items are priced by their crystal buy cost.
+// Items are priced by their crystal buy cost; an item missing from the data has no price.
+if (i == null) { Debug.LogError("Game item ID = " + item_id + " not found during buy_need_price"); return 0; }
 return Mathf.Ceil(need_more*i.buy_res.cri);
 			}
 			return 0;
@@ -277,7 +278,9 @@ else if (resType == T_ITEM) { result = new GameRes(item_id, n);}
 	}
 
 	public override string ToString() {
-		return ToGameRes().ToString();
+		// Population and unset types have no GameRes, so they show their name and amount.
+		GameRes r = ToGameRes();
+		return r == null ? name + " = " + need_amount : r.ToString();
 	}
 
 	/// <summary>
