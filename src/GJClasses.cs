@@ -24,6 +24,12 @@ public class GJGUIScenesGroup {
 	}
 	public virtual void Remove(GJGUIScene item) {
 		items.Remove(item);
+		// Its planes leave the clipper with it, so a re-added scene registers them only once.
+		if (_clipping && planes != null) foreach (GJGUIElement a in item.elements){
+			if ((a == null) || (a.plane == null)) continue;
+			exclipping.RemovePlane(a.plane);
+			planes.Remove(a.plane);
+		}
 	}
 	public virtual void SetClipRect(Rect cliprect) {
 		_clipping = true;

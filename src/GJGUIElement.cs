@@ -289,10 +289,9 @@ public class GJGUIElement
 	public virtual float _GetAnimDiffDY() { return _anim_dy; }
 	public virtual void _SetAnimDiff( float dx, float dy ) 
 	{ 
-		// Animation offsets are stored already scaled, so GetX and GetY multiply them by the
-		// multiplier a second time.
-		_anim_dx = dx * GJGUIEngine.multiplier; 
-		_anim_dy = dy * GJGUIEngine.multiplier;
+		// Animation offsets are stored in design units; GetX and GetY scale them by the multiplier.
+		_anim_dx = dx; 
+		_anim_dy = dy;
 	}
 	public virtual void _SetAnimAlpha( float alpha ) 
 	{ 

@@ -266,6 +266,8 @@ public class GJGUIScene : ScriptableObject
 		// GetElementByName returns null for an unknown name, so this line requires the element to
 		// exist.
 		e.overload_texture = texture_name;
+		// The cached index is of the old texture, so the new one is looked up by name.
+		e.atlas_idx = -1;
 		UpdateSpriteForElement(e);
 	}
 	
@@ -281,8 +283,7 @@ public class GJGUIScene : ScriptableObject
 
 		e.overload_texture = texture_name;
 		e.overload_atlas = atlas;
-		// The index is looked up by the element name, not by texture_name.
-		e.atlas_idx = atlas.GetIndexByName (element_name);
+		e.atlas_idx = atlas.GetIndexByName (texture_name);
 
 		UpdateSpriteForElement(e);
 	}
@@ -531,8 +532,8 @@ public class GJGUIScene : ScriptableObject
 	// у сцены хранится только один такой слушатель - последний установленный
 	public virtual void AddAnimationEndListener(Boo.Lang.ICallable listener)
 	{
-		// Only one end listener is kept; a new call replaces the previous one, and it runs once
-		// and is then cleared.
+		// Only one end listener is kept; a new call replaces the previous one, and it is cleared
+		// when it runs.
 		on_anim_end_listener = listener;
 	}
 		
@@ -541,16 +542,19 @@ public class GJGUIScene : ScriptableObject
 		// если мы не сбросим playing в false - игра перебросит нас обратно в анимацию
 		_is_playing = false;
 		
-		if (on_anim_end_listener != null)
-		{
-			on_anim_end_listener.Call (new object[0]);
-			on_anim_end_listener = null;
-		}
-		
 		// ------------ после остановки проигрывания - сохраняем текущие смещения анимации у каждого объекта
+		// (before the listener, which may start the next animation)
 		foreach (GJGUIAnimationElement ae in cur_animation.objects)
 		{
 			ae.element._StoreAnimDiffs ();	
+		}
+		
+		if (on_anim_end_listener != null)
+		{
+			// Cleared before the call, so a listener that starts the next animation keeps its own.
+			Boo.Lang.ICallable listener = on_anim_end_listener;
+			on_anim_end_listener = null;
+			listener.Call (new object[0]);
 		}
 	}
 	
@@ -798,8 +802,8 @@ public class GJGUIScene : ScriptableObject
 				// delay has passed and above 1 after it ends.
 				float prm = (time_elapsed - ao.delay) / ao.time;
 
-				ao.element._SetAnimDiff (	GJTween.GetEasedParameter (ao.tween, ao.tween_param, ao.dx0, ao.dx, prm) / GJGUIEngine.multiplier,
-			                        		GJTween.GetEasedParameter (ao.tween, ao.tween_param, ao.dy0, ao.dy, prm) / GJGUIEngine.multiplier);
+				ao.element._SetAnimDiff (	GJTween.GetEasedParameter (ao.tween, ao.tween_param, ao.dx0, ao.dx, prm),
+			                        		GJTween.GetEasedParameter (ao.tween, ao.tween_param, ao.dy0, ao.dy, prm));
 
 				if (ao.alpha_fade == 1)
 				{
@@ -989,9 +993,8 @@ public class GJGUIScene : ScriptableObject
 		}
 
 		Rect bounds = GetBounds();
-		// Any camera already here is dropped without KillCamera; the zoom effects then create a
-		// new one.
-		camera = null;
+		// Any camera already here is killed; the zoom effects then create a new one.
+		KillCamera ();
 		
 		int fx = fx_id;
 		
@@ -1452,23 +1455,21 @@ public class GJGUIScene : ScriptableObject
 		if (!linked_scenes.Contains (scene))
 			linked_scenes.Add(scene);
 		
-		// Sets linked_to_scene on this scene to the scene passed in, the same scene that was just
-		// added to its own linked list.
-		linked_to_scene = scene;
+		// The linked scene learns its parent, so it unlinks itself when it is removed.
+		scene.linked_to_scene = this;
 	}
 	
 	
 	// !!! внимательно следить за кэшем !!!
 	public virtual void RemoveLinkedScenesFromScreen()
 	{
-		foreach (System.Object o in linked_scenes)
+		// Each removed scene unlinks itself, so a copy of the list is walked.
+		foreach (System.Object o in linked_scenes.ToArray ())
 		{
 			GJGUIScene s = (GJGUIScene) o;
 			
 			GJGUIEngine.RemoveScene (s);
 		}
-		// The list is replaced without calling _OnUnlinked, so the removed scenes keep their
-		// linked_to_scene value.
 		UnlinkAllScenes();
 	}
 	

@@ -141,8 +141,9 @@ public class GJReusableGameObjects
 			int obj_idx = col.ids.IndexOf( object_unique_id );
 			if( obj_idx != -1) {
 				
-				// The slot's id is left in place and is overwritten when the slot is next handed
-				// out.
+				// The slot's id is cleared, so a later Destroy of the same id finds the slot it
+				// was handed out again.
+				col.ids[obj_idx] = -1;
 				col.free_idxs.Push( obj_idx );
 				
 				

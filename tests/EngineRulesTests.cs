@@ -98,3 +98,84 @@ public class MapChainTests
 		Assert.Equal(new[] { walker, castle, house }, chain);
 	}
 }
+
+// GUI scenes as the windows use them: animation offsets, sprites changed by name, linked scenes,
+// and the pool of sprite objects that scenes hand back and take again.
+public class GuiSceneTests
+{
+	static GJGUIScene SceneOf(params GJGUIElement[] elements)
+	{
+		var scene = GJGUIScene.Create("test");
+		scene.elements.AddRange(elements);
+		scene.OnEnable();
+		return scene;
+	}
+
+	static GJGUIAnimation Slide(int id) =>
+		new GJGUIAnimation { objects = { new GJGUIAnimationElement { element_id = id, dx = 40, time = 0.2f } } };
+
+	[Fact]
+	public void OffsetsAreScaledOnceAndAChainedAnimationKeepsWhereTheFirstEnded()
+	{
+		var a = new GJGUIElement { id = 1 };
+		var b = new GJGUIElement { id = 2 };
+		var scene = SceneOf(a, b);
+		GJGUIEngine.multiplier = 2;
+		try { scene.SetCustomOffset(10, 0); Assert.Equal(20f, a.x); }
+		finally { GJGUIEngine.multiplier = 1; }
+		scene.SetCustomOffset(0, 0);
+		int ended = 0;
+		scene.PlayAnimation(Slide(1));
+		scene.AddAnimationEndListener(new CallableAction(delegate {
+			scene.PlayAnimation(Slide(2));
+			scene.AddAnimationEndListener(new CallableAction(delegate { ended++; }));
+		}));
+		for (int i = 0; i < 2; i++) { System.Threading.Thread.Sleep(300); scene.Update(); }
+		Assert.Equal(new[] { 40f, 40f }, new[] { a.x, b.x });
+		Assert.Equal(1, ended);
+	}
+
+	[Fact]
+	public void AChangedTextureShowsTheNamedSpriteAlsoAfterAnotherWasShown()
+	{
+		var atlas = new exAtlas();
+		atlas.elements = new[] { new exAtlas.Element { name = "test_icon_a" }, new exAtlas.Element { name = "test_icon_b" } };
+		GJGUIEngine.atlas_dict.LoadAtlas(atlas);
+		// The element is named after its first sprite, as elements often are.
+		var e = new GJGUIElement { name = "test_icon_a", texture = new Texture2D(8, 8) { name = "test_icon_a" } };
+		e.spr = new GameObject("icon").AddComponent<exSprite>();
+		var scene = SceneOf(e);
+		scene.ChangeTextureOfElement("test_icon_a", atlas, "test_icon_b");
+		Assert.Equal(1, e.spr.index);
+		scene.ChangeTextureOfElement("test_icon_a", "test_icon_a");
+		Assert.Equal(0, e.spr.index);
+	}
+
+	[Fact]
+	public void ARemovedLinkedSceneNoLongerMovesWithItsWindow()
+	{
+		var window = SceneOf(new GJGUIElement { texture = new Texture2D(8, 8) { name = "test_back" } });
+		var item = SceneOf();
+		window.LinkScene(item);
+		GJGUIEngine.RemoveScene(item);
+		window.AnimateFX(GJGUIScene.FX_APPEAR_FROM_TOP, 1f, null, false, null);
+		Assert.Equal(0f, item.y);
+	}
+
+	[Fact]
+	public void AnObjectFreedAgainUnderAReusedIdIsHiddenAndHandedOutOnce()
+	{
+		var prefab = new GameObject("test_pooled");
+		prefab.AddComponent<exSprite>();
+		GameObject Take(int id) => GJReusableGameObjects.Instantiate(prefab, Vector3.zero, Vector3.zero, id);
+		var first = Take(990001);
+		var second = Take(990002);
+		GJReusableGameObjects.Destroy(first, 990001);
+		GJReusableGameObjects.Destroy(second, 990002);
+		// The first id gets the second's object back, and is freed again.
+		var again = Take(990001);
+		GJReusableGameObjects.Destroy(again, 990001);
+		Assert.False(again.renderer.enabled);
+		Assert.NotSame(Take(990003), Take(990004));
+	}
+}
