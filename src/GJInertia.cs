@@ -225,10 +225,9 @@ public class GJInertia : object {
 	
 	private void CalculateSpanSign() {
 		if (this._quant == 0) return;
-		int floor = (int)(UnityEngine.Mathf.Floor(this._pos / this._quant) * this._quant);
-		int ceil = (int)(UnityEngine.Mathf.Ceil(this._pos / this._quant) * this._quant);
+		float floor = UnityEngine.Mathf.Floor(this._pos / this._quant) * this._quant;
+		float ceil = UnityEngine.Mathf.Ceil(this._pos / this._quant) * this._quant;
 		// Direction toward the nearer step: 1 toward ceil and -1 toward floor; ties go to ceil.
-		// floor and ceil are truncated to int.
 		this.span_sign = UnityEngine.Mathf.Abs(this._pos - floor) >= UnityEngine.Mathf.Abs(ceil - this._pos) ? 1 : -1;
 		if (floor == ceil) this.span_sign = 0;
 	}

@@ -287,6 +287,8 @@ public class GJIsoCityObject : GJGameObject
 		if (this.bubble_go != null) {
 			UnityEngine.Object.Destroy(this.bubble_go);
 		}
+		GJIsoCityObject.bubbled_objects.Remove(this);
+		GJIsoCityObject.texted_objects.Remove(this);
 		this.KillParticleEffects();
 		((GJGameEngine)MainGame.me).RemoveObject(this);
 		GJIsoEngine.RemoveObjOnScene(this);
@@ -404,8 +406,8 @@ public class GJIsoCityObject : GJGameObject
 		int i = 0;
 		foreach (GJIsoObjectLayer layer in this.anim.anim_link.layers) {
 			// Random.Range with int arguments excludes the upper bound, so the start frame lies in
-			// 0..Count-2 and the last index is never picked.
-			this.anim.layer_frame[i] = ((layer.random_start) ? (UnityEngine.Random.Range(0, (this.anim.layer_frame.Count - 1))) : (0));
+			// 0..Count-2 of the layer's frames and the last index is never picked.
+			this.anim.layer_frame[i] = ((layer.random_start) ? (UnityEngine.Random.Range(0, (layer.frames.Count - 1))) : (0));
 			i ++;
 		}
 		return;
@@ -570,9 +572,9 @@ public class GJIsoCityObject : GJGameObject
 			GJIsoCityObject.texted_objects.Remove(this);
 		} else {
 			this.text_go.renderer.enabled = true;
-			// Add does not check for duplicates, so repeated non-empty texts put the object into
-			// texted_objects more than once.
-			GJIsoCityObject.texted_objects.Add(this);
+			if (!GJIsoCityObject.texted_objects.Contains(this)) {
+				GJIsoCityObject.texted_objects.Add(this);
+			}
 			this.text_spr.text = txt;
 		}
 		return;
@@ -615,9 +617,9 @@ public class GJIsoCityObject : GJGameObject
 				} else {
 					this.bubble_go.renderer.enabled = this.bubble_enabled_vis;
 				}
-				// Add does not check for duplicates, so an object may be listed more than once in
-				// bubbled_objects.
-				GJIsoCityObject.bubbled_objects.Add(this);
+				if (!GJIsoCityObject.bubbled_objects.Contains(this)) {
+					GJIsoCityObject.bubbled_objects.Add(this);
+				}
 			}
 		}
 		this._bubble_spr_name = spr_name;
@@ -913,8 +915,8 @@ public class GJIsoCityObject : GJGameObject
 				continue;
 			}
 			// Ordinary effects are created only while particle effects are enabled on the object;
-			// phase effects ignore that flag.
-			if (!(fx_tend_phase || fx_trans_phase || co._particle_fx_enabled)) {
+			// phase effects ignore that flag, and so do the static forms that pass no object.
+			if (!(fx_tend_phase || fx_trans_phase || co == null || co._particle_fx_enabled)) {
 				continue;
 			}
 			GJParticleEffect new_fx = new GJParticleEffect(fx, new Vector3((float)(coords.x + current_rt.offset_x), (float)(coords.y - current_rt.offset_y), (float)coords.z));
@@ -1046,11 +1048,11 @@ public class GJIsoCityObject : GJGameObject
 		int fx_kind = this.playing_fx;
 		if ((fx_kind == GJIsoCityObject.FX_CLICK_BOUNCE)) {
 			// After 0.2 s the bounce ends and the object returns to the brightened tending tint.
-			// The tint just below still runs once more in that same frame.
 			if ((ticks > GJIsoCityObject.CLICK_BOUNCE_TIME_SECS)) {
 				this.playing_fx = 0;
 				this.tint = UnityEngine.Color.white;
 				this.SetTendingMode(true);
+				return;
 			}
 			float f = ticks / GJIsoCityObject.CLICK_BOUNCE_TIME_SECS;
 			// Tint rises above 1 to brighten the sprites; at f=0 the value is about 1.25, peaking

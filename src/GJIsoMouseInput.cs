@@ -278,11 +278,11 @@ public class GJIsoMouseInput : GJMouseInput
 	{
 		GJIsoEngine.OnChangedCameraZoom(dz);
 		GameGUI.OnChangedCameraZoom(dz);
-		// This clamps against the limits held before this zoom. Those limits are recomputed last.
+		// The limits follow the new zoom before the camera is clamped against them.
+		CalculateMapDragLimits();
 		DoDragMainScene(0, 0, false);
 		BuildGrid.OnCameraZoomChanged();
 		BonusGrid.OnCameraZoomChanged();
-		CalculateMapDragLimits();
 	}
 
 	public override void ZoomIn()
@@ -320,8 +320,9 @@ public class GJIsoMouseInput : GJMouseInput
 		float goal_y = GJTween.GetEasedParameter(GJTween.TWEEN_EASE_OUT, 1.6f, camera_auto_move_orig.y, camera_auto_move_dest.y, p);
 		float dcx = goal_x - pos.x;
 		float dcy = goal_y - pos.y;
-		// The deltas are negated because DoDragMainScene subtracts them.
-		DoDragMainScene(-dcx, -dcy, false);
+		// The deltas are negated because DoDragMainScene subtracts them, and divided by the zoom
+		// that it multiplies them by.
+		DoDragMainScene(-dcx / GJIsoEngine.GetZoomFactor(), -dcy / GJIsoEngine.GetZoomFactor(), false);
 		if (!(p < 1))
 		{
 			// The flag is cleared before the listener runs, so the listener can start another

@@ -76,6 +76,7 @@ public class GJIsoObjectFrame
 		frame._texture_path = _texture_path;
 		frame.alpha_end = alpha_end;
 		frame.alpha_start = alpha_start;
+		frame.cycles = cycles;
 		frame.cur_anim_percent = cur_anim_percent;
 		frame.spr_atlas = spr_atlas;
 		frame.spr_index = spr_index;

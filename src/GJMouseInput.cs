@@ -58,7 +58,8 @@ public class GJMouseInput  : MonoBehaviour
 		if(Input.touchCount == 0)
 			was_clicked_3_fingers = false;
 
-         if (Input.touchCount == 0) {
+         // Fire2 held is the desktop pinch, which keeps its state as two touches would.
+         if (Input.touchCount == 0 && !Input.GetButton("Fire2")) {
             last_touch_dist = 0;
             pinch_start_dist = 0;
             pinch_started = false;
@@ -185,6 +186,7 @@ public class GJMouseInput  : MonoBehaviour
                       mouse_moved = false;
                    }
                    
+                   // A pinch held with Fire2 carries on while Fire1 is up.
                    if (!Input.GetButton("Fire2"))
                    {
                        last_touch_dist = 0;  
@@ -192,7 +194,6 @@ public class GJMouseInput  : MonoBehaviour
                    }
                    
                    is_mouse_down = false;
-                   pinch_started = false;
                }
             }
             else

@@ -75,6 +75,27 @@ public class AnimationStepTests
 		Assert.True(once.IsReachedEnd());
 		Assert.Equal(0, loop.layer_frame[0]);
 	}
+
+	class RandomStart : GJIsoCityObject
+	{
+		public List<int> Start(GJIsoObjectAnimation a) { anim.Init(a); ResetAnimation(); return anim.layer_frame; }
+	}
+
+	[Fact]
+	public void ACopiedFrameKeepsItsCyclesAndARandomStartStaysInItsLayer()
+	{
+		Assert.Equal(3, new GJIsoObjectFrame { cycles = 3 }.Clone().cycles);
+		// Three layers of one frame each: a layer can only start on its one frame.
+		var a = new GJIsoObjectAnimation();
+		for (int i = 0; i < 3; i++)
+		{
+			var layer = new GJIsoObjectLayer { random_start = true };
+			layer.frames.Add(new GJIsoObjectFrame());
+			a.layers.Add(layer);
+		}
+		var co = new RandomStart();
+		for (int n = 0; n < 20; n++) Assert.Equal(new[] { 0, 0, 0 }, co.Start(a));
+	}
 }
 
 // The chain of map objects that taps and drawing go through, as walkers relink it in place.
@@ -96,5 +117,84 @@ public class MapChainTests
 		var chain = new List<GJIsoCityObject>();
 		for (var co = map.first; co != null; co = co._next) chain.Add(co);
 		Assert.Equal(new[] { walker, castle, house }, chain);
+	}
+}
+
+// The map's view: the camera gliding to a point, the desktop pinch, and what is drawn over the
+// map objects (their bubbles, which follow the zoom, and their effects).
+public class MapViewTests
+{
+	class Glide : GJIsoMouseInput
+	{
+		public void Step() => ProcessCameraAutoMove();
+	}
+
+	class Pinch : GJMouseInput
+	{
+		public int started, changed;
+		protected override void OnPinchStarted() => started++;
+		protected override void OnPinchDistanceChanged(float dist) => changed++;
+	}
+
+	[Fact]
+	public void TheCameraGlidesToItsPointAtAnyZoom()
+	{
+		Camera.main = new GameObject("camera").AddComponent<Camera>();
+		GJIsoMouseInput.InitMaxCoord(-5000, 5000, -5000, 5000);
+		GJIsoEngine.SetZoomFactorNoCheck(1.25f);
+		var input = new GameObject("input").AddComponent<Glide>();
+		GJIsoMouseInput.CameraAutoMove(100, -60);
+		GJCommon.ticks_in_seconds += 2;
+		input.Step();
+		GJIsoEngine.SetZoomFactorNoCheck(1);
+		Assert.Equal(new Vector2(100, -60), GJScreenCore.GetMainCameraXY());
+	}
+
+	[Fact]
+	public void ADesktopPinchStartsOnceAndThenFollowsTheCursor()
+	{
+		var pinch = new GameObject("pinch").AddComponent<Pinch>();
+		// The middle button marks the first point, the right button held pinches to the cursor.
+		Input.SetMousePosition(new Vector3(100, 100, 0));
+		Input.SetButton("Fire3", true);
+		pinch.Update();
+		Input.SetButton("Fire3", false);
+		Input.SetButton("Fire2", true);
+		foreach (float x in new[] { 200f, 250f, 300f })
+		{
+			Input.SetMousePosition(new Vector3(x, 100, 0));
+			pinch.Update();
+		}
+		Input.SetButton("Fire2", false);
+		Assert.Equal(1, pinch.started);
+		Assert.Equal(2, pinch.changed);
+	}
+
+	[Fact]
+	public void AnObjectIsListedOnceForItsBubbleAndNoMoreOnceKilled()
+	{
+		// KillMe reports to the game; the bubble's text is made from the bonus text prefab.
+		new GameObject("game").AddComponent<MainGame>();
+		MainGame.prefs ??= new GamePreferences();
+		MainGame.atlas_fonts ??= new exAtlas();
+		GJIsoEngine.bubble_prefab = new GameObject("bubble");
+		GJIsoEngine.bubble_prefab.AddComponent<exSprite>();
+		var co = new GJIsoCityObject();
+		co.SetBubble("coins");
+		co.SetBubble("wood");
+		Assert.Single(GJIsoCityObject.bubbled_objects, o => o == co);
+		co.KillMe();
+		MainGame.me = null;
+		Assert.DoesNotContain(co, GJIsoCityObject.bubbled_objects);
+	}
+
+	[Fact]
+	public void AnEffectMadeWithoutItsObjectIsCreated()
+	{
+		var rt = new GJIsoObjectRotation();
+		rt.particle_fx.Add(new GJParticleEffectDescription { name = "Fairy Particle" });
+		var fxs = new List<GJParticleEffect>();
+		GJIsoCityObject.InstantiateParticleEffects(rt, fxs, Vector3.zero);
+		Assert.Single(fxs);
 	}
 }

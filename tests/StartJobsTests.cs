@@ -22,13 +22,17 @@ public class StartJobsTests
 	[Fact]
 	public void DraggingMovesTheMapAndTheWheelZooms()
 	{
-		var run = HostRun.Start("wait 14\nscreen\ndrag 600 300 500 250\nwait 2\nscreen\nwheel 1\nwait 2\nscreen\nwheel -1\nwheel -1\nwait 2\nscreen\nquit\n");
+		// Last, zooming out at the map's right edge keeps the view inside the map: a drag to the edge
+		// then moves nothing.
+		var run = HostRun.Start("wait 14\nscreen\ndrag 600 300 500 250\nwait 2\nscreen\nwheel 1\nwait 2\nscreen\nwheel -1\nwheel -1\nwait 2\nscreen\n"
+			+ "drag 900 400 100 400\nwait 1\nwheel -1\nwait 2\nscreen\ndrag 900 400 100 400\nwait 2\nscreen\nquit\n");
 		var screens = Shown.Screens(run.Output);
 		Shown Castle(int i) => screens[i].Single(s => s.Name == "Level_1b_castle");
 		float Span(int i) => Math.Abs(screens[i].Single(s => s.Name == "house_small").X - Castle(i).X);
 		Assert.True(Castle(1).X < Castle(0).X - 50 && Castle(1).Y < Castle(0).Y - 25);
 		Assert.True(Span(2) > Span(1));
 		Assert.True(Span(3) < Span(2));
+		Assert.Equal(Castle(4), Castle(5));
 	}
 
 	[Fact]
