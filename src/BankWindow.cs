@@ -275,14 +275,17 @@ void ClosePressed (  ) {
   
 	protected override void CloseDone ()
 	{
+	  // Every way out ends here (the close button before the prices are in, a tap outside), not
+	  // only ClosePressed. Only while the scene is there: a later call may follow a new bank.
+	  if (scene != null) visible = false;
 	  base.CloseDone();
 	  GameGUI.HideTutorialArrowGUI("bank_special_offer");
   }
 
 	/// <summary>
 	/// Fills the price list: crystal packs on the left, gold packs on the right (only when gold is
-	/// sold), the x3 markers of a live preset, and the free-crystals offer. Closing now goes
-	/// through ClosePressed, which clears visible for the preset timers.
+	/// sold), the x3 markers of a live preset, and the free-crystals offer. The close button goes
+	/// through ClosePressed; CloseDone clears visible for the preset timers on every way out.
 	/// </summary>
 	public virtual void DrawBank () {
 		SetLoadingState(false);

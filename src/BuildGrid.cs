@@ -59,6 +59,9 @@ public class BuildGrid : MonoBehaviour
 	[NonSerialized]
 	private static bool visible = false;
 	
+	[NonSerialized]
+	private static Texture2D map_texture;
+	
 	
 	/// <summary>
 	/// Skipped while hidden, so a grid change made while hidden is not drawn until the next call
@@ -69,8 +72,10 @@ public class BuildGrid : MonoBehaviour
 		if( !visible )
 			return;
 		
-		// One Alpha8 texel per map cell with point filtering, so cells keep hard edges.
-		Texture2D texture = new Texture2D( PlayerMap.MAP_SIZE, PlayerMap.MAP_SIZE, TextureFormat.Alpha8, false );
+		// One Alpha8 texel per map cell with point filtering, so cells keep hard edges. The texture
+		// of the previous change is destroyed, or every change would leave one behind.
+		if( map_texture != null ) Destroy( map_texture );
+		Texture2D texture = map_texture = new Texture2D( PlayerMap.MAP_SIZE, PlayerMap.MAP_SIZE, TextureFormat.Alpha8, false );
 		texture.filterMode = FilterMode.Point;
 		Color c = new Color( 0, 0, 0, 0 );
 		Color[] clrs = new Color[ PlayerMap.MAP_SIZE * PlayerMap.MAP_SIZE ];

@@ -491,8 +491,8 @@ public partial class CraftWindow : BigDialog
 		if (mouse_down_items)
 		{
 			// Below the move threshold the press still counts as a click, and the list does not
-			// scroll.
-			if (offset.magnitude >= GJMouseInput.MOVE_TRESHOLD) was_dragged = true;
+			// scroll. The finger's own move is measured, without the scroll held in offset.
+			if (new Vector2(offset.x, offset.y - pos.pos).magnitude >= GJMouseInput.MOVE_TRESHOLD) was_dragged = true;
 			if (!was_dragged) return;
 			ScrollPane((int)offset.y);
 			pos.pos = offset.y;

@@ -41,9 +41,9 @@ public class ExitApplicationDialog {
 			return;
 		
 		shown = true;
-		// Whether the HUD was visible is kept here, yet OnCloseDone shows the HUD again in every
-		// case.
-		hud_was_visible = GameGUI.hud_visible;
+		// OnCloseDone shows the HUD again only if it was visible, or if a window hid it: SetModal
+		// below closes that window without bringing the HUD back.
+		hud_was_visible = GameGUI.hud_visible || GJGUIEngine.IsModal();
 		GameGUI.HideHUD();
 				
 		scene = GJGUIEngine.DrawScene("delete_co_dlg",0f, 0f, 1f);
@@ -101,7 +101,8 @@ public class ExitApplicationDialog {
 		
 		GJGameEngine.is_enabled = true;
 		
-		GameGUI.ShowHUD();
+		if(hud_was_visible)
+			GameGUI.ShowHUD();
 		
 	}//OnCloseDone
 	

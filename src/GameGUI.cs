@@ -76,6 +76,8 @@ public class GameGUI : System.Object
 	[NonSerialized]
 	static private  bool special_offer_shown  = false;
 	[NonSerialized]
+	static private  bool special_offer_timer_on  = false;
+	[NonSerialized]
 	static private  Vector3 pos_shop  = Vector3.zero;
 	[NonSerialized]
 	static private  GameObject cinematic_top_go ;
@@ -649,7 +651,7 @@ public class GameGUI : System.Object
 	{
 		GJGUIEngine.DrawScene( "move_menu", 0, 0, 1 );
 		GameGUI.obj_move_s = GJGUIEngine.GetSceneByName( "move_menu" );
-		GameGUI.scene_main.PlayAnimationByName( "hide" );
+		GameGUI.HideHUD();
 		GameGUI.obj_move_s.PlayAnimationByName( "appear" );
 		GameGUI.obj_move_s.GetElementByName( "inv" ).visible = false;
 		GameGUI.obj_move_s.GetElementByName( "close" ).visible = false;
@@ -1246,7 +1248,12 @@ public class GameGUI : System.Object
 		
 		bool show = true;
 
-		((GJGameEngine)(MainGame.me)).AddTimer( 10, null, new CompilerGenerated.Callable( GameGUI.UpdateSpecialOfferVisibility ) );
+		// One timer at a time: ShowHUD calls this too, and each call would start another chain.
+		if( !GameGUI.special_offer_timer_on )
+		{
+			GameGUI.special_offer_timer_on = true;
+			((GJGameEngine)(MainGame.me)).AddTimer( 10, null, new CompilerGenerated.Callable( delegate { GameGUI.special_offer_timer_on = false; GameGUI.UpdateSpecialOfferVisibility(); } ) );
+		}
 
 		if( MainGame.game_data.offers == null || MainGame.game_data.offers.Count == 0) { GameGUI.ShowSpecialOffer( false , null ); return; }
 

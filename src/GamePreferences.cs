@@ -125,7 +125,7 @@ public class GamePreferences
 		}
 		else if (!(GJScreenCore.GetDialonalSize() > 6))
 		{
-			if (GJScreenCore.height <= 600)
+			if (GJScreenCore.height < 1000)
 			{
 				Init_iPhone4();
 			}

@@ -245,8 +245,8 @@ public class QuestBar
 		
 		if ( mouse_down ) {	
 			// A move only counts as a drag past the threshold; below it the press still counts as
-			// a tap.
-			if ( diff.magnitude >= GJMouseInput.MOVE_TRESHOLD ) was_dragged = true;
+			// a tap. The finger's own move is measured, without the scroll held in diff.
+			if ( new Vector2( diff.x, diff.y - ypos.pos ).magnitude >= GJMouseInput.MOVE_TRESHOLD ) was_dragged = true;
 			
 			if ( !was_dragged ) return;
 			

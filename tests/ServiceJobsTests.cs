@@ -113,6 +113,20 @@ public class ServiceJobsTests
 		Assert.Equal(1.5f, vers.assets["gfx"]);
 		Assert.Equal(last, AssetsVer.LAST_BUILD_VERSION);
 	}
+
+	class OfferTimers : MainGame { public int Count => timers_finished.Count; }
+
+	[Fact]
+	public void ShowingTheHudAgainKeepsASingleOfferCheckTimer()
+	{
+		MainGame.game_data ??= Resources.Load("GameBalanceData") as GameData;
+		var game = new GameObject("game").AddComponent<OfferTimers>();
+		MainGame.me = game;
+		GameGUI.hud_visible = true;
+		GameGUI.ShowHUD();
+		GameGUI.ShowHUD();
+		Assert.Equal(1, game.Count);
+	}
 }
 
 // Jobs whose stand-in answers depend on a setting of the server (an environment variable that

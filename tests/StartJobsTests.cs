@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 // The start: a new city with its HUD, moving around the map, leaving and coming back.
@@ -42,5 +43,23 @@ public class StartJobsTests
 		Assert.Contains(screen, s => s.Kind == "text" && s.Name == "310" && s.Y > 700);
 		Assert.Contains(screen, s => s.Name == "house_small" && s.X == 452 && s.Y == 354);
 		Assert.StartsWith("310}", second.Prefs["player_save"]);
+	}
+
+	// The device profile picked from the screen at the start: a phone of 720 pixels at 4.6 inches
+	// gets the phone layout, a tablet keeps the default one.
+	[Fact]
+	public void APhoneScreenGetsThePhoneLayoutAndATabletTheDefault()
+	{
+		int w = GJScreenCore.width, h = GJScreenCore.height;
+		try
+		{
+			(Screen.width, Screen.height, Screen.dpi) = (1280, 720, 320);
+			GJScreenCore.InitZoomScreenMode(1);
+			Assert.Equal("iPhone/", new GamePreferences().GUI_SCENES_PATH);
+			(Screen.width, Screen.height, Screen.dpi) = (1024, 768, 160);
+			GJScreenCore.InitZoomScreenMode(1);
+			Assert.Equal("", new GamePreferences().GUI_SCENES_PATH);
+		}
+		finally { (GJScreenCore.width, GJScreenCore.height) = (w, h); }
 	}
 }
