@@ -195,6 +195,10 @@ public BackgroundPicture (string picture_name) {
 	}
 	
 	public virtual void Destroy () {
+		// A backdrop already replaced or destroyed (its fade-out timer ending late) leaves the
+		// current one alone.
+		if (me != this)
+			return;
 		HideMaskot();
 		
 		pic.Destroy();

@@ -94,8 +94,9 @@ public class DynamicPicture{
 		Shader shader = Shader.Find(shader_name);
 		if(shader==null){
 			Debug.LogError("Shader '" + shader_name + "' not found!");
+			shader = Shader.Find(DEFAULT_SHADER);
 		}
-		// When Shader.Find fails, shader is null here and only the error above is logged.
+		// When Shader.Find fails, the error above is logged and the default shader is used.
 		Material mat = new Material(shader);
 		
 		mat.SetTexture("_MainTex", img);
@@ -251,16 +252,20 @@ public class DynamicPicture{
 	public virtual void Destroy(){
 		
 		// Unity destroys the object only at the end of the frame, so go can still be used below to
-		// unload textures and swap in the empty one.
+		// free its textures and material and swap in the empty one.
 		MonoBehaviour.Destroy(go);
 		active = false;
 		
 		if(go!=null && go.renderer!=null && go.renderer.material != null){
-			// Unloading errors are dropped so that the cleanup below still runs.
+			// Unloading errors are dropped so that the cleanup below still runs. Textures made from
+			// bytes are no assets: they are destroyed, not unloaded.
 			try{
-				Resources.UnloadAsset( go.renderer.material.mainTexture );
+				if(loaded_res == null)
+					MonoBehaviour.Destroy( go.renderer.material.mainTexture );
+				else
+					Resources.UnloadAsset( go.renderer.material.mainTexture );
 				if(second_texture != null)
-					Resources.UnloadAsset( second_texture );
+					MonoBehaviour.Destroy( second_texture );
 			}catch(Exception){
 				
 			}
@@ -271,6 +276,7 @@ public class DynamicPicture{
 				go.renderer.material.SetTexture("_MainTex2", empty_texture);
 				second_texture = null;
 			}
+			MonoBehaviour.Destroy( go.renderer.material );
 		}
 
 		go = null;

@@ -259,7 +259,7 @@ public class Birds : GJParticleSystem
             }
             if (nextFrame)
             {
-                int frame = (counter + particle.param1) % (FRAME_MAX - 1);
+                int frame = (counter + particle.param1) % (FRAME_MAX + 1);
                 particle.spr.SetSprite(particle.spr.atlas, sprite_indexes[particle.param2, frame], false);
             }
         }
@@ -402,7 +402,12 @@ public class Rain : GJParticleSystem
         {
             return;
         }
-        Destroy();
+        foreach (GJParticle particle in Rain.r.particles)
+        {
+            UnityEngine.Object.Destroy(particle.spr.gameObject);
+        }
+        Rain.r.particles.Clear();
+        systems.Remove(Rain.r);
     }
 
     private void CreateDrops()

@@ -150,12 +150,12 @@ public class Fairy {
 		if((pos&GameScriptItem.POS_H_LEFT)!=0)
 			fx=-GJGUIEngine.screen_width/2-50;
 		else if((pos&GameScriptItem.POS_H_RIGHT)!=0)
-			fx=GJGUIEngine.screen_width/2-50;
+			fx=GJGUIEngine.screen_width/2+50;
 			
 		if((pos&GameScriptItem.POS_V_TOP)!=0)
 			fy=-GJGUIEngine.screen_height/2-50;
 		else if((pos&GameScriptItem.POS_V_BOTTOM)!=0)
-			fy=GJGUIEngine.screen_height/2-50;
+			fy=GJGUIEngine.screen_height/2+50;
 			
 		new Fairy(fx, fy);
 	}

@@ -193,8 +193,8 @@ public class ProgressBar : object
 	}
 
 	/// <summary>
-	/// Removes this timer from bars while Update may be looping over that list, so the timer after
-	/// it is skipped for that frame.
+	/// Removes this timer from bars while Update may be looping over that list; Update loops from
+	/// the end, so no other timer is skipped for that frame.
 	/// </summary>
 	private void Destroy()
 	{
@@ -218,7 +218,7 @@ public class ProgressBar : object
 
 	public static void Update()
 	{
-		for (int i = 0; i < bars.Count; i++)
+		for (int i = bars.Count - 1; i >= 0; i--)
 		{
 			bars[i].OnUpdate();
 		}

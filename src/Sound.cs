@@ -13,7 +13,7 @@ public class Sound
     [System.NonSerialized]
 	public static int SND_CLOSE_DIALOG_DOWN = 2;
     [System.NonSerialized]
-	public static int SND_CLOSE_DIALOG = SND_CLOSE_DIALOG;
+	public static int SND_CLOSE_DIALOG = SND_CLOSE_DIALOG_DOWN;
     [System.NonSerialized]
 	public static int SND_SHOP_ITEM_CLICKED = 3;
     [System.NonSerialized]

@@ -98,3 +98,19 @@ public class MapChainTests
 		Assert.Equal(new[] { walker, castle, house }, chain);
 	}
 }
+
+// The pictures drawn from bytes (logos, preloader, mascot window): destroying one frees what it made.
+public class PictureTests
+{
+	[Fact]
+	public void ADestroyedPictureFreesTheTextureMadeFromItsBytes()
+	{
+		GJGUIScene.prefab ??= new GameObject("GUI prefab");
+		var pic = new DynamicPicture("Preloader/logo_gg", string.Empty, true, new Vector2(1024, 1024));
+		Texture tex = pic.material.mainTexture;
+		Assert.True(tex != null);
+		pic.Destroy();
+		EngineLoop.Frame();
+		Assert.True(tex == null);
+	}
+}
