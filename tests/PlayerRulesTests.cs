@@ -140,12 +140,18 @@ public class ScriptStepTests
 		public bool Active => active;
 	}
 
-	[Fact]
-	public void AScriptRunsUntilItWaitsAndGoesOnWhenTheEventComes()
+	// A player in the tutorial, on the shipped game data.
+	static void TutorialPlayer()
 	{
 		MainGame.game_data ??= Resources.Load("GameBalanceData") as GameData;
 		MainGame.player = new Player();
 		MainGame.player.tutorial_active = true;
+	}
+
+	[Fact]
+	public void AScriptRunsUntilItWaitsAndGoesOnWhenTheEventComes()
+	{
+		TutorialPlayer();
 		var script = new Script(
 			new GameScriptItem { command = GameScriptItem.CMD_END_TUTORIAL },
 			new GameScriptItem { command = GameScriptItem.CMD_WAIT, param_s = "tap" },
@@ -166,9 +172,7 @@ public class ScriptStepTests
 	[Fact]
 	public void AScriptWaitingForABuildStepWaitsForItsObject()
 	{
-		MainGame.game_data ??= Resources.Load("GameBalanceData") as GameData;
-		MainGame.player = new Player();
-		MainGame.player.tutorial_active = true;
+		TutorialPlayer();
 		var script = new Script(
 			new GameScriptItem { command = GameScriptItem.CMD_WAIT, param_s = "build_2", param_i = 300 },
 			new GameScriptItem { command = GameScriptItem.CMD_END_TUTORIAL });
@@ -184,9 +188,7 @@ public class ScriptStepTests
 	[Fact]
 	public void RestoredScriptsResumeAtTheirCheckpointsOneAfterAnother()
 	{
-		MainGame.game_data ??= Resources.Load("GameBalanceData") as GameData;
-		MainGame.player = new Player();
-		MainGame.player.tutorial_active = true;
+		TutorialPlayer();
 		var first = new Script(new GameScriptItem { command = GameScriptItem.CMD_WAIT, param_s = "tap" }) { id = 901 };
 		var second = new Script(
 			new GameScriptItem { command = GameScriptItem.CMD_END_TUTORIAL },
