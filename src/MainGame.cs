@@ -89,14 +89,14 @@ public partial class MainGame : GJGameEngine
 		Debug.Log("InitRoadMask");
 		foreach (int r_id in game_data.road_id)
 		{
-			GJIsoObject gJIsoObject = GJIsoEngine.GetGJIsoObject(r_id);
-			if (gJIsoObject == null)
+			GJIsoObject road = GJIsoEngine.GetGJIsoObject(r_id);
+			if (road == null)
 			{
 				Debug.LogWarning("InitRoadMask, c is null, r_id = " + r_id);
 			}
 			else
 			{
-				road_mask.FillRoadMask(gJIsoObject);
+				road_mask.FillRoadMask(road);
 			}
 		}
 	}
@@ -176,18 +176,18 @@ public partial class MainGame : GJGameEngine
 		PlatformSpecific.CreateInstanse();
 		StatEngine.me = new StatEngine();
 		prefs = new GamePreferences();
-		GameObject gameObject = GJex2D.CreateEx2DSprite("GUI Prefab");
-		gameObject.layer = 10;
-		exSprite exSprite = gameObject.GetComponent("exSprite") as exSprite;
-		exSprite.anchor = exPlane.Anchor.TopLeft;
-		exAtlas exAtlas = GJCommon.LoadAtlasResource("SpriteAtlases/" + prefs.GUI_ATLASES_PATH + prefs.MAIN_GUI_ATLAS_NAME);
-		if (exAtlas == null)
+		GameObject gui_prefab = GJex2D.CreateEx2DSprite("GUI Prefab");
+		gui_prefab.layer = 10;
+		exSprite gui_sprite = gui_prefab.GetComponent("exSprite") as exSprite;
+		gui_sprite.anchor = exPlane.Anchor.TopLeft;
+		exAtlas gui_atlas = GJCommon.LoadAtlasResource("SpriteAtlases/" + prefs.GUI_ATLASES_PATH + prefs.MAIN_GUI_ATLAS_NAME);
+		if (gui_atlas == null)
 		{
 			Debug.LogError("Error loading gui_atlas");
 		}
-		atlas_fonts = exAtlas;
-		exSprite.SetSprite(exAtlas, 0, false);
-		GJGUIEngine.Init(null, gameObject, GJScreenCore.width, GJScreenCore.height);
+		atlas_fonts = gui_atlas;
+		gui_sprite.SetSprite(gui_atlas, 0, false);
+		GJGUIEngine.Init(null, gui_prefab, GJScreenCore.width, GJScreenCore.height);
 		GJGUIEngine.multiplier = prefs.retina_factor;
 		InitCamerasSizes();
 		movable_items_camera = GameObject.Find("Movable Items Camera").camera;
@@ -333,11 +333,11 @@ public partial class MainGame : GJGameEngine
 
 	private void InitCamerasSizes()
 	{
-		foreach (Camera allCamera in Camera.allCameras)
+		foreach (Camera cam in Camera.allCameras)
 		{
 			// Orthographic size is half the screen height, so one world unit maps to one pixel.
 			// Example: a height of 640 gives a size of 320.
-			allCamera.orthographicSize = (float)GJScreenCore.height / 2f;
+			cam.orthographicSize = (float)GJScreenCore.height / 2f;
 		}
 		Camera camera = GameObject.Find("GUI Particles Camera (no retina scale)").camera;
 		// These two cameras are scaled by the retina factor, unlike the others.
@@ -462,21 +462,21 @@ public partial class MainGame : GJGameEngine
 			int co_type = building_object.co_type;
 			if (co_type == CityObject.T_FARM || co_type == CityObject.T_DECOR || co_type == CityObject.T_DUMMY)
 			{
-				GameRes gameRes = null;
+				GameRes cost = null;
 				if (IfGlobalStateIs(GSTATE_OBJ_BUILDING))
 				{
-					gameRes = building_object.data.shop_data.price;
+					cost = building_object.data.shop_data.price;
 					// The placement completes only inside the spend success callback, so a failed
 					// payment leaves the object in build mode.
-					player.SpendRes(gameRes, (OnSpendSuccess)delegate
+					player.SpendRes(cost, (OnSpendSuccess)delegate
 					{
 						OnFinishBuildSucceed();
 					});
 				}
 				else if (IfGlobalStateIs(GSTATE_INV_BUILDING))
 				{
-					gameRes = new GameRes(building_object.data.all_id + GameItem.ID_CITY_OBJECT, 1);
-					player.SpendRes(gameRes, (OnSpendSuccess)delegate
+					cost = new GameRes(building_object.data.all_id + GameItem.ID_CITY_OBJECT, 1);
+					player.SpendRes(cost, (OnSpendSuccess)delegate
 					{
 						OnFinishBuildSucceed();
 					});
@@ -487,7 +487,7 @@ public partial class MainGame : GJGameEngine
 				}
 				// The crystal cost is saved so OnFinishBuildSucceed can report it to the stats
 				// engine, and it is then reset to 0 to avoid counting it twice.
-				on_finish_build_cri_price = ((gameRes != null) ? gameRes.cri : 0);
+				on_finish_build_cri_price = ((cost != null) ? cost.cri : 0);
 			}
 			else
 			{
@@ -613,27 +613,27 @@ public partial class MainGame : GJGameEngine
 
 	private void DoCastleUpgradeAnimation()
 	{
-		float num = 0f;
+		float stage_time = 0f;
 		if (castle_fx_stage == 0)
 		{
-			num = CASTLE_FADE_DELAY_BEFORE;
+			stage_time = CASTLE_FADE_DELAY_BEFORE;
 		}
 		else if (castle_fx_stage == 1)
 		{
-			num = CASTLE_FADE_TIME;
+			stage_time = CASTLE_FADE_TIME;
 		}
 		else
 		{
-			num = CASTLE_FADE_DELAY_AFTER;
+			stage_time = CASTLE_FADE_DELAY_AFTER;
 		}
 		// Progress through the current castle stage as a fraction of its duration; at 1 or more
 		// the stage is over. Example: in stage 1 the duration is CASTLE_FADE_TIME = 0.5 s, so 0.2
 		// s after the stage starts the fraction is 0.4.
-		float num2 = (GJCommon.ticks_in_seconds - castle_fade_start_time) / num;
+		float stage_fraction = (GJCommon.ticks_in_seconds - castle_fade_start_time) / stage_time;
 		switch (castle_fx_stage)
 		{
 		case 0:
-			if (num2 >= 1f)
+			if (stage_fraction >= 1f)
 			{
 				castle_fx_stage++;
 				castle_fade_start_time = GJCommon.ticks_in_seconds;
@@ -641,7 +641,7 @@ public partial class MainGame : GJGameEngine
 			break;
 		case 1:
 		{
-			if (num2 >= 1f)
+			if (stage_fraction >= 1f)
 			{
 				// When the stage ends, alpha is forced to 1 so the castle ends fully visible even
 				// if a frame skipped past fraction 1.
@@ -654,10 +654,10 @@ public partial class MainGame : GJGameEngine
 			}
 			// The first half of stage 1 fades the old castle out, with alpha = 1 - 2 * fraction.
 			// Example: at fraction 0.25 the alpha is 0.5, and at 0.5 it reaches 0.
-			if (!(num2 >= 0.5f))
+			if (!(stage_fraction >= 0.5f))
 			{
 				Color color = castle_sprite.color;
-				color.a = 1f - num2 * 2f;
+				color.a = 1f - stage_fraction * 2f;
 				castle_sprite.color = color;
 				break;
 			}
@@ -670,20 +670,20 @@ public partial class MainGame : GJGameEngine
 				// moment it draws with no atlas at all.
 				castle_sprite.SetSprite(null, 0, false);
 				GJIsoEngine.GetSpritePackByName("isoobjs_1").UnloadSpriteAtlas("castle_" + castle_upgrade_from_level);
-				exAtlas exAtlas = GJIsoPack.InitSpriteAtlas("castle_" + castle_upgrade_to_level, GJIsoEngine.GetSpritePackByName("isoobjs_1"));
-				castle_sprite.SetSprite(exAtlas, 0, false);
+				exAtlas castle_atlas = GJIsoPack.InitSpriteAtlas("castle_" + castle_upgrade_to_level, GJIsoEngine.GetSpritePackByName("isoobjs_1"));
+				castle_sprite.SetSprite(castle_atlas, 0, false);
 			}
 			Color fadeColor = castle_sprite.color;
 			// The second half fades the new castle in, with alpha = 2 * (fraction - 0.5). Example:
 			// at fraction 0.75 the alpha is 0.5.
-			fadeColor.a = (num2 - 0.5f) * 2f;
+			fadeColor.a = (stage_fraction - 0.5f) * 2f;
 			castle_sprite.color = fadeColor;
 			break;
 		}
 		default:
 			// Stage 2 waits CASTLE_FADE_DELAY_AFTER before it hands control back. It shows the
 			// HUD, removes the effect object and turns the engine back on.
-			if (num2 < 1f)
+			if (stage_fraction < 1f)
 			{
 				break;
 			}
@@ -766,40 +766,40 @@ public partial class MainGame : GJGameEngine
 			{
 				CreateLocalNotification(GJL.L("NOTIF_TAX_READY_TXT"), GJL.L("NOTIF_TAX_READY_BTN"), player.GetSecondsToNextTax());
 			}
-			int num = 999999999;
-			int num2 = 999999999;
-			COProduct cOProduct = null;
-			ProductionOrder productionOrder = null;
-			foreach (COProduct item in player.GetCurrentMap().map_product)
+			int min_product_left = 999999999;
+			int min_craft_left = 999999999;
+			COProduct soonest_product = null;
+			ProductionOrder soonest_order = null;
+			foreach (COProduct product in player.GetCurrentMap().map_product)
 			{
-				if (item.is_craft)
+				if (product.is_craft)
 				{
 					// Among craft buildings, this finds the order that will finish soonest,
 					// counting only orders at least CRAFT_TIME_MIN_FOR_NOTIFY seconds (12 h) away.
 					// 999999999 stands for "none found".
-					if (item.is_build_ready && item.SomeOrderInProgress() && item.GetMinCraftLeftTimeProd() != null && item.GetMinCraftLeftTimeProd().GetProdLeftTime() < num2 && item.GetMinCraftLeftTimeProd().GetProdLeftTime() >= CRAFT_TIME_MIN_FOR_NOTIFY)
+					if (product.is_build_ready && product.SomeOrderInProgress() && product.GetMinCraftLeftTimeProd() != null && product.GetMinCraftLeftTimeProd().GetProdLeftTime() < min_craft_left && product.GetMinCraftLeftTimeProd().GetProdLeftTime() >= CRAFT_TIME_MIN_FOR_NOTIFY)
 					{
-						productionOrder = item.GetMinCraftLeftTimeProd();
-						num2 = productionOrder.GetProdLeftTime();
+						soonest_order = product.GetMinCraftLeftTimeProd();
+						min_craft_left = soonest_order.GetProdLeftTime();
 					}
 				}
-				else if (item.is_build_ready && item.product_in_progress && item.GetProductionLeftTime() < num)
+				else if (product.is_build_ready && product.product_in_progress && product.GetProductionLeftTime() < min_product_left)
 				{
-					cOProduct = item;
-					num = item.GetProductionLeftTime();
+					soonest_product = product;
+					min_product_left = product.GetProductionLeftTime();
 				}
 			}
-			foreach (COFarm item2 in player.GetCurrentMap().map_farm)
+			foreach (COFarm farm in player.GetCurrentMap().map_farm)
 			{
-				if (item2.is_build_ready && item2.product_in_progress && item2.GetProductionLeftTime() < num)
+				if (farm.is_build_ready && farm.product_in_progress && farm.GetProductionLeftTime() < min_product_left)
 				{
-					cOProduct = item2;
-					num = item2.GetProductionLeftTime();
+					soonest_product = farm;
+					min_product_left = farm.GetProductionLeftTime();
 				}
 			}
-			if (productionOrder != null)
+			if (soonest_order != null)
 			{
-				CreateLocalNotification(GJL.L("NOTIF_CRAFT_READY_TXT", GJL.L(productionOrder.order.name)), GJL.L("NOTIF_CRAFT_READY_BTN"), num2);
+				CreateLocalNotification(GJL.L("NOTIF_CRAFT_READY_TXT", GJL.L(soonest_order.order.name)), GJL.L("NOTIF_CRAFT_READY_BTN"), min_craft_left);
 			}
 		}
 	}
@@ -820,8 +820,7 @@ public partial class MainGame : GJGameEngine
 		{
 			if (item != null)
 			{
-				DropObject dropObject = item;
-				dropObject.Collect();
+				item.Collect();
 			}
 		}
 	}
@@ -892,15 +891,14 @@ public partial class MainGame : GJGameEngine
 
 	private void BlackSquareFadeUpdate()
 	{
-		// num grows past 1 once BLACK_SQUARE_FADE_TIME (0.5 s) has passed. The fade ends on the
-		// first frame where it does.
-		float num = (GJCommon.GetTicksInSeconds() - black_square_fade_time_start) / BLACK_SQUARE_FADE_TIME;
+		// fade_fraction grows past 1 once BLACK_SQUARE_FADE_TIME (0.5 s) has passed. The fade ends on
+		// the first frame where it does.
+		float fade_fraction = (GJCommon.GetTicksInSeconds() - black_square_fade_time_start) / BLACK_SQUARE_FADE_TIME;
 		// Fading in means going from black to clear, so alpha runs 1 to 0. Fading out runs 0 to 1.
 		float a = (black_square_fading_in ? 1 : 0);
 		int b = (black_square_fading_in ? 0 : 1);
-		float linearTween = GJTween.GetLinearTween(a, b, num);
-		SetBlackSquareAlpha(linearTween);
-		if (num >= 1f)
+		SetBlackSquareAlpha(GJTween.GetLinearTween(a, b, fade_fraction));
+		if (fade_fraction >= 1f)
 		{
 			fading_black_square = false;
 		}
@@ -1244,13 +1242,12 @@ public partial class MainGame : GJGameEngine
 
 	private static GJIsoPack InitSpritePack(string resource_name)
 	{
-		GJIsoPack gJIsoPack = null;
 		// Packs shipped through ExternalGFX are preferred. If one is not listed there, it is
 		// loaded from Resources.
-		gJIsoPack = ((ExternalGFX.iso_objs_names == null || !ExternalGFX.iso_objs_names.Contains(resource_name)) ? (GJCommon.LoadResource(GJIsoPack.RESOURCES_PATH + "/" + resource_name) as GJIsoPack) : ExternalGFX.iso_objs[ExternalGFX.iso_objs_names.IndexOf(resource_name)]);
-		GJIsoEngine.sprite_packs.Add(gJIsoPack);
-		gJIsoPack.Init();
-		return gJIsoPack;
+		GJIsoPack pack = ((ExternalGFX.iso_objs_names == null || !ExternalGFX.iso_objs_names.Contains(resource_name)) ? (GJCommon.LoadResource(GJIsoPack.RESOURCES_PATH + "/" + resource_name) as GJIsoPack) : ExternalGFX.iso_objs[ExternalGFX.iso_objs_names.IndexOf(resource_name)]);
+		GJIsoEngine.sprite_packs.Add(pack);
+		pack.Init();
+		return pack;
 	}
 
 	public static void OnTutorialEndTrigger()
