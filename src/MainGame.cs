@@ -172,7 +172,7 @@ public partial class MainGame : GJGameEngine
 		waiting_for_first_start_init = false;
 		ExternalGFX.Reset();
 		GJScreenCore.Init();
-		GJIsoEngine.sprite_pack_initer = new ArgCallable<string, GJIsoPack>(InitSpritePack);
+		GJIsoEngine.sprite_pack_initer = new CallableFunc<string, GJIsoPack>(InitSpritePack);
 		PlatformSpecific.CreateInstanse();
 		StatEngine.me = new StatEngine();
 		prefs = new GamePreferences();
@@ -311,7 +311,7 @@ public partial class MainGame : GJGameEngine
 		}
 	}
 
-	private void OnMain2()
+	private void OnRefButtonClicked()
 	{
 		if (REFCODE_SYSTEM_ENABLED)
 		{
@@ -373,7 +373,7 @@ public partial class MainGame : GJGameEngine
 	{
 	}
 
-	private void StopAllAnimations()
+	private void DrawMapGrid()
 	{
 		player.GetCurrentMap().DrawMapGrid();
 	}
@@ -439,7 +439,7 @@ public partial class MainGame : GJGameEngine
 		if (building_object != null)
 		{
 			MouseInput.click_on_moving_interface = true;
-			((GJIsoCityObject)building_object).rotation = ((GJGameObject)building_object).rotation + 1;
+			building_object.rotation = building_object.rotation + 1;
 			Sound.Play(Sound.SND_ROTATE_BUILDING);
 		}
 	}
@@ -605,7 +605,7 @@ public partial class MainGame : GJGameEngine
 
 	private static void OnGlobalCOClicked(GJIsoCityObject obj)
 	{
-		if (IfGlobalStateIs(GSTATE_MAIN) && obj.co.id == 15)
+		if (IfGlobalStateIs(GSTATE_MAIN) && obj.co.id == CityObject.CASTLE_CO_ID)
 		{
 			GameGUI.ShowStorage();
 		}
@@ -936,7 +936,7 @@ public partial class MainGame : GJGameEngine
 			break;
 		case 6:
 			logo.Destroy();
-			new Preloader(new ArgCallable<int, bool>(DoMainLoad), 10, new CallableAction(AssetsVer.CheckForUpdate));
+			new Preloader(new CallableFunc<int, bool>(DoMainLoad), 10, new CallableAction(AssetsVer.CheckForUpdate));
 			StartFadeIn();
 			break;
 		}
@@ -1182,7 +1182,7 @@ public partial class MainGame : GJGameEngine
 			Birds.Create();
 			Seagulls.Create();
 			GJIsoMouseInput.Init();
-			GJIsoEngine.SetOnObjectClickedListener(new ArgCallable<GJIsoCityObject, object>(delegate(GJIsoCityObject co) { OnGlobalCOClicked(co); return null; }));
+			GJIsoEngine.SetOnObjectClickedListener(new CallableFunc<GJIsoCityObject, object>(delegate(GJIsoCityObject co) { OnGlobalCOClicked(co); return null; }));
 			break;
 		case 9:
 			game_starting = false;
@@ -1220,15 +1220,15 @@ public partial class MainGame : GJGameEngine
 		hud.AddListener("b_coll", new CallableAction(GameGUI.ShowCollections));
 		hud.AddListener("b_options", new CallableAction(GameGUI.OptionsShowHide));
 		hud.AddListener("b_edit", new CallableAction(OnObjModifyClicked));
-		hud.AddListener("b_ref", new CallableAction(OnMain2));
+		hud.AddListener("b_ref", new CallableAction(OnRefButtonClicked));
 		hud.AddListener("so_b_1", new CallableAction(delegate { GameGUI.OnSpecialOfferPressed(); new SpecialOfferDialog(); }));
 	}
 
 	// Hands a one-argument method to code that calls it through ICallable with the argument as args[0].
-	private class ArgCallable<A, R> : Boo.Lang.ICallable
+	private class CallableFunc<A, R> : Boo.Lang.ICallable
 	{
 		private readonly Func<A, R> f;
-		public ArgCallable(Func<A, R> f) { this.f = f; }
+		public CallableFunc(Func<A, R> f) { this.f = f; }
 		public object Call(object[] args) { return f((A)args[0]); }
 	}
 
