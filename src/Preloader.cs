@@ -121,20 +121,20 @@ public class Preloader
 		copyright = new DynamicPicture("Preloader/copyright_text", string.Empty);
 		copyright.scale = SCALE;
 		copyright.SetZ(-11);
-		int num = (int)(-GJScreenCore.width / 2 + (copyright.width / 2 - 30) * SCALE);
-		int num2 = (int)(GJScreenCore.width - pic.width * SCALE);
-		if (num2 > 0) {
-			num += (int)Mathf.Floor(num2 / 2);
+		int copyright_x = (int)(-GJScreenCore.width / 2 + (copyright.width / 2 - 30) * SCALE);
+		int extra_width = (int)(GJScreenCore.width - pic.width * SCALE);
+		if (extra_width > 0) {
+			copyright_x += (int)Mathf.Floor(extra_width / 2);
 		}
-		int num3 = (int)(-GJScreenCore.height / 2 + copyright.height / 2 * SCALE);
+		int copyright_y = (int)(-GJScreenCore.height / 2 + copyright.height / 2 * SCALE);
 		// The background art is taken to be 640 high on retina phones and 768 otherwise. Extra
 		// screen height above that is split in half, the same way as the width.
-		int num4 = ((!GameGUI.retina_phone) ? 768 : 640);
-		int num5 = (int)(GJScreenCore.height - num4 * SCALE);
-		if (num5 > 0) {
-			num3 += (int)Mathf.Floor(num5 / 2);
+		int art_height = ((!GameGUI.retina_phone) ? 768 : 640);
+		int extra_height = (int)(GJScreenCore.height - art_height * SCALE);
+		if (extra_height > 0) {
+			copyright_y += (int)Mathf.Floor(extra_height / 2);
 		}
-		copyright.SetXY(num, num3);
+		copyright.SetXY(copyright_x, copyright_y);
 		// The bar starts empty; the shader reads _Percent, so this must come after bar is created.
 		SetPercent(0);
 		visible = true;
@@ -151,9 +151,9 @@ public class Preloader
 			shown_message_window = true;
 			MainGame.me.black_square2.renderer.enabled = true;
 			MainGame.me.black_square2.transform.localScale = new Vector3(71 * SCALE, 10f, 17 * SCALE);
-			float num = Mathf.Round(GJScreenCore.height / 4);
+			float message_y = Mathf.Round(GJScreenCore.height / 4);
 			Vector3 position = MainGame.me.black_square2.transform.position;
-			position.y = num;
+			position.y = message_y;
 			MainGame.me.black_square2.transform.position = position;
 			text_field_go2 = (GameObject)GameObject.Instantiate(PopupText.prefab, MainGame.me.black_square2.transform.position, Quaternion.Euler(new Vector3(0f, 0f, 0f)));
 			text_field_txt2 = text_field_go2.GetComponent("exSpriteFont") as exSpriteFont;
@@ -222,9 +222,8 @@ public class Preloader
 		}
 		me = null;
 		end_func.Call(new object[0]);
-		int num = -90;
 		Vector3 position = MainGame.me.black_square.transform.position;
-		position.z = num;
+		position.z = -90;
 		MainGame.me.black_square.transform.position = position;
 		MainGame.me.SetBlackSquareAlpha(0);
 		bar = null;
@@ -270,12 +269,12 @@ public class Preloader
 	public static void InitTextFieldID(string player_id)
 	{
 		PopupText.InitPrefab();
-		GameObject gameObject = GJCommon.LoadResource("Player ID text prefab") as GameObject;
+		GameObject id_prefab = GJCommon.LoadResource("Player ID text prefab") as GameObject;
 		// When the player id prefab cannot be loaded, no id line is shown, and Destroy skips it
 		// because text_field_go_id stays null.
-		if (!(gameObject == null))
+		if (!(id_prefab == null))
 		{
-			text_field_go_id = (GameObject)GameObject.Instantiate(gameObject, new Vector3(-Screen.width / 2 + 5, Screen.height / 2 - 5, -20f), Quaternion.Euler(new Vector3(0f, 0f, 0f)));
+			text_field_go_id = (GameObject)GameObject.Instantiate(id_prefab, new Vector3(-Screen.width / 2 + 5, Screen.height / 2 - 5, -20f), Quaternion.Euler(new Vector3(0f, 0f, 0f)));
 			text_field_txt_id = text_field_go_id.GetComponent("exSpriteFont") as exSpriteFont;
 			text_field_txt_id.text = "Player ID: " + player_id + ", ver: " + AssetsVer.BUILD_VERSION + " / " + AssetsVer.GAME_DATA_BUILD_VERSION;
 		}
@@ -299,9 +298,9 @@ public class Preloader
 		{
 			if (!RuntimeServices.EqualityOperator(waiting_function, null))
 			{
-				bool flag = RuntimeServices.UnboxBoolean(waiting_function.Call(new object[0]));
-				Debug.Log("wres = " + flag);
-				if (!flag)
+				bool done_waiting = RuntimeServices.UnboxBoolean(waiting_function.Call(new object[0]));
+				Debug.Log("wres = " + done_waiting);
+				if (!done_waiting)
 				{
 					return;
 				}
