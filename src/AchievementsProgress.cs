@@ -96,7 +96,7 @@ public partial class AchievementsProgress
 	{
 		AchievementsProgressItem api = this.GetAchievementByID(id, state);
 			
-		if (!(api == ((AchievementsProgressItem) null)))
+		if (!(api == null))
 		{
 			// An exact float match returns without marking or uploading anything.
 			if (api.percent == percent)
@@ -138,7 +138,7 @@ public partial class AchievementsProgress
     
 	private void /* void */ ReportAchievementToGameCenter (AchievementsProgressItem /* AchievementsProgressItem */ a)
 	{
-		string s = (string) null;
+		string s = null;
 		// Id 12, state 3 gives "fkach_12_3".
 		s = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("fkach_", a.id), "_"), a.state);
 	}
@@ -149,7 +149,6 @@ public partial class AchievementsProgress
 	/// </summary>
 	protected virtual void /* void */ Upload ()
 	{
-		AchievementsProgress self = this;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(this.items);
 		AchievementsProgressItem curr;
 		while (enumerator.MoveNext())
@@ -163,7 +162,7 @@ public partial class AchievementsProgress
 				continue;
 			}
 			
-			self.ReportAchievementToGameCenter(curr);
+			this.ReportAchievementToGameCenter(curr);
 			UnityRuntimeServices.Update(enumerator, curr);
 		}
 	}

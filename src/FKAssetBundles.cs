@@ -14,9 +14,8 @@ public class FKAssetBundles {
     public static void Update() {
         // Assumes a request was started; with www still null this throws.
         if(!www.isDone) return;
-        int ld = loading;
         // Only the balance case is handled; any other loading value just logs.
-        if(ld==L_BALANCE) OnGameBalanceLoaded();
+        if(loading==L_BALANCE) OnGameBalanceLoaded();
         else Debug.LogError("Unknown case");
         need_update = false;
     }

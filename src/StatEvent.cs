@@ -130,7 +130,6 @@ public class StatEvent
 	
 	public virtual string ToJSON()
 	{
-		StatEvent event_ = this;
 		string json = "{";
 		// Needs MainGame.player to be non-null. String values are inserted without escaping, so a
 		// quote or backslash in them yields invalid JSON.
@@ -181,7 +180,7 @@ public class StatEvent
 		{
 				json += 
 						"\"quest\":\"" + ps1 + 
-						"\", \"finished\":" + event_.GetParam1Boolean();
+						"\", \"finished\":" + GetParam1Boolean();
 		}
 		else if (type == T_SESSION_CLOSED)
 		{
