@@ -332,10 +332,9 @@ public class AssetsVer {
 		string[] parts = s.Split("|"[0]);
 		string[] entries = parts[0].Split(";"[0]);
 		int i = 0;
-		string[] items = entries;
-		for (int j = items.Length; i < j; i++) {
-			if (items[i].Length != 0) {
-				string[] pair = items[i].Split(":"[0]);
+		for (int j = entries.Length; i < j; i++) {
+			if (entries[i].Length != 0) {
+				string[] pair = entries[i].Split(":"[0]);
 				// A duplicate name throws, and so does an entry with no ':'. Versions are read with a
 				// dot in every locale.
 				assets.Add(pair[0], float.Parse(pair[1], CultureInfo.InvariantCulture));
@@ -365,11 +364,11 @@ public class AssetsVer {
 	}
 
 	public static void DownloadNewVersion() {
-		string s = string.Empty;
+		string link = string.Empty;
 		// Only the Android link is used. When it is empty, nothing is opened.
-		s = ANDROID_DOWNLOAD_LINK;
-		if (s != string.Empty) {
-			Application.OpenURL(s);
+		link = ANDROID_DOWNLOAD_LINK;
+		if (link != string.Empty) {
+			Application.OpenURL(link);
 		}
 	}
 }

@@ -100,10 +100,10 @@ public class GJSponsorPay
 		// objective is updated before the crystals are granted as a drop.
 		if(deltaOfCoins>=1)
 		{
-        int cria = (int)deltaOfCoins;
+        int crystals = (int)deltaOfCoins;
         
         MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_GET_SPONSORPAY_CRY , 0, (int)deltaOfCoins );
-        GiveRew(cria);
+        GiveRew(crystals);
         }
 
         // Brand-engage offers are requested only once, after the first coin delta callback.
@@ -119,11 +119,11 @@ public class GJSponsorPay
     
     private void GiveRew(int cri)
     {
-        GameRes a;
+        GameRes drop;
 		// Crystals are dropped at world origin, so they fly and credit through the DropObject
 		// path.
-		a = new GameRes(0,0, 0, 0, 0, cri);
-        a.ProcessDrop(0, 0);
+		drop = new GameRes(0,0, 0, 0, 0, cri);
+        drop.ProcessDrop(0, 0);
     }
     
     public virtual void OpenBrandEngage()

@@ -54,8 +54,7 @@ public class GameOptions
 	{
 		if (PlayerPrefs.HasKey("game_options"))
 		{
-			string value = PlayerPrefs.GetString("game_options");
-			FromGJCode(value);
+			FromGJCode(PlayerPrefs.GetString("game_options"));
 			// Pushes the loaded values to the global Sound state; FromGJCode alone does not affect
 			// playback.
 			SetOptions();
@@ -69,19 +68,19 @@ public class GameOptions
 	/// </summary>
 	public virtual void FromGJCode(string inp)
 	{
-		string[] array = inp.Split(new char[1] { ',' });
-		sound_on = array[0] == "1";
-		music_on = array[1] == "1";
-		if (array.Length > 4)
+		string[] fields = inp.Split(new char[1] { ',' });
+		sound_on = fields[0] == "1";
+		music_on = fields[1] == "1";
+		if (fields.Length > 4)
 		{
-			share_fb = array[2] == "1";
-			share_twitter = array[3] == "1";
+			share_fb = fields[2] == "1";
+			share_twitter = fields[3] == "1";
 			// int.Parse throws on a non-numeric field, leaving the flags already read applied.
-			last_post_time = int.Parse(array[4]);
+			last_post_time = int.Parse(fields[4]);
 		}
-		if (array.Length > 5)
+		if (fields.Length > 5)
 		{
-			last_free_cry_reminder_time = int.Parse(array[5]);
+			last_free_cry_reminder_time = int.Parse(fields[5]);
 		}
 	}
 
