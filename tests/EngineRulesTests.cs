@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The rule engine that every job runs through, and the easing of the GUI and iso animations.
+// The rule engine of the map objects, and the easing of the GUI and iso animations.
 public class EngineRulesTests
 {
 	[Fact]

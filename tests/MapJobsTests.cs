@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using Xunit;
 
-// Jobs on the map: removing junk (and junk coming back while the player is away), opening the
+// Playing on the map: removing junk (and junk coming back while the player is away), opening the
 // expansion through its quest, the walkers of the pop house, the weather. Each run first taps
 // the bare ground at (850,250), which ends the greeting of a new city.
 public class MapJobsTests

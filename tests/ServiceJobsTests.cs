@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The jobs that go through the game's services: the bank and the billing, referral codes,
+// What goes through the game's services: the bank and the billing, referral codes,
 // social sharing, stats, reminders, the asset version check, sound and music.
 public class ServiceJobsTests
 {
@@ -152,7 +152,7 @@ public class ServiceJobsTests
 	}
 }
 
-// Jobs whose stand-in answers depend on a setting of the server (an environment variable that
+// Tests whose stand-in answers depend on a setting of the server (an environment variable that
 // the host inherits), the paid purchase, which only this process may set, and the server requests
 // made here from the game's classes, which share their statics: they run alone.
 [CollectionDefinition("server settings", DisableParallelization = true)]
