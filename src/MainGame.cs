@@ -348,7 +348,7 @@ public partial class MainGame : GJGameEngine
 
 	private string OnSetDynamicAtlasListener(string atlas_name, GJIsoPack pack)
 	{
-		return (player.GetCurrentMap() as PlayerMap).GetCastleAtlasName();
+		return player.GetCurrentMap().GetCastleAtlasName();
 	}
 
 	private void InitDummyResources()
@@ -713,7 +713,7 @@ public partial class MainGame : GJGameEngine
 		castle_fade_start_time = GJCommon.ticks_in_seconds;
 		castle_2_was_created = false;
 		castle_fx_stage = 0;
-		castle_sprite = (player.GetCurrentMap() as PlayerMap).castle.spr[0];
+		castle_sprite = player.GetCurrentMap().castle.spr[0];
 		castle_fx = Particles.StartCastleUpgrade(castle_sprite);
 	}
 
