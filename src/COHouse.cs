@@ -98,13 +98,11 @@ public class COHouse : CityObject
 	
 	public override void Fasten()
 	{
-		COHouse house = this;
-
 		if (is_build_ready)
 		{
 			if (CanFastFree())
 			{
-				house.FastRent();
+				FastRent();
 			}
 			else
 			{

@@ -59,13 +59,11 @@ public class COJunk : CityObject
 		}
 		set
 		{
-			COJunk junk = this;
-			
 			// Setting false finishes the current stage and advances it, whatever the earlier
 			// state. Setting true tries to pay for and start a stage.
 			if (!value)
 			{
-				junk.RemoveJunkPhase();
+				RemoveJunkPhase();
 				_removing_is_in_progress = false;
 			}
 			else

@@ -38,8 +38,6 @@ public class COPopHouse : CityObject
 	/// </summary>
 	private CityObjectMiniEvent GetMiniEventByID(int id)
 	{
-		COPopHouse house = this;
-
 		IEnumerator events = UnityRuntimeServices.GetEnumerator(data.pophouse_events);
 		while (events.MoveNext())
 		{
@@ -74,7 +72,7 @@ public class COPopHouse : CityObject
 			UnityRuntimeServices.Update(all_events, mini_event);
 		}
 		UnityEngine.Debug.LogError(RuntimeServices.op_Addition("Available minievents: ", available));
-		house.GenerateMiniEvent();
+		GenerateMiniEvent();
 		return(null);
 	}
 	
@@ -82,14 +80,13 @@ public class COPopHouse : CityObject
 	{
 		get
 		{
-			COPopHouse house = this;
-			CityObjectMiniEvent mini_event = house.GetMiniEventByID(cur_minievent_id);
+			CityObjectMiniEvent mini_event = GetMiniEventByID(cur_minievent_id);
 			
 			// The first lookup regenerates the event on a miss, so the retry finds the new id. It
 			// is still null if there are no events.
 			if (RuntimeServices.EqualityOperator(mini_event, null))
 			{
-				mini_event = house.GetMiniEventByID(cur_minievent_id);
+				mini_event = GetMiniEventByID(cur_minievent_id);
 			}
 			return(mini_event);
 		}
@@ -136,7 +133,6 @@ public class COPopHouse : CityObject
 
 	public override string GetCurrentOrbID()
 	{
-		COPopHouse house = this;
 		string orb_id;
 		
 		// A finished upgrade that is still waiting shows the population orb instead of the event.
@@ -151,7 +147,7 @@ public class COPopHouse : CityObject
 			if (RuntimeServices.EqualityOperator(mini_event, null))
 			{
 				UnityEngine.Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Minievent is null at pop house id = ", id), ", "), data.all_name));
-				house.GenerateMiniEvent();
+				GenerateMiniEvent();
 				orb_id = string.Empty;
 			}
 			else
@@ -164,8 +160,6 @@ public class COPopHouse : CityObject
 	
 	public virtual void CheckPeriod()
 	{
-		COPopHouse house = this;
-
 		// Charmed houses skip all event and bubble handling.
 		if (is_charmed)
 		{
@@ -175,7 +169,7 @@ public class COPopHouse : CityObject
 		// When no event exists yet, this call only generates one.
 		if (cur_minievent_id==-1)
 		{
-			house.GenerateMiniEvent(); 
+			GenerateMiniEvent(); 
 			return;
 		}
 
@@ -334,11 +328,9 @@ public class COPopHouse : CityObject
 
 	private void CollectDone()
 	{
-		COPopHouse house = this;
-		
 		cur_minievent.drop_uni.ProcessDrop(this, income_bonus);
 		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_COMPLETE_MINI_EVENT, cur_minievent_id);
-		house.GenerateMiniEvent(); 
+		GenerateMiniEvent(); 
 
 		GameScriptEngine.Tend(id);
 
@@ -460,11 +452,10 @@ public class COPopHouse : CityObject
 
 	public override void FinishUpgrade()
 	{
-		COPopHouse house = this;
 		base.FinishUpgrade();
 		ProcessDropPopulation();
 		// A finished upgrade starts a fresh event timer.
-		house.GenerateMiniEvent(); 
+		GenerateMiniEvent(); 
 	}
 	
 	protected override void DoProcessUncharm()
@@ -475,10 +466,8 @@ public class COPopHouse : CityObject
 	
 	protected override void FinishBuildPhase()
 	{
-		COPopHouse house = this;
-		
 		base.FinishBuildPhase();
-		house.GenerateMiniEvent(); 
+		GenerateMiniEvent(); 
 	}
 	
 	public override void FromObjGJCode(string s)
