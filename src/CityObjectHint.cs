@@ -76,14 +76,14 @@ public partial class CityObjectHint
 
 	private static void SwitchHintType(bool upgrade_hint)
 	{
-		int num = 1;
+		int slot = 1;
 		// Clears upgrade slots 1 to 4 before either view is shown.
-		while (num < 5)
+		while (slot < 5)
 		{
-			UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("up_i_", num), " , "), "up_txt_"), num));
-			scene.GetElementByName(RuntimeServices.op_Addition("up_i_", num)).visible = false;
-			scene.GetElementByName(RuntimeServices.op_Addition("up_txt_", num)).visible = false;
-			num++;
+			UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("up_i_", slot), " , "), "up_txt_"), slot));
+			scene.GetElementByName(RuntimeServices.op_Addition("up_i_", slot)).visible = false;
+			scene.GetElementByName(RuntimeServices.op_Addition("up_txt_", slot)).visible = false;
+			slot++;
 		}
 		if (upgrade_hint)
 		{
@@ -124,13 +124,13 @@ public partial class CityObjectHint
 
 	private static void HideUpgrade()
 	{
-		int num = 1;
-		while (num < 5)
+		int slot = 1;
+		while (slot < 5)
 		{
-			UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("up_i_", num), " , "), "up_txt_"), num));
-			scene.GetElementByName(RuntimeServices.op_Addition("up_i_", num)).visible = false;
-			scene.GetElementByName(RuntimeServices.op_Addition("up_txt_", num)).visible = false;
-			num++;
+			UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("up_i_", slot), " , "), "up_txt_"), slot));
+			scene.GetElementByName(RuntimeServices.op_Addition("up_i_", slot)).visible = false;
+			scene.GetElementByName(RuntimeServices.op_Addition("up_txt_", slot)).visible = false;
+			slot++;
 		}
 		scene.GetElementByName("up_header").visible = false;
 		scene.GetElementByName("up_txt_time").visible = false;
@@ -140,8 +140,7 @@ public partial class CityObjectHint
 
 	private static void SwitchHintToUpgrade()
 	{
-		CityObject co = cur_co;
-		new CityObjectHint(co, false);
+		new CityObjectHint(cur_co, false);
 	}
 
 	public static void OnRemoved(CityObject co)
@@ -157,24 +156,24 @@ public partial class CityObjectHint
 	private static bool upgrade_view;
 
 	/// <summary>
-	/// Opens the hint over co in place of any open one. flag true (the one-argument constructor)
-	/// picks the view from the object's state: a running timer (build phase, rent, order or
-	/// upgrade) with its speed-up price, or a pop house's ready mini event with what it needs; an
-	/// idle pop house goes on to the upgrade view. flag false (SwitchHintToUpgrade) is the upgrade
-	/// view: the next phase's price and time, or why it is locked.
+	/// Opens the hint over co in place of any open one. pick_view true (the one-argument
+	/// constructor) picks the view from the object's state: a running timer (build phase, rent,
+	/// order or upgrade) with its speed-up price, or a pop house's ready mini event with what it
+	/// needs; an idle pop house goes on to the upgrade view. pick_view false (SwitchHintToUpgrade)
+	/// is the upgrade view: the next phase's price and time, or why it is locked.
 	/// </summary>
-	public CityObjectHint(CityObject co, bool flag)
+	public CityObjectHint(CityObject co, bool pick_view)
 	{
 		HideImmidiate();
 		cur_co = co;
 		COPopHouse pop_house = co as COPopHouse;
 		bool idle_pop_house = pop_house != null && co.is_build_ready && !co.upgrading;
-		if (flag && idle_pop_house && !pop_house.mini_event_ready)
+		if (pick_view && idle_pop_house && !pop_house.mini_event_ready)
 		{
 			SwitchHintToUpgrade();
 			return;
 		}
-		upgrade_view = !flag;
+		upgrade_view = !pick_view;
 		scene = GJGUIEngine.DrawScene("co_hint", 0f, 0f, 1f);
 		// Placed over the object as GameGUI places the move buttons; Move then follows the camera.
 		UnityEngine.Vector2 coords = co.GetGraphicCoords();
