@@ -244,17 +244,17 @@ public class COProduct : CityObject {
     
     private void FastProduction() {
         // Checked again inside the callback, so a free speed-up is not counted as a spend.
-        bool s = !this.CanFastFree();
+        bool paid = !this.CanFastFree();
         if(upgrading) {
             // Moves the start back past the full phase time plus 3 seconds, so the remaining time
             // is already negative and the phase counts as finished.
             upgrade_start_time = (GJCommon.current_timestamp - GetUpgrade( cur_upgrade+1 ).phase_time - 3);
-            if( s ) StatEngine.OnCriSpend( StatEngine.T_FASTEN_UPGRADING, StatEngine.temp_price );
+            if( paid ) StatEngine.OnCriSpend( StatEngine.T_FASTEN_UPGRADING, StatEngine.temp_price );
         } else{
             // Same shift for the order. Example: order_time 600 and now 10000 give a start of
             // 9397.
             product_start_time = (GJCommon.current_timestamp - order_in_production.order_time - 3);
-            if( s ) StatEngine.OnCriSpend( StatEngine.T_FASTEN_ORDER, StatEngine.temp_price );
+            if( paid ) StatEngine.OnCriSpend( StatEngine.T_FASTEN_ORDER, StatEngine.temp_price );
         }
         MainGame.player.quests.CheckQuestObjective( QuestObjective.ACT_FAST_ACTION, data.all_id );
         CityObjectHint.Hide();
@@ -293,26 +293,26 @@ public class COProduct : CityObject {
     /// order with 45 s left is free, a 300 s order never is.
     /// </summary>
     public override bool CanFastFree() {
-        bool s;
+        bool can_fast;
         if(is_build_ready) {
             if( upgrading ) {
-                s = (GetUpgrade( cur_upgrade+1 ).phase_time >= 60*10);
-                if( s ) {
-                    s = GetUpgradeLeftTime() <= 60;
+                can_fast = (GetUpgrade( cur_upgrade+1 ).phase_time >= 60*10);
+                if( can_fast ) {
+                    can_fast = GetUpgradeLeftTime() <= 60;
                 }
             } else {
-                s = (order_in_production.order_time >= 60*10);
-                if( s ) {
-                    s = GetProductionLeftTime() <= 60;
+                can_fast = (order_in_production.order_time >= 60*10);
+                if( can_fast ) {
+                    can_fast = GetProductionLeftTime() <= 60;
                 }
             }
         } else {
-            s = (phase_build_time >= 60*10);
-            if( s ) {
-                s = GetBuildLeftTime() <= 60;
+            can_fast = (phase_build_time >= 60*10);
+            if( can_fast ) {
+                can_fast = GetBuildLeftTime() <= 60;
             }
         }
-        return s;
+        return can_fast;
     }
     
     public virtual string AutoUpdateLongestCraft() {
@@ -335,27 +335,27 @@ public class COProduct : CityObject {
     public virtual ProductionOrder GetMinCraftLeftTimeProd() {
         // Sentinel above any real left time. Returns null when no order has a non-negative time.
         int min = 999999999;
-        ProductionOrder s = null;
+        ProductionOrder min_order = null;
         foreach( ProductionOrder order in production_list ) {
             int t = order.GetProdLeftTime();
             if( t < 0 ) {
             }
              else if( min > t ) {
                 min = t;
-                s = order;
+                min_order = order;
             }
         }
-        return s;
+        return min_order;
     }
     
     public virtual int GetProductionLeftTime() {
-        int x;
+        int left_time;
         if( order_in_production == null ) {
             UnityEngine.Debug.LogWarning("Some shit. order_in_production is null");
             // Zero makes callers treat a missing order as finished.
-            x = 0;
-        } else x = (order_in_production.order_time - (GJCommon.current_timestamp - product_start_time));
-        return x;
+            left_time = 0;
+        } else left_time = (order_in_production.order_time - (GJCommon.current_timestamp - product_start_time));
+        return left_time;
     }
     
     
