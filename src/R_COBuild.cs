@@ -26,15 +26,15 @@ public partial class R_COBuild : GJGameRule
 			}
 			
 			
-			CityObject cur_f = obj as CityObject;	
+			CityObject cur_co = obj as CityObject;	
 			
-			if ((cur_f.temporary_disabled)||(!cur_f.is_object_available))
+			if ((cur_co.temporary_disabled)||(!cur_co.is_object_available))
 			{
 				continue;
 			}
 
-			CheckBuild(cur_f, GJCommon.current_timestamp);
-			ShowBuildMenu(cur_f);			
+			CheckBuild(cur_co, GJCommon.current_timestamp);
+			ShowBuildMenu(cur_co);			
 		}
     }
 	

@@ -20,19 +20,19 @@ public class R_COExpansion : GJGameRule
     /// </summary>
     public override void Update()
     {
-		List<GJGameObject> ar = groups[0].objects;
+		List<GJGameObject> objects = groups[0].objects;
 		
-		int process_count = cur_counter + (ar.Count + split_parts - 1) / split_parts;
+		int process_count = cur_counter + (objects.Count + split_parts - 1) / split_parts;
 		
 		while (cur_counter < process_count)
 		{
-			if (cur_counter >= ar.Count)
+			if (cur_counter >= objects.Count)
 			{
 				cur_counter = 0;
 				break;
 			}
 			
-			GJGameObject obj = ar[cur_counter];
+			GJGameObject obj = objects[cur_counter];
 			cur_counter ++;
 			
 			

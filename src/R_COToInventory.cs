@@ -8,8 +8,8 @@ public class R_COToInventory : GJGameRule
 
     public R_COToInventory(int[] ge_types) : base()
     {
-        var ggotg = new GJGameObjectTypeGroup(ge_types);
-        groups.Add(ggotg);
+        var group = new GJGameObjectTypeGroup(ge_types);
+        groups.Add(group);
     }
 	
 	public override void Update()

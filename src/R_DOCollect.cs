@@ -5,8 +5,8 @@ public class R_DOCollect : GJGameRule
 {
     public R_DOCollect(int[] ge_types) : base()
     {
-        var ggotg = new GJGameObjectTypeGroup(ge_types);
-        groups.Add(ggotg);
+        var group = new GJGameObjectTypeGroup(ge_types);
+        groups.Add(group);
     }
 	
 	public override void Update()

@@ -5,20 +5,20 @@ using System;
 public partial class R_COProduct : GJGameRule{
 	public R_COProduct (int[] ge_types)
 	{
-		GJGameObjectTypeGroup ggs1 = new GJGameObjectTypeGroup (ge_types);
-		this.groups.Add (ggs1);
+		GJGameObjectTypeGroup group = new GJGameObjectTypeGroup (ge_types);
+		this.groups.Add (group);
 	}
 	public override void Update(){
 		int now = GJCommon.current_timestamp;		
-		foreach (GJGameObject ggo in groups[0].objects) {
-			if (ggo.ignore_rules)continue;
-			COProduct cop = ggo as COProduct;			
+		foreach (GJGameObject obj in groups[0].objects) {
+			if (obj.ignore_rules)continue;
+			COProduct cur_prod = obj as COProduct;			
 			// Charmed or temporarily disabled buildings are skipped, so their timers are neither
 			// started nor finished here.
-			if(!cop.is_object_available || cop.is_charmed || cop.temporary_disabled) continue;	
-			this.CheckProduct(cop,now);
-			cop.DrawBuildPhaseAnimation();
-			this.TryCollectProduct(cop,now);	
+			if(!cur_prod.is_object_available || cur_prod.is_charmed || cur_prod.temporary_disabled) continue;	
+			this.CheckProduct(cur_prod,now);
+			cur_prod.DrawBuildPhaseAnimation();
+			this.TryCollectProduct(cur_prod,now);	
 		}
 	}
 	//Now check if someone product is ready ;	

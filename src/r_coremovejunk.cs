@@ -6,23 +6,23 @@ using System;
 public class R_CORemoveJunk : GJGameRule{
 	public R_CORemoveJunk (int[] ge_types)
 	{
-		GJGameObjectTypeGroup ggs1 = new GJGameObjectTypeGroup (ge_types);
-		this.groups.Add (ggs1);
+		GJGameObjectTypeGroup group = new GJGameObjectTypeGroup (ge_types);
+		this.groups.Add (group);
 		split_parts = 3;
 	}
 	
 	public override void Update(){
-		List<GJGameObject> ggs = groups[0].objects;	
+		List<GJGameObject> objects = groups[0].objects;	
 		// Each frame takes a third of the group from cur_counter on, rounded up: with 10 objects
 		// that is 4, and with 1 or 2 it is 1.
-		int len = (int)cur_counter + (ggs.Count + split_parts - 1) / split_parts;
+		int len = cur_counter + (objects.Count + split_parts - 1) / split_parts;
 		while(cur_counter < len) {
-			if(cur_counter>=ggs.Count){ 
+			if(cur_counter>=objects.Count){ 
 				// The end of the list wraps back to the start for the next frame.
 				cur_counter=0;
 				break;
 			}
-			COJunk cur_co = ggs[cur_counter++] as COJunk;
+			COJunk cur_co = objects[cur_counter++] as COJunk;
 			if(cur_co.ignore_rules || !cur_co.is_clicked) continue;
 			
 			//check may be this object  need to be unclicked right now			
