@@ -26,10 +26,10 @@ public class MouseInput : GJIsoMouseInput
     public static bool is_enabled;
 
     [NonSerialized]
-    private static bool on_global_mouse_down_used;
+    private static bool on_global_mouse_up_used;
 
     [NonSerialized]
-    private static ICallable on_global_mouse_down;
+    private static ICallable on_global_mouse_up;
 
     [NonSerialized]
     public static bool was_2_touch_ever;
@@ -244,9 +244,9 @@ public class MouseInput : GJIsoMouseInput
     /// </summary>
     protected override void OnMouseUp()
     {
-        if (on_global_mouse_down_used && on_global_mouse_down != null)
+        if (on_global_mouse_up_used && on_global_mouse_up != null)
         {
-            on_global_mouse_down.Call(new object[0]);
+            on_global_mouse_up.Call(new object[0]);
         }
         if (GJMouseInput.waiting_for_tap)
         {
@@ -508,12 +508,12 @@ public class MouseInput : GJIsoMouseInput
     {
         if (f == null)
         {
-            MouseInput.on_global_mouse_down_used = false;
+            MouseInput.on_global_mouse_up_used = false;
         }
         else
         {
-            MouseInput.on_global_mouse_down = f;
-            MouseInput.on_global_mouse_down_used = true;
+            MouseInput.on_global_mouse_up = f;
+            MouseInput.on_global_mouse_up_used = true;
         }
     }
 
