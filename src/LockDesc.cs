@@ -49,21 +49,21 @@ public class LockDesc
 		get
 		{
 			string text = null;
-			int num = this.type;
+			int lock_type = this.type;
 			// Any type outside 1 to 7, such as 0, falls through to the generic upgrade text.
-			if (num != T_LVL)
+			if (lock_type != T_LVL)
 			{
-				if (num != T_POP)
+				if (lock_type != T_POP)
 				{
-					if (num != T_QUEST)
+					if (lock_type != T_QUEST)
 					{
-						if (num != T_CASTLE_LVL)
+						if (lock_type != T_CASTLE_LVL)
 						{
-							if (num != T_NEED_HOUSE)
+							if (lock_type != T_NEED_HOUSE)
 							{
-								if (num != T_MAX_CO)
+								if (lock_type != T_MAX_CO)
 								{
-									if (num != T_ITEM)
+									if (lock_type != T_ITEM)
 									{
 										text = GJL.L("Need_upgrade");
 									}
