@@ -252,10 +252,10 @@ public partial class DropObject : GJIsoDropObject
 			{
 				// The product is computed before dividing so that small percentages do not
 				// truncate to zero.
-				int bee_mangd = (int)Mathf.Floor(bonus*res_t.need_amount/100);
+				int bonus_amount = (int)Mathf.Floor(bonus*res_t.need_amount/100);
 				Debug.Log("bb"+bonus);
-				Debug.Log("Bonus is = " + bee_mangd);
-					AddDrop(res_t.type,  (int)(res_t.need_amount + bee_mangd), pos_x, pos_y);			
+				Debug.Log("Bonus is = " + bonus_amount);
+					AddDrop(res_t.type,  (int)(res_t.need_amount + bonus_amount), pos_x, pos_y);			
 			}
 		}
 		
