@@ -94,7 +94,7 @@ public class CityObjectData
 	{
 		get
 		{
-			return this.build_phase[this.all_build_step] as CityObjectPhase;
+			return this.build_phase[this.all_build_step];
 		}
 	}
 
@@ -125,7 +125,7 @@ public class CityObjectData
 
 	public virtual CityObjectPhase GetShopData()
 	{
-		return this.build_phase[this.all_build_step] as CityObjectPhase;
+		return this.build_phase[this.all_build_step];
 	}
 
 	/// <summary>
