@@ -97,14 +97,14 @@ public class CharWalker : CityObject
 	public virtual void StartWalkToAndDie( int x, int y )
 	{
 		// Built fresh on every call, so it searches the current map's walk grid.
-		var gpf = new GJPathFinder( MainGame.player.GetCurrentMap().map_walk, null, 
+		var pathfinder = new GJPathFinder( MainGame.player.GetCurrentMap().map_walk, null, 
 								    PlayerMap.MAP_SIZE, PlayerMap.MAP_SIZE, 
 								    PlayerMap.MAP_OFFSET_X, PlayerMap.MAP_OFFSET_Y, 0, true
 								  );
 		
-		gpf.StartNewSearch( (int)this.x, (int)this.y, x, y, A_STAR_MAX_ITERATIONS );
+		pathfinder.StartNewSearch( (int)this.x, (int)this.y, x, y, A_STAR_MAX_ITERATIONS );
 
-		r_path = gpf.DoSearch();
+		r_path = pathfinder.DoSearch();
 		// With no path, state is left unchanged and the walker keeps roaming.
 		if( r_path == null ) 
 		{

@@ -21,9 +21,9 @@ public class CharWonderer : CharWalker
 		time_to_idle = 5;
 	}
 	
-	public CharWonderer( int obj_id ) : base()
+	public CharWonderer( int variant ) : base()
 	{
-		id = obj_id;
+		id = variant;
 		List<int> t = new List<int>();
 		t.Add( GEOT.T_CHAR_WONDERER );
 		InitGETypes( t );
