@@ -163,25 +163,25 @@ public class COHouse : CityObject
 	
 	public virtual string AutoUpdateTimeHintListener()
 	{
-		int rlt = default(int);
+		int time_left = default(int);
 		
 		if (is_build_ready)
 		{
-			rlt = GetRentLeftTime();
+			time_left = GetRentLeftTime();
 		}
 		else
 		{
-			rlt = GetBuildLeftTime();
+			time_left = GetBuildLeftTime();
 		}
 
 		// A negative value means the timer has run out.
-		if (rlt<0)
+		if (time_left<0)
 		{
 			CityObjectHint.Hide();
 			return("00:00");
 		}
 		// Adds one second so the final second shows as 1 instead of 0.
-		return(GJL.L(GameGUI.FormatTime(rlt+1)));
+		return(GJL.L(GameGUI.FormatTime(time_left+1)));
 	}
 	
 	public override bool CanFastFree()

@@ -132,7 +132,7 @@ public class COJunk : CityObject
 	
 	public virtual string AutoUpdateTimeHintListener()
 	{
-		int rlt = GetRemoveLeftTime();
+		int time_left = GetRemoveLeftTime();
 
 		// Once build is ready there is no timer to show.
 		if (is_build_ready)
@@ -140,12 +140,12 @@ public class COJunk : CityObject
 			return(string.Empty);
 		}
 
-		if (rlt<0)
+		if (time_left<0)
 		{
 			CityObjectHint.Hide();
 			return("00:00");
 		}
-		return(GJL.L(GameGUI.FormatTime(rlt+1)));
+		return(GJL.L(GameGUI.FormatTime(time_left+1)));
 	}
 	
 	public virtual int GetRemoveLeftTime()

@@ -354,15 +354,15 @@ public class COPopHouse : CityObject
 
 	public virtual string AutoUpdateTimeHintListener()
 	{
-		int rlt = default(int);
+		int time_left = default(int);
 		
 		if (is_build_ready)
 		{
 			if (upgrading)
 			{
-				rlt = GetUpgradeLeftTime();
+				time_left = GetUpgradeLeftTime();
 				
-				if (rlt<0)
+				if (time_left<0)
 				{
 					CityObjectHint.Hide(); 
 					// When the upgrade timer runs out, the hint listener finishes the upgrade
@@ -374,15 +374,15 @@ public class COPopHouse : CityObject
 		}
 		else
 		{
-			rlt = GetBuildLeftTime();
-			if (rlt<0)
+			time_left = GetBuildLeftTime();
+			if (time_left<0)
 			{
 				CityObjectHint.Hide();
 				return("00:00");
 			}
 		}
-		++rlt;
-		return(GJL.L(GameGUI.FormatTime(rlt)));
+		++time_left;
+		return(GJL.L(GameGUI.FormatTime(time_left)));
 	}
 
 	public override bool CanFastFree()
