@@ -12,7 +12,7 @@ public class R_COCharm : GJGameRule
 	
     public override void Update()
     {
-		int t = GJCommon.current_timestamp;
+		int now = GJCommon.current_timestamp;
 		
 		foreach (GJGameObject  obj in groups[0].objects)
 		{
@@ -25,8 +25,8 @@ public class R_COCharm : GJGameRule
 			if ((!cur_co.is_object_available)||(cur_co.temporary_disabled))
 				continue;
 			
-			CheckCharm(cur_co, t);
-			TryToUncharm(cur_co, t);
+			CheckCharm(cur_co, now);
+			TryToUncharm(cur_co, now);
 		}
     }
 	
