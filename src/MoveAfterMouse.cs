@@ -14,13 +14,13 @@ public class MoveAfterMouse : MonoBehaviour {
 	    var mousePos = Input.mousePosition;
 
 	    // Screen.width / 2 is integer division. With width 800 and mouse x 500, x becomes 50.
-	    var ay = mousePos.x - Screen.width / 2 - 50;
+	    var coord = mousePos.x - Screen.width / 2 - 50;
 	    var pos = this.transform.position;
-	    pos.x = ay;
+	    pos.x = coord;
 	    this.transform.position = pos;
-        ay = mousePos.y - Screen.height / 2;
+        coord = mousePos.y - Screen.height / 2;
         pos = this.transform.position;
-        pos.y = ay;
+        pos.y = coord;
         this.transform.position = pos;
 
     }
