@@ -82,8 +82,6 @@ public class PlayerMap
     /// </summary>
     public virtual string ToGJCode()
     {
-        var pm = this;
-
         bool first;
         System.Text.StringBuilder extra = null;
         
@@ -117,7 +115,7 @@ public class PlayerMap
         s.Append(cos_pophouse.ToGJCode());
         s.Append(cos_dummy.ToGJCode());
 
-        s.Append(pm.VariousToGJCode());
+        s.Append(VariousToGJCode());
 
         return s.ToString();
     }
@@ -331,8 +329,6 @@ public class PlayerMap
     
     public virtual void CreateFromIsoMap(GJIsoMap s_map)
     {
-        var pm = this;
-        
         isomap_name = s_map.filename;
         isomap = s_map;
         
@@ -426,7 +422,7 @@ public class PlayerMap
             }
         }
  
-        pm.ReInitExpansions();
+        ReInitExpansions();
         GJIsoEngine.Sort();
 
         Debug.Log("Objects on map min-max: x(" + min_x + ".." + max_x + "), y(" + min_y + ".." + max_y + ")");
@@ -434,8 +430,7 @@ public class PlayerMap
   
     public virtual COExpansion GetCenterExpansionCO(int exp_id)
     {
-        var pm = this;
-        List<COExpansion> list_of_ex_co = pm.GetListOfCOExpansionsByID(exp_id);
+        List<COExpansion> list_of_ex_co = GetListOfCOExpansionsByID(exp_id);
         
         if (list_of_ex_co.Count == 0)
         {
@@ -483,8 +478,7 @@ public class PlayerMap
     
     public virtual void RemoveExpansion(int exp_id)
     {
-        var pm = this;
-        List<COExpansion> list_of_ex_co = pm.GetListOfCOExpansionsByID(exp_id);
+        List<COExpansion> list_of_ex_co = GetListOfCOExpansionsByID(exp_id);
         GJIsoMapExpansion co_exp = null;
         
         if (list_of_ex_co.Count > 0)
@@ -550,46 +544,40 @@ public class PlayerMap
     
     public virtual void FillGridMap()
     {
-        var pm = this;
-        
         // Both grids are reallocated, so every call rebuilds occupancy from the lists. map_block
         // and map_road are not written here: roads live in road_byte_map, and locked land is
         // rejected through expansions in CheckObjectFit.
         map_grid = new byte[MAP_SIZE, MAP_SIZE];
         map_walk = new byte[MAP_SIZE, MAP_SIZE];
         
-        pm.FillGridMapFromList(map_house);
-        pm.FillGridMapFromList(map_product);
-        pm.FillGridMapFromList(map_farm);
-        pm.FillGridMapFromList(map_decor);
-        pm.FillGridMapFromList(map_junk);
-        pm.FillGridMapFromList(map_untyped);
-        pm.FillGridMapFromList(map_pophouse);
-        pm.FillGridMapFromList(map_dummy);
+        FillGridMapFromList(map_house);
+        FillGridMapFromList(map_product);
+        FillGridMapFromList(map_farm);
+        FillGridMapFromList(map_decor);
+        FillGridMapFromList(map_junk);
+        FillGridMapFromList(map_untyped);
+        FillGridMapFromList(map_pophouse);
+        FillGridMapFromList(map_dummy);
 
         BuildGrid.OnMapGridChanged(map_grid);
     }
     
     public virtual void FillRoadMap()
     {
-        var pm = this;
-
         // Cleared first so roads no longer in map_road do not stay marked.
         road_byte_map.ClearMap();
-        pm.FillRoadMapFromList(map_road);
+        FillRoadMapFromList(map_road);
     }
     
     public virtual void InitMap()
     {
-        var pm = this;
-
         // Borders must be read before InitMaxCoord receives them. Until a border marker is found,
         // they keep their ±1000 defaults.
         GetMaxBorder();
         GJIsoMouseInput.InitMaxCoord(min_x, max_x, min_y, max_y);
         FillGridMap();
         FillRoadMap();
-        pm.ReInitExpansions();
+        ReInitExpansions();
         MainGame.game_data.InitExpansions();
         
         RefreshAvailabilityCache();
@@ -1710,8 +1698,6 @@ public class PlayerMap
     
     public virtual void GenerateJunk(int last_time) // last time in seconds
     {
-        var pm = this;
-        
         foreach (CityExpansionData exp in MainGame.game_data.expansion_data)
         {
             // Expansions with id -1 and those still listed in expansions get no junk.
@@ -1739,7 +1725,7 @@ public class PlayerMap
                     gj_obj.y = (int)pos.y;
                     CityObject c_obj = PlaceObject(gj_obj); 
                     // c_obj goes into the grid at once so the next search in this loop sees it.
-                    pm.FillGridMapFromObj(c_obj);
+                    FillGridMapFromObj(c_obj);
                 } else
                 {
                     // junk_size keeps where the failed search stopped, and a size-one junk resumes
@@ -1763,7 +1749,7 @@ public class PlayerMap
                             gj_obj.obj_id = junk_obj.id;
                             
                             CityObject c_obj = PlaceObject(gj_obj); 
-                            pm.FillGridMapFromObj(c_obj);
+                            FillGridMapFromObj(c_obj);
                         } else
                         {
                             break;
