@@ -201,146 +201,130 @@ public partial class GameScript
 
 	private  void DoStep()
 	{
-		GameScript _self = this;
 		// Runs commands back to back until DoOneStep returns false, meaning the script has reached
 		// a wait state or stopped.
-		while (_self.DoOneStep())
+		while (DoOneStep())
 		{
 		}
 	}
 
 	public virtual  void OnFadeDone()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_FADE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTap()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_TAP)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCastleOpened()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCastleClosed()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE_CLOSE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTaxCollected()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE_TAX)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnFairyReached()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_FAIRY)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCityObjectHint(int co_id)
 	{
-		GameScript _self = this;
 		// Event handlers compare against items[pos - 1] because DoOneStep has already moved pos
 		// past the command that set the wait state. That means pos must be at least 1 whenever a
 		// co_id wait state is active.
 		if ((state == STATE_WAITING_CO_HINT && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuildPlace(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_PLACE && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuild2(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_2 && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnOpenedUncharm(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_OPEN_UNCHARM && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuildFinish(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_FINISH && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnUncharm(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_UNCHARM && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTextIDEvent(string id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_TEXT_ID && cur_waiting_str == id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTend(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_TEND && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void Update()
 	{
-		GameScript _self = this;
 		if (!active)
 		{
 			return;
@@ -352,7 +336,7 @@ public partial class GameScript
 			// same time base.
 			if (GJCommon.ticks_in_seconds >= end_time)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
@@ -380,7 +364,7 @@ public partial class GameScript
 		{
 			if (!GJIsoMouseInput.camera_auto_moving)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
@@ -388,14 +372,14 @@ public partial class GameScript
 		{
 			if (!GameGUI.cinematic_animating && !GameGUI.cinematic_fade_animating)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
 		// Any state not handled above, including 0 right after OnExecute, starts execution on the
 		// next frame.
 		UnityEngine.Debug.Log("GameScript: Waiting default state => DoStep");
-		_self.DoStep();
+		DoStep();
 	}
 
 	public static  string PrepareStringForParse(string s)
