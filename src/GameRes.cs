@@ -87,15 +87,15 @@ public class GameRes {
 		// Every amount goes through the public getter, so bonuses are included and the per-field
 		// keys are already undone. Only the optional xor argument remains in the text. With xor 0
 		// the numbers come out as they are.
-		s += (coins ^ (int)xor) + "}"; 
-		s += (wood ^ (int)xor) + "}";
-		s += (food ^ (int)xor) + "}";
-		s += (amber ^ (int)xor) + "}";
-		s += (ore ^ (int)xor) + "}";
-		s += (cri ^ (int)xor) + "}";
+		s += (coins ^ xor) + "}"; 
+		s += (wood ^ xor) + "}";
+		s += (food ^ xor) + "}";
+		s += (amber ^ xor) + "}";
+		s += (ore ^ xor) + "}";
+		s += (cri ^ xor) + "}";
 		// Seven fixed fields, each ending in "}", are followed by the item list. FromGJCode
 		// depends on this exact order and count.
-		s += (xp ^ (int)xor) + "}";
+		s += (xp ^ xor) + "}";
 		
 		string s_items = string.Empty;
 		foreach (ItemsCount e_i in _items) {
@@ -126,13 +126,13 @@ public class GameRes {
 		}
 		// Coins and cri are written through their setters so that new keys are drawn. The other
 		// amounts go straight into their fields, which skips the is_free reset.
-		coins = ((int.Parse(ss[0])) ^ (int)xor);
-		_wood = ((int.Parse(ss[1])) ^ (int)xor);
-		_food = ((int.Parse(ss[2])) ^ (int)xor);
-		_amber = ((int.Parse(ss[3])) ^ (int)xor);
-		_ore = ((int.Parse(ss[4])) ^ (int)xor);
-		cri = ((int.Parse(ss[5])) ^ (int)xor);
-		_xp = ((int.Parse(ss[6])) ^ (int)xor);
+		coins = ((int.Parse(ss[0])) ^ xor);
+		_wood = ((int.Parse(ss[1])) ^ xor);
+		_food = ((int.Parse(ss[2])) ^ xor);
+		_amber = ((int.Parse(ss[3])) ^ xor);
+		_ore = ((int.Parse(ss[4])) ^ xor);
+		cri = ((int.Parse(ss[5])) ^ xor);
+		_xp = ((int.Parse(ss[6])) ^ xor);
 		
 		string[] ssi = ss[7].Split("~"[0]);
 		
