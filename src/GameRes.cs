@@ -491,28 +491,28 @@ public class GameRes {
 	/// <param name="player">Player.</param>
 	public virtual bool SubstractToStorageCap(Player player) {
 		GameRes sc = player.GetCurStorageCapacity();
-		bool ss = false;
+		bool restricted = false;
 		
 		// The amount is lowered only when it is positive and would overflow the cap. Example: the
 		// player has 80 wood, the cap is 100 and 50 arrives, so the wood becomes 20. If the player
 		// is already above the cap, the result is negative.
 		if (wood > 0 && player.wood + wood > sc.wood) {
 			wood = sc.wood - player.wood;
-			ss = true;
+			restricted = true;
 		}
 		if (food > 0 && player.food + food > sc.food) {
 			food = sc.food - player.food;
-			ss = true;
+			restricted = true;
 		}
 		if (ore > 0 && player.ore + ore > sc.ore) {
 			ore = sc.ore - player.ore;
-			ss = true;
+			restricted = true;
 		}
 		if (amber > 0 && player.amber + amber > sc.amber) {
 			amber = sc.amber - player.amber;
-			ss = true;
+			restricted = true;
 		}
-		return ss;
+		return restricted;
 	}
 	
 	/// <summary>
@@ -607,36 +607,36 @@ public class GameRes {
 	// no entries.
 	if (s.Length == 0) return;
 	bonus.is_set_of = is_set_of;
-	string[] ss = s.Split(";"[0]);
-	foreach (string e_s in ss) {
+	string[] entries = s.Split(";"[0]);
+	foreach (string e_s in entries) {
 		if (e_s.Length == 0) continue;
 		GameResVariation g_rv = new GameResVariation();
 		// Each entry has the form "id-min[,max]:chance". The chance is a percentage divided by
 		// 100. Example: "12-2,5:25" means item 12, between 2 and 5 of it, at a chance of 0.25.
-		string[] sss = e_s.Split(":"[0]);
-		if (sss.Length != 2) {
+		string[] parts = e_s.Split(":"[0]);
+		if (parts.Length != 2) {
 			Debug.LogError("Error parsing game res variation: " + s);
 			// A malformed entry stops parsing, but entries already added are kept.
 			break;
 		}
 		
-		string[] ssss = sss[0].Split("-"[0]);
-		if (ssss.Length != 2) {
+		string[] id_counts = parts[0].Split("-"[0]);
+		if (id_counts.Length != 2) {
 			Debug.LogError("Error parsing game res variation: " + s);
 			break;
 		}
-		g_rv.item_id = int.Parse(ssss[0]);
-		string[] sssss = ssss[1].Split(","[0]);
-		if (sssss.Length > 2) {
+		g_rv.item_id = int.Parse(id_counts[0]);
+		string[] min_max = id_counts[1].Split(","[0]);
+		if (min_max.Length > 2) {
 			Debug.LogError("Error parsing game res variation: " + s);
 			break;
 		}
-		g_rv.min = int.Parse(sssss[0]);
+		g_rv.min = int.Parse(min_max[0]);
 		// When max is omitted, it equals min, which gives a fixed count.
-		if (sssss.Length == 1) g_rv.max = g_rv.min;
-		else g_rv.max = int.Parse(sssss[1]);
+		if (min_max.Length == 1) g_rv.max = g_rv.min;
+		else g_rv.max = int.Parse(min_max[1]);
 		
-		g_rv.chance = float.Parse(sss[1]) / 100f;
+		g_rv.chance = float.Parse(parts[1]) / 100f;
 		bonus.bonuses.Add(g_rv);
 	}
     }
