@@ -87,7 +87,7 @@ public class CityExpansionData
 		IEnumerator data = UnityRuntimeServices.GetEnumerator(junk_to_spawn);
 		while (data.MoveNext())
 		{
-			i_junk = ((Vector2)((Vector2)data.Current));
+			i_junk = ((Vector2)data.Current);
 			gj_junk = GJIsoEngine.GetGJIsoObject(((int)i_junk.x));
 			UnityRuntimeServices.Update(data, i_junk);
 			if (gj_junk.size_x == 1 && gj_junk.size_y == 1)
@@ -106,7 +106,7 @@ public class CityExpansionData
 		}
 		// Unity's int Range excludes its upper bound, so dividing by 100 gives an index from 0 to
 		// Count-1. With 3 entries, 0..299 maps to 0..2.
-		int nJunkInd = ((int)Mathf.RoundToInt(((float)(UnityEngine.Random.Range(0, junk_size_one.Count * 100) / 100))));
+		int nJunkInd = Mathf.RoundToInt(((float)(UnityEngine.Random.Range(0, junk_size_one.Count * 100) / 100)));
 		COJunk junk = ((COJunk)CityObject.CreateCObyType(new GJIsoObjectPlaced(junk_size_one[nJunkInd], CityObject.T_JUNK, 0, 0)));
 		junk.MakeLinks();
 		return junk;
@@ -136,7 +136,7 @@ public class CityExpansionData
 		IEnumerator data = UnityRuntimeServices.GetEnumerator(junk_to_spawn);
 		while (data.MoveNext())
 		{
-			j_data = ((Vector2)((Vector2)data.Current));
+			j_data = ((Vector2)data.Current);
 			cur += j_data.y;
 			UnityRuntimeServices.Update(data, j_data);
 			if (rand <= cur)
@@ -153,8 +153,8 @@ public class CityExpansionData
 				{
 					// The exclusive upper bound keeps the object inside the zone. With width 20
 					// and size_x 2, the offset is 0..17.
-					junk_x = ((int)(x + ((int)Mathf.Floor(((float)UnityEngine.Random.Range(0, width - junk.size_x)))) ));
-					junk_y = ((int)(y + ((int)Mathf.Floor(((float)UnityEngine.Random.Range(0, height - junk.size_y)))) ));
+					junk_x = (x + ((int)Mathf.Floor(((float)UnityEngine.Random.Range(0, width - junk.size_x)))));
+					junk_y = (y + ((int)Mathf.Floor(((float)UnityEngine.Random.Range(0, height - junk.size_y)))));
 					result = new GJIsoObjectPlaced(((int)j_data.x), CityObject.T_JUNK, junk_x, junk_y);
 					UnityRuntimeServices.Update(data, j_data);
 					return result;
