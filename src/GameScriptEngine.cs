@@ -674,7 +674,7 @@ public class GameScriptEngine
 				scr = GetScriptByID(id);
 				if (scr == null)
 				{
-					UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode: no script id = ", (object)id));
+					UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode: no script id = ", id));
 					index += 1;
 					continue;
 				}
@@ -822,7 +822,7 @@ public class GameScriptEngine
 
 	public  static void TerminateScript(GameScript script)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", (object)script));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", script));
 		script.OnTerminate();
 		// After removal, the new head of the queue starts at its pos: 0, or the checkpoint of a
 		// script restored from a save.
@@ -850,7 +850,7 @@ public class GameScriptEngine
 
 	public  static GameScript ExecuteScriptByID(int id)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ExecuteScriptByID(", (object)id), ")"));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ExecuteScriptByID(", id), ")"));
 		GameScript scr = GetScriptByID(id);
 		if (scr == null)
 		{
@@ -863,7 +863,7 @@ public class GameScriptEngine
 
 	public  static void ExecuteScript(GameScript script)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition("ExecuteScript ", (object)script));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("ExecuteScript ", script));
 		if (script == null)
 		{
 			UnityEngine.Debug.LogError("ExecuteScript script is null");

@@ -378,7 +378,7 @@ public class GameScriptItem
         // string instead of an exception.
         if ( command < 0 || command >= COMMANDS.Length )
         {
-            Debug.LogError((object) RuntimeServices.op_Addition(
+            Debug.LogError(RuntimeServices.op_Addition(
                 RuntimeServices.op_Addition(
                     RuntimeServices.op_Addition(
                         RuntimeServices.op_Addition(

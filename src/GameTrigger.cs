@@ -113,7 +113,7 @@ public class GameTrigger
         // With no comma the trigger keeps its defaults, with type -1.
         if ( sep_pos == - 1 )
         {
-            Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger constructor: syntax error in parameter \'", trigger), "\'!"));
+            Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger constructor: syntax error in parameter \'", trigger), "\'!"));
             return;
         }
         InitTriger(trigger.Substring(0, sep_pos), trigger.Substring(sep_pos + 1));
@@ -262,7 +262,7 @@ public class GameTrigger
 	    // the string.
 	    if ( param_strs.Length == 0 || trigger_desc.Length == 0 )
 	    {
-	        Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", trigger_type), "\' creation failed! No parameters: "), trigger_desc));
+	        Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", trigger_type), "\' creation failed! No parameters: "), trigger_desc));
 	        return;
 	    }
 	    try
@@ -270,7 +270,7 @@ public class GameTrigger
 	        int cur_type = type;
 	        if ( cur_type == - 1 )
 	        {
-	            Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger creation failed! Trigger type \'", trigger_type), "\' not found."));
+	            Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger creation failed! Trigger type \'", trigger_type), "\' not found."));
 	            return;
 	        }
 	        else
@@ -373,7 +373,7 @@ public class GameTrigger
 	    }
 	    catch ( Exception )
 	    {
-	        Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", trigger_type), "\' creation failed! Syntax error in parameters: "), trigger_desc));
+	        Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", trigger_type), "\' creation failed! Syntax error in parameters: "), trigger_desc));
 	        return;
 	    }
 	}
@@ -390,7 +390,7 @@ public class GameTrigger
 	        // more parts are rejected.
 	        if ( amount_strs.Length == 0 || amount_strs.Length > 2 )
 	        {
-	            Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", TRIGGER_TYPES[type]), "\' creation failed! Syntax error in amount: "), s));
+	            Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", TRIGGER_TYPES[type]), "\' creation failed! Syntax error in amount: "), s));
 	            return;
 	        }
 	        amount_min = int.Parse(amount_strs[0]);
@@ -398,7 +398,7 @@ public class GameTrigger
 	    }
 	    catch ( Exception e )
 	    {
-	        Debug.LogError((object) RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", TRIGGER_TYPES[type]), "\' creation failed! Syntax error in amount: "), s), "\n"), e));
+	        Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GameTrigger \'", TRIGGER_TYPES[type]), "\' creation failed! Syntax error in amount: "), s), "\n"), e));
 	        return;
 	    }
 	}
@@ -462,7 +462,7 @@ public class GameTrigger
         // Shorter input is logged and leaves the trigger as it was.
         if ( vals.Length < 6 )
         {
-            Debug.LogError((object) RuntimeServices.op_Addition("GameTrigger.FromGJCode error: ", input));
+            Debug.LogError(RuntimeServices.op_Addition("GameTrigger.FromGJCode error: ", input));
             return;
         }
         type = int.Parse(vals[0]);

@@ -1019,7 +1019,7 @@ public class PlayerMap
                 co_house.ReInitSavedObject(this);
                 cos_house.SetDirty();
 
-                new_obj = co_house as CityObject;
+                new_obj = co_house;
                 // Buildings that are not yet ready have their particle effects stopped.
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
@@ -1032,7 +1032,7 @@ public class PlayerMap
                 co_pop.ReInitSavedObject(this);
                 cos_pophouse.SetDirty();
 
-                new_obj = co_pop as CityObject;
+                new_obj = co_pop;
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
             }
@@ -1044,7 +1044,7 @@ public class PlayerMap
                 co_product.ReInitSavedObject(this);
                 cos_product.SetDirty();
 
-                new_obj = co_product as CityObject;
+                new_obj = co_product;
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
             }
@@ -1066,7 +1066,7 @@ public class PlayerMap
                 co_decor.ReInitSavedObject(this);
                 cos_decor.SetDirty();
 
-                new_obj = co_decor as CityObject;
+                new_obj = co_decor;
             }
             else if (all_type == CityObject.T_DUMMY)
             {
@@ -1076,7 +1076,7 @@ public class PlayerMap
                 co_dummy.ReInitSavedObject(this);
                 cos_dummy.SetDirty();
                 
-                new_obj = co_dummy as CityObject;
+                new_obj = co_dummy;
             }
             else if (all_type == CityObject.T_JUNK)
             {
@@ -1086,7 +1086,7 @@ public class PlayerMap
                 co_junk.ReInitSavedObject(this);
                 cos_junk.SetDirty();
 
-                new_obj = co_junk as CityObject;
+                new_obj = co_junk;
             }
             else if (all_type == CityObject.T_ROAD)
             {
@@ -1096,7 +1096,7 @@ public class PlayerMap
                 co_road.ReInitSavedObject(this);
                 cos_road.SetDirty();
 
-                new_obj = co_road as CityObject;
+                new_obj = co_road;
             }
             else if (all_type == CityObject.T_TERR_EXPANSION)
             {
@@ -1109,7 +1109,7 @@ public class PlayerMap
                 map_block.Add(co_exp);
                 co_exp.ReInitSavedObject(this);
 
-                new_obj = co_exp as CityObject;
+                new_obj = co_exp;
             }
             
             // Every object with game data, expansion blocks included, is reported to quests.

@@ -341,7 +341,7 @@ public class Quest
 
 		// если квест открывает территорию
 		if(description.unlock_exp_id > 0) {
-			var pm = MainGame.player.GetCurrentMap() as PlayerMap;
+			var pm = MainGame.player.GetCurrentMap();
 
 			if(pm == null)
 				throw new Exception("OnQuestAdded error: player map is null!");
