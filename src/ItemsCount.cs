@@ -33,10 +33,8 @@ public class ItemsCount
 
     public virtual string ToGJCode()
     {
-        string code = string.Empty;
         // Id 12 with count 3 gives "12^3".
-        code = RuntimeServices.op_Addition(RuntimeServices.op_Addition((object)_item_id, "^"), (object)_count);
-        return code;
+        return RuntimeServices.op_Addition(RuntimeServices.op_Addition(_item_id, "^"), _count);
     }
 
     public virtual int count { get => _count; set => _count = value; }
