@@ -30,11 +30,10 @@ public class GamePresets {
 	/// </summary>
 	public virtual object modifier {
 		set {
-			object b = value;
-			if (b as string == "x3") {
+			if (value as string == "x3") {
 				_modifier = value as string;
 				type = PRESET_TYPE_X3;
-			} else if (b as string == "sx3") {
+			} else if (value as string == "sx3") {
 				_modifier = value as string;
 				type = PRESET_TYPE_SX3;
 			} else {
@@ -63,10 +62,9 @@ public class GamePresets {
             return GJL.L(GameGUI.FormatTime(time_left + 1));
         } 
         if (BankWindow.visible) {
-            int type_unknown = type;
-            if (type_unknown == PRESET_TYPE_X3) {
+            if (type == PRESET_TYPE_X3) {
                 BankWindow.me.HideDrawX3();
-            } else if (type_unknown == PRESET_TYPE_SX3) {
+            } else if (type == PRESET_TYPE_SX3) {
                 BankWindow.me.HideDrawSX3();
             }
         }

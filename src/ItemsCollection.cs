@@ -26,8 +26,7 @@ public class ItemsCollection {
 	public virtual void Exchange () {
 		GameRes rew_conditions = new GameRes();
 		foreach (int it in items) {
-			int itm = it;
-			rew_conditions.AddItem(new ItemsCount(itm, 1));
+			rew_conditions.AddItem(new ItemsCount(it, 1));
 		}
 
 		MainGame.player.SpendRes(rew_conditions, TradeCollection);

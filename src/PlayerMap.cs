@@ -1595,8 +1595,7 @@ public class PlayerMap
             step++;
             if (CheckObjectFitWithRoad(co_junk))
             {
-                var r = new Vector2(co_junk.x, co_junk.y);
-                return r;
+                return new Vector2(co_junk.x, co_junk.y);
             }
                 
             
@@ -1667,7 +1666,7 @@ public class PlayerMap
             
             RemoveObject(c_obj);
             
-            CityObject new_obj = PlaceBuilding(cod, new Vector3(c_obj.x, c_obj.y, c_obj.rotation), true, new_build_phase);
+            PlaceBuilding(cod, new Vector3(c_obj.x, c_obj.y, c_obj.rotation), true, new_build_phase);
         }
     }
     

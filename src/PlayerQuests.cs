@@ -19,8 +19,7 @@ public partial class PlayerQuests
 
 	public virtual void  InitQuestSystem (){
 
-		string dbg_qlist = "already done count = " + quest_done.Count;
-		Debug.Log (dbg_qlist);
+		Debug.Log ("already done count = " + quest_done.Count);
 
 		//触发器如果为真，并且task完成度未完成，则加入start列表
 		var new_quests = new List<QuestDescription> ();

@@ -217,8 +217,7 @@ public class Quest
 			// of failing in int.Parse. The lists are appended to, so this expects a freshly
 			// constructed Quest.
 			if(obj.Length <= 0) continue;
-			int p = int.Parse(obj);
-			progress.Add(p);
+			progress.Add(int.Parse(obj));
 		}
 		
 		// получаем сведения о том, что по этой задачи было выдано сообщение
