@@ -201,7 +201,7 @@ public class CastleBook : BigDialog
 		{
 		if(waiting_for_close) return;
 		
-		StorageLevel nextstorlvl = MainGame.player.GentNextStorageLvl();
+		StorageLevel nextstorlvl = MainGame.player.GetNextStorageLvl();
 		// Advances the level before redrawing so the next-level price and capacities reflect the
 		// new level.
 		MainGame.player.cur_storage_lvl ++;
@@ -213,7 +213,7 @@ public class CastleBook : BigDialog
 	
 	void DrawStorageUpdateInfo()
 		{
-		StorageLevel nextstorlvl = MainGame.player.GentNextStorageLvl();
+		StorageLevel nextstorlvl = MainGame.player.GetNextStorageLvl();
 		
 		scene.GetElementByName("stor_txt_time").visible = false;
 		scene.GetElementByName("stor_i_time").visible = false;

@@ -263,7 +263,7 @@ public class Player : PlayerCounters
 	}
 
 	/// <summary>Null at the last storage level.</summary>
-	public virtual StorageLevel GentNextStorageLvl()
+	public virtual StorageLevel GetNextStorageLvl()
 	{
 		List<StorageLevel> l = MainGame.game_data.storage_levels;
 		return cur_storage_lvl + 1 < l.Count ? l[cur_storage_lvl + 1] : null;

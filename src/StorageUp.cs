@@ -12,7 +12,7 @@ public class StorageUp : BigDialog
 	public StorageUp()
 	{
 		// The castle book offers the upgrade only while a next level exists and is unlocked.
-		MainGame.player.SpendRes(MainGame.player.GentNextStorageLvl().price, new CallableAction(OnUpgradePaid), new Vector2(0f, 0f));
+		MainGame.player.SpendRes(MainGame.player.GetNextStorageLvl().price, new CallableAction(OnUpgradePaid), new Vector2(0f, 0f));
 	}
 
 	private void OnUpgradePaid()
