@@ -1576,7 +1576,7 @@ public class PlayerMap
     /// co_junk as it goes. It returns x = -100500 after coming back to the start or after 1000
     /// steps.
     /// </summary>
-    public virtual Vector2 FindFreePlaceFoJunk(CityExpansionData exp, COJunk co_junk)
+    public virtual Vector2 FindFreePlaceForJunk(CityExpansionData exp, COJunk co_junk)
     {
         Vector2 start_pos = new Vector2(co_junk.x, co_junk.y);
       
@@ -1686,8 +1686,8 @@ public class PlayerMap
         {
             int from_id = int.Parse(strings[0]);
             int new_id = int.Parse(strings[1]);
-            int new_build_serp = int.Parse(strings[2]);
-            ChangeCO(from_id, new_id, new_build_serp);
+            int new_build_phase = int.Parse(strings[2]);
+            ChangeCO(from_id, new_id, new_build_phase);
         } catch(Exception err)
         {
             Debug.LogError("Error parsing ChangeCO command: " + param + "\n" + err);
@@ -1717,7 +1717,7 @@ public class PlayerMap
                 junk_obj.MakeLinks();
                 junk_obj.Init();
                 
-                Vector2 pos = FindFreePlaceFoJunk(exp, junk_obj); 
+                Vector2 pos = FindFreePlaceForJunk(exp, junk_obj); 
                 if (pos.x != -100500)
                 {
                     gj_obj.x = (int)pos.x;
@@ -1727,18 +1727,18 @@ public class PlayerMap
                     FillGridMapFromObj(c_obj);
                 } else
                 {
-                    // junk_size keeps where the failed search stopped, and a size-one junk resumes
+                    // stop_pos keeps where the failed search stopped, and a size-one junk resumes
                     // from there. If that also finds nothing, break ends this expansion's list.
-                    Vector2 junk_size = new Vector2(junk_obj.x, junk_obj.y);
+                    Vector2 stop_pos = new Vector2(junk_obj.x, junk_obj.y);
                     junk_obj.KillMe();
                     
                     junk_obj = exp.GetJunkSizeOne();
                     if (junk_obj != null)
                     {
                         junk_obj.Init();
-                        junk_obj.x = junk_size.x;
-                        junk_obj.y = junk_size.y;
-                        pos = FindFreePlaceFoJunk(exp, junk_obj);
+                        junk_obj.x = stop_pos.x;
+                        junk_obj.y = stop_pos.y;
+                        pos = FindFreePlaceForJunk(exp, junk_obj);
                         
                         if (pos.x != -100500)
                         {
