@@ -77,13 +77,13 @@ public class GameTrigger
 		
     private bool _trigger_on; 
 		
-    private bool bm;
+    private bool initialized;
 
     public GameTrigger()
     {
-        // bm is always false on a new object, so this early return is never taken and the defaults
-        // are always applied.
-        if ( bm )
+        // initialized is always false on a new object, so this early return is never taken and the
+        // defaults are always applied.
+        if ( initialized )
         {
             return;
         }
@@ -92,7 +92,7 @@ public class GameTrigger
         amount_min = 1;
         amount_max = - 1;
 				
-        bm = true;
+        initialized = true;
     }
 	
     /// <summary>
@@ -101,13 +101,13 @@ public class GameTrigger
     /// </summary>
     public GameTrigger( string trigger )
     {
-        if ( !bm )
+        if ( !initialized )
         {
             linked_quest = new List<int>();
             type = - 1;
             amount_min = 1;
             amount_max = - 1;
-            bm = true;
+            initialized = true;
         }
         int sep_pos = trigger.IndexOf(",");
         // With no comma the trigger keeps its defaults, with type -1.
@@ -121,13 +121,13 @@ public class GameTrigger
 	
     public GameTrigger( string trigger_type ,  string trigger_desc )
     {
-        if ( !bm )
+        if ( !initialized )
         {
             linked_quest = new List<int>();
             type = - 1;
             amount_min = 1;
             amount_max = - 1;
-            bm = true;
+            initialized = true;
         }
         InitTriger(trigger_type, trigger_desc);
     }
