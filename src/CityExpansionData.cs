@@ -183,14 +183,14 @@ public class CityExpansionData
         // 1x1 piece exists, generation stops early.
         while (phases > 0)
         {
-            int coutn = spawn_count;
-            while (coutn > 0)
+            int pieces_left = spawn_count;
+            while (pieces_left > 0)
             {
                 GJIsoObjectPlaced gen = GenerateJunk();
                 // A roll past the weights, or an unknown id, places no piece this time.
                 if (gen == null)
                 {
-                    coutn--;
+                    pieces_left--;
                     continue;
                 }
                 GJIsoObject temp_j = GJIsoEngine.GetGJIsoObject(gen.obj_id);
@@ -198,7 +198,7 @@ public class CityExpansionData
                 if (size >= count_size + temp_s)
                 {
                     list.Add(gen);
-                    coutn--;
+                    pieces_left--;
                     count_size += temp_s;
                 }
                 else
@@ -211,7 +211,7 @@ public class CityExpansionData
                             Vector2 temp_pos = new Vector2(gen.x, gen.y);
                             gen = new GJIsoObjectPlaced(junk_to_gen.id, CityObject.T_JUNK, ((int)temp_pos.x), ((int)temp_pos.y));
                             list.Add(gen);
-                            coutn--;
+                            pieces_left--;
                             count_size += 1;
                         }
                         else
@@ -321,13 +321,13 @@ public class CityObjectPhase
 			{
 				universal_drop = new UniversalDrop();
 			}
-			object obj2 = value;
+			object res = value;
 			// Values that aren't GameRes are converted by the Boo runtime before being stored.
 			if (!(value is GameRes))
 			{
-				obj2 = RuntimeServices.Coerce(obj2, typeof(GameRes));
+				res = RuntimeServices.Coerce(res, typeof(GameRes));
 			}
-			universal_drop.res = (GameRes)obj2;
+			universal_drop.res = (GameRes)res;
 		}
 	}
 }

@@ -76,19 +76,19 @@ public class GameData : ScriptableObject {
 	public virtual GamePresets GetLivePresetOfType (int type) {
 		// Among presets of the given type that are live now, returns the one with the latest
 		// start_date; on a tie the first in list order wins. Null if none is live.
-		GamePresets max_start_date = null;
+		GamePresets latest = null;
 		foreach (GamePresets preset in presets) {
 			if (preset.type == type && preset.is_live) {
-				if (max_start_date == null) {
-					max_start_date = preset;
+				if (latest == null) {
+					latest = preset;
 				} else {
-					if (preset.start_date > max_start_date.start_date) {
-						max_start_date = preset;
+					if (preset.start_date > latest.start_date) {
+						latest = preset;
 					}
 				}
 			}
 		}
-		return max_start_date;
+		return latest;
 	}
 	
 	/// <summary>
@@ -103,7 +103,7 @@ public class GameData : ScriptableObject {
 			return;
 		}
 		
-		Hashtable ttt;
+		Hashtable payload;
 		Hashtable parsed2;
 		string aKey;
 		ArrayList aArray;
@@ -115,15 +115,15 @@ public class GameData : ScriptableObject {
 			if (item.Key as string == "payload") 
 			{
 				
-				ttt = item.Value as Hashtable;
-				if (ttt==null) continue;
+				payload = item.Value as Hashtable;
+				if (payload==null) continue;
 				
-				foreach (object akey0 in ttt.Keys) {
+				foreach (object akey0 in payload.Keys) {
 					aKey = (string)akey0;
 					
 					if (aKey!="reftypes") continue;
 	
-					aArray = ttt[aKey] as ArrayList;
+					aArray = payload[aKey] as ArrayList;
 					if (aArray==null) continue;
 					
 					foreach (object akey in aArray) {
