@@ -624,8 +624,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.Update();
+			GameScriptEngine.running[n].Update();
 		}
 	}
 
@@ -695,8 +694,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnFadeDone();
+			GameScriptEngine.running[n].OnFadeDone();
 		}
 	}
 
@@ -704,8 +702,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTap();
+			GameScriptEngine.running[n].OnTap();
 		}
 	}
 
@@ -713,8 +710,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTextIDEvent(id);
+			GameScriptEngine.running[n].OnTextIDEvent(id);
 		}
 	}
 
@@ -722,8 +718,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnFairyReached();
+			GameScriptEngine.running[n].OnFairyReached();
 		}
 	}
 
@@ -731,8 +726,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnUncharm(co_id);
+			GameScriptEngine.running[n].OnUncharm(co_id);
 		}
 	}
 
@@ -740,8 +734,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuildPlace(co_id);
+			GameScriptEngine.running[n].OnBuildPlace(co_id);
 		}
 	}
 
@@ -749,8 +742,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuild2(co_id);
+			GameScriptEngine.running[n].OnBuild2(co_id);
 		}
 	}
 
@@ -758,8 +750,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuildFinish(co_id);
+			GameScriptEngine.running[n].OnBuildFinish(co_id);
 		}
 	}
 
@@ -767,8 +758,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnOpenedUncharm(co_id);
+			GameScriptEngine.running[n].OnOpenedUncharm(co_id);
 		}
 	}
 
@@ -776,8 +766,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCityObjectHint(co_id);
+			GameScriptEngine.running[n].OnCityObjectHint(co_id);
 		}
 	}
 
@@ -785,8 +774,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCastleOpened();
+			GameScriptEngine.running[n].OnCastleOpened();
 		}
 	}
 
@@ -794,8 +782,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCastleClosed();
+			GameScriptEngine.running[n].OnCastleClosed();
 		}
 	}
 
@@ -803,8 +790,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTaxCollected();
+			GameScriptEngine.running[n].OnTaxCollected();
 		}
 	}
 
@@ -815,8 +801,7 @@ public class GameScriptEngine
 		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_TEND_CO, co_id);
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTend(co_id);
+			GameScriptEngine.running[n].OnTend(co_id);
 		}
 	}
 
