@@ -156,27 +156,18 @@ public class GameResDescription {
 	}
 	
 	public virtual string GetShopIconName() {
-		string res = string.Empty;
-
 	// re-applies name and icon for the current type
 	type = type + 0;
 	string iconName = icon;
 	// The coin icon has a different shop sprite: "res_coin2" becomes "s_res_coins".
 	if (iconName == "res_coin2") { iconName = "res_coins";}
-		res = "s_"+iconName;
-
-		return res;
+		return "s_"+iconName;
 	}
 
 	public virtual string GetLargeIconName() {
-		string res = string.Empty;
-
 	// re-applies name and icon for the current type
 	type = type + 0;
-	string iconName = icon;
-		res = iconName;
-
-		return res;
+		return icon;
 	}
 	
 	public virtual int need_more {
