@@ -104,9 +104,9 @@ public class GameData : ScriptableObject {
 		}
 		
 		Hashtable payload;
-		Hashtable parsed2;
+		Hashtable section;
 		string aKey;
-		ArrayList aArray;
+		ArrayList reftypes;
 		Hashtable reftype_hash;
 		
 		// Assumes the decoded root is enumerable as DictionaryEntry items, so a JSON object; a
@@ -123,11 +123,11 @@ public class GameData : ScriptableObject {
 					
 					if (aKey!="reftypes") continue;
 	
-					aArray = payload[aKey] as ArrayList;
-					if (aArray==null) continue;
+					reftypes = payload[aKey] as ArrayList;
+					if (reftypes==null) continue;
 					
-					foreach (object akey in aArray) {
-						reftype_hash = akey as Hashtable;
+					foreach (object entry in reftypes) {
+						reftype_hash = entry as Hashtable;
 						if (reftype_hash==null) continue;
 						
 						RefData item_ref = RefData.GetEmptyRefTypes();
@@ -145,13 +145,13 @@ public class GameData : ScriptableObject {
 							case "attributes":
 								
 
-								parsed2 = reftype_hash[ref_akey] as Hashtable;
+								section = reftype_hash[ref_akey] as Hashtable;
 																		
 								// This continue moves to the next key of reftype_hash, skipping a
 								// non-object value.
-								if (parsed2==null) continue;
+								if (section==null) continue;
 																							
-								foreach (object ref_akey20 in parsed2.Keys) {
+								foreach (object ref_akey20 in section.Keys) {
 									
 									string ref_akey2;
 									ref_akey2 = (string)ref_akey20;
@@ -159,10 +159,10 @@ public class GameData : ScriptableObject {
 									if (ref_akey=="localizedStrings") {
 										switch (ref_akey2) {
 										case "title":
-											item_ref.txt_title = (string)parsed2[ref_akey2];
+											item_ref.txt_title = (string)section[ref_akey2];
 											break;
 										case "description":
-											item_ref.txt_description = (string)parsed2[ref_akey2];
+											item_ref.txt_description = (string)section[ref_akey2];
 											break;
 										
 										}
@@ -194,7 +194,7 @@ public class GameData : ScriptableObject {
 											if (ref_akey2.IndexOf("Items")!=-1) 
 											{
 												//visitorDropItems
-												ref_to_mod.ParseItemsDropFromString((string)parsed2[ref_akey2]);
+												ref_to_mod.ParseItemsDropFromString((string)section[ref_akey2]);
 												// Once any item drop has been parsed, the reward is
 												// no longer marked free.
 												ref_to_mod.is_free = false;
@@ -202,9 +202,9 @@ public class GameData : ScriptableObject {
 											else 
 											{
 												try {
-													drop_id = int.Parse((string)parsed2[ref_akey2]);
+													drop_id = int.Parse((string)section[ref_akey2]);
 												} catch (System.Exception e) {
-													 Debug.LogError("Error parsing reftypes value: " + parsed2[ref_akey2] + ", " + e);
+													 Debug.LogError("Error parsing reftypes value: " + section[ref_akey2] + ", " + e);
 													 // A single unparsable number aborts the whole parse;
 													 // entries already merged stay, and the current and
 													 // later entries are lost.
