@@ -646,12 +646,11 @@ public class GameScriptEngine
 	{
 		// Entries are separated by '?' and each has the form "id[pos". Empty entries, such as
 		// those produced by an empty string, are skipped.
-		string[] str_arr = s.Split(new char[] {"?"[0]});
+		string[] entries = s.Split(new char[] {"?"[0]});
 		GameScript scr = default(GameScript);
 		int id = default(int);
 		string[] pos_pair = default(string[]);
 		int index = 0;
-		string[] entries = str_arr;
 		int count = entries.Length;
 		while (index < count)
 		{
