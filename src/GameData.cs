@@ -76,19 +76,19 @@ public class GameData : ScriptableObject {
 	public virtual GamePresets GetLivePresetOfType (int type) {
 		// Among presets of the given type that are live now, returns the one with the latest
 		// start_date; on a tie the first in list order wins. Null if none is live.
-		GamePresets max_start_date = null;
+		GamePresets latest = null;
 		foreach (GamePresets preset in presets) {
 			if (preset.type == type && preset.is_live) {
-				if (max_start_date == null) {
-					max_start_date = preset;
+				if (latest == null) {
+					latest = preset;
 				} else {
-					if (preset.start_date > max_start_date.start_date) {
-						max_start_date = preset;
+					if (preset.start_date > latest.start_date) {
+						latest = preset;
 					}
 				}
 			}
 		}
-		return max_start_date;
+		return latest;
 	}
 	
 	/// <summary>
@@ -103,10 +103,10 @@ public class GameData : ScriptableObject {
 			return;
 		}
 		
-		Hashtable ttt;
-		Hashtable parsed2;
+		Hashtable payload;
+		Hashtable section;
 		string aKey;
-		ArrayList aArray;
+		ArrayList reftypes;
 		Hashtable reftype_hash;
 		
 		// Assumes the decoded root is enumerable as DictionaryEntry items, so a JSON object; a
@@ -115,19 +115,19 @@ public class GameData : ScriptableObject {
 			if (item.Key as string == "payload") 
 			{
 				
-				ttt = item.Value as Hashtable;
-				if (ttt==null) continue;
+				payload = item.Value as Hashtable;
+				if (payload==null) continue;
 				
-				foreach (object akey0 in ttt.Keys) {
+				foreach (object akey0 in payload.Keys) {
 					aKey = (string)akey0;
 					
 					if (aKey!="reftypes") continue;
 	
-					aArray = ttt[aKey] as ArrayList;
-					if (aArray==null) continue;
+					reftypes = payload[aKey] as ArrayList;
+					if (reftypes==null) continue;
 					
-					foreach (object akey in aArray) {
-						reftype_hash = akey as Hashtable;
+					foreach (object entry in reftypes) {
+						reftype_hash = entry as Hashtable;
 						if (reftype_hash==null) continue;
 						
 						RefData item_ref = RefData.GetEmptyRefTypes();
@@ -145,13 +145,13 @@ public class GameData : ScriptableObject {
 							case "attributes":
 								
 
-								parsed2 = reftype_hash[ref_akey] as Hashtable;
+								section = reftype_hash[ref_akey] as Hashtable;
 																		
 								// This continue moves to the next key of reftype_hash, skipping a
 								// non-object value.
-								if (parsed2==null) continue;
+								if (section==null) continue;
 																							
-								foreach (object ref_akey20 in parsed2.Keys) {
+								foreach (object ref_akey20 in section.Keys) {
 									
 									string ref_akey2;
 									ref_akey2 = (string)ref_akey20;
@@ -159,10 +159,10 @@ public class GameData : ScriptableObject {
 									if (ref_akey=="localizedStrings") {
 										switch (ref_akey2) {
 										case "title":
-											item_ref.txt_title = (string)parsed2[ref_akey2];
+											item_ref.txt_title = (string)section[ref_akey2];
 											break;
 										case "description":
-											item_ref.txt_description = (string)parsed2[ref_akey2];
+											item_ref.txt_description = (string)section[ref_akey2];
 											break;
 										
 										}
@@ -194,7 +194,7 @@ public class GameData : ScriptableObject {
 											if (ref_akey2.IndexOf("Items")!=-1) 
 											{
 												//visitorDropItems
-												ref_to_mod.ParseItemsDropFromString((string)parsed2[ref_akey2]);
+												ref_to_mod.ParseItemsDropFromString((string)section[ref_akey2]);
 												// Once any item drop has been parsed, the reward is
 												// no longer marked free.
 												ref_to_mod.is_free = false;
@@ -202,9 +202,9 @@ public class GameData : ScriptableObject {
 											else 
 											{
 												try {
-													drop_id = int.Parse((string)parsed2[ref_akey2]);
+													drop_id = int.Parse((string)section[ref_akey2]);
 												} catch (System.Exception e) {
-													 Debug.LogError("Error parsing reftypes value: " + parsed2[ref_akey2] + ", " + e);
+													 Debug.LogError("Error parsing reftypes value: " + section[ref_akey2] + ", " + e);
 													 // A single unparsable number aborts the whole parse;
 													 // entries already merged stay, and the current and
 													 // later entries are lost.

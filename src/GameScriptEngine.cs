@@ -201,146 +201,130 @@ public partial class GameScript
 
 	private  void DoStep()
 	{
-		GameScript _self = this;
 		// Runs commands back to back until DoOneStep returns false, meaning the script has reached
 		// a wait state or stopped.
-		while (_self.DoOneStep())
+		while (DoOneStep())
 		{
 		}
 	}
 
 	public virtual  void OnFadeDone()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_FADE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTap()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_TAP)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCastleOpened()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCastleClosed()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE_CLOSE)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTaxCollected()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_CASTLE_TAX)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnFairyReached()
 	{
-		GameScript _self = this;
 		if (state == STATE_WAITING_FAIRY)
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnCityObjectHint(int co_id)
 	{
-		GameScript _self = this;
 		// Event handlers compare against items[pos - 1] because DoOneStep has already moved pos
 		// past the command that set the wait state. That means pos must be at least 1 whenever a
 		// co_id wait state is active.
 		if ((state == STATE_WAITING_CO_HINT && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuildPlace(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_PLACE && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuild2(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_2 && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnOpenedUncharm(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_OPEN_UNCHARM && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnBuildFinish(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_BUILD_FINISH && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnUncharm(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_UNCHARM && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTextIDEvent(string id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_TEXT_ID && cur_waiting_str == id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void OnTend(int co_id)
 	{
-		GameScript _self = this;
 		if ((state == STATE_WAITING_TEND && items[(pos - 1)].param_i == co_id))
 		{
-			_self.DoStep();
+			DoStep();
 		}
 	}
 
 	public virtual  void Update()
 	{
-		GameScript _self = this;
 		if (!active)
 		{
 			return;
@@ -352,7 +336,7 @@ public partial class GameScript
 			// same time base.
 			if (GJCommon.ticks_in_seconds >= end_time)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
@@ -380,7 +364,7 @@ public partial class GameScript
 		{
 			if (!GJIsoMouseInput.camera_auto_moving)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
@@ -388,14 +372,14 @@ public partial class GameScript
 		{
 			if (!GameGUI.cinematic_animating && !GameGUI.cinematic_fade_animating)
 			{
-				_self.DoStep();
+				DoStep();
 			}
 			return;
 		}
 		// Any state not handled above, including 0 right after OnExecute, starts execution on the
 		// next frame.
 		UnityEngine.Debug.Log("GameScript: Waiting default state => DoStep");
-		_self.DoStep();
+		DoStep();
 	}
 
 	public static  string PrepareStringForParse(string s)
@@ -640,8 +624,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.Update();
+			GameScriptEngine.running[n].Update();
 		}
 	}
 
@@ -663,12 +646,11 @@ public class GameScriptEngine
 	{
 		// Entries are separated by '?' and each has the form "id[pos". Empty entries, such as
 		// those produced by an empty string, are skipped.
-		string[] str_arr = s.Split(new char[] {"?"[0]});
+		string[] entries = s.Split(new char[] {"?"[0]});
 		GameScript scr = default(GameScript);
 		int id = default(int);
 		string[] pos_pair = default(string[]);
 		int index = 0;
-		string[] entries = str_arr;
 		int count = entries.Length;
 		while (index < count)
 		{
@@ -690,7 +672,7 @@ public class GameScriptEngine
 				scr = GetScriptByID(id);
 				if (scr == null)
 				{
-					UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode: no script id = ", (object)id));
+					UnityEngine.Debug.LogError(RuntimeServices.op_Addition("GameScriptEngine.FromGJCode: no script id = ", id));
 					index += 1;
 					continue;
 				}
@@ -711,8 +693,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnFadeDone();
+			GameScriptEngine.running[n].OnFadeDone();
 		}
 	}
 
@@ -720,8 +701,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTap();
+			GameScriptEngine.running[n].OnTap();
 		}
 	}
 
@@ -729,8 +709,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTextIDEvent(id);
+			GameScriptEngine.running[n].OnTextIDEvent(id);
 		}
 	}
 
@@ -738,8 +717,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnFairyReached();
+			GameScriptEngine.running[n].OnFairyReached();
 		}
 	}
 
@@ -747,8 +725,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnUncharm(co_id);
+			GameScriptEngine.running[n].OnUncharm(co_id);
 		}
 	}
 
@@ -756,8 +733,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuildPlace(co_id);
+			GameScriptEngine.running[n].OnBuildPlace(co_id);
 		}
 	}
 
@@ -765,8 +741,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuild2(co_id);
+			GameScriptEngine.running[n].OnBuild2(co_id);
 		}
 	}
 
@@ -774,8 +749,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnBuildFinish(co_id);
+			GameScriptEngine.running[n].OnBuildFinish(co_id);
 		}
 	}
 
@@ -783,8 +757,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnOpenedUncharm(co_id);
+			GameScriptEngine.running[n].OnOpenedUncharm(co_id);
 		}
 	}
 
@@ -792,8 +765,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCityObjectHint(co_id);
+			GameScriptEngine.running[n].OnCityObjectHint(co_id);
 		}
 	}
 
@@ -801,8 +773,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCastleOpened();
+			GameScriptEngine.running[n].OnCastleOpened();
 		}
 	}
 
@@ -810,8 +781,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnCastleClosed();
+			GameScriptEngine.running[n].OnCastleClosed();
 		}
 	}
 
@@ -819,8 +789,7 @@ public class GameScriptEngine
 	{
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTaxCollected();
+			GameScriptEngine.running[n].OnTaxCollected();
 		}
 	}
 
@@ -831,14 +800,13 @@ public class GameScriptEngine
 		MainGame.player.quests.CheckQuestObjective(QuestObjective.ACT_TEND_CO, co_id);
 		for (int n=0; n < GameScriptEngine.running.Count; n++)
 		{
-			GameScript scr = GameScriptEngine.running[n];
-			scr.OnTend(co_id);
+			GameScriptEngine.running[n].OnTend(co_id);
 		}
 	}
 
 	public  static void TerminateScript(GameScript script)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", (object)script));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("TerminateScript ", script));
 		script.OnTerminate();
 		// After removal, the new head of the queue starts at its pos: 0, or the checkpoint of a
 		// script restored from a save.
@@ -866,7 +834,7 @@ public class GameScriptEngine
 
 	public  static GameScript ExecuteScriptByID(int id)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ExecuteScriptByID(", (object)id), ")"));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("ExecuteScriptByID(", id), ")"));
 		GameScript scr = GetScriptByID(id);
 		if (scr == null)
 		{
@@ -879,7 +847,7 @@ public class GameScriptEngine
 
 	public  static void ExecuteScript(GameScript script)
 	{
-		UnityEngine.Debug.Log(RuntimeServices.op_Addition("ExecuteScript ", (object)script));
+		UnityEngine.Debug.Log(RuntimeServices.op_Addition("ExecuteScript ", script));
 		if (script == null)
 		{
 			UnityEngine.Debug.LogError("ExecuteScript script is null");

@@ -82,8 +82,6 @@ public class PlayerMap
     /// </summary>
     public virtual string ToGJCode()
     {
-        var pm = this;
-
         bool first;
         System.Text.StringBuilder extra = null;
         
@@ -117,7 +115,7 @@ public class PlayerMap
         s.Append(cos_pophouse.ToGJCode());
         s.Append(cos_dummy.ToGJCode());
 
-        s.Append(pm.VariousToGJCode());
+        s.Append(VariousToGJCode());
 
         return s.ToString();
     }
@@ -331,8 +329,6 @@ public class PlayerMap
     
     public virtual void CreateFromIsoMap(GJIsoMap s_map)
     {
-        var pm = this;
-        
         isomap_name = s_map.filename;
         isomap = s_map;
         
@@ -426,7 +422,7 @@ public class PlayerMap
             }
         }
  
-        pm.ReInitExpansions();
+        ReInitExpansions();
         GJIsoEngine.Sort();
 
         Debug.Log("Objects on map min-max: x(" + min_x + ".." + max_x + "), y(" + min_y + ".." + max_y + ")");
@@ -434,8 +430,7 @@ public class PlayerMap
   
     public virtual COExpansion GetCenterExpansionCO(int exp_id)
     {
-        var pm = this;
-        List<COExpansion> list_of_ex_co = pm.GetListOfCOExpansionsByID(exp_id);
+        List<COExpansion> list_of_ex_co = GetListOfCOExpansionsByID(exp_id);
         
         if (list_of_ex_co.Count == 0)
         {
@@ -483,8 +478,7 @@ public class PlayerMap
     
     public virtual void RemoveExpansion(int exp_id)
     {
-        var pm = this;
-        List<COExpansion> list_of_ex_co = pm.GetListOfCOExpansionsByID(exp_id);
+        List<COExpansion> list_of_ex_co = GetListOfCOExpansionsByID(exp_id);
         GJIsoMapExpansion co_exp = null;
         
         if (list_of_ex_co.Count > 0)
@@ -550,46 +544,40 @@ public class PlayerMap
     
     public virtual void FillGridMap()
     {
-        var pm = this;
-        
         // Both grids are reallocated, so every call rebuilds occupancy from the lists. map_block
         // and map_road are not written here: roads live in road_byte_map, and locked land is
         // rejected through expansions in CheckObjectFit.
         map_grid = new byte[MAP_SIZE, MAP_SIZE];
         map_walk = new byte[MAP_SIZE, MAP_SIZE];
         
-        pm.FillGridMapFromList(map_house);
-        pm.FillGridMapFromList(map_product);
-        pm.FillGridMapFromList(map_farm);
-        pm.FillGridMapFromList(map_decor);
-        pm.FillGridMapFromList(map_junk);
-        pm.FillGridMapFromList(map_untyped);
-        pm.FillGridMapFromList(map_pophouse);
-        pm.FillGridMapFromList(map_dummy);
+        FillGridMapFromList(map_house);
+        FillGridMapFromList(map_product);
+        FillGridMapFromList(map_farm);
+        FillGridMapFromList(map_decor);
+        FillGridMapFromList(map_junk);
+        FillGridMapFromList(map_untyped);
+        FillGridMapFromList(map_pophouse);
+        FillGridMapFromList(map_dummy);
 
         BuildGrid.OnMapGridChanged(map_grid);
     }
     
     public virtual void FillRoadMap()
     {
-        var pm = this;
-
         // Cleared first so roads no longer in map_road do not stay marked.
         road_byte_map.ClearMap();
-        pm.FillRoadMapFromList(map_road);
+        FillRoadMapFromList(map_road);
     }
     
     public virtual void InitMap()
     {
-        var pm = this;
-
         // Borders must be read before InitMaxCoord receives them. Until a border marker is found,
         // they keep their ±1000 defaults.
         GetMaxBorder();
         GJIsoMouseInput.InitMaxCoord(min_x, max_x, min_y, max_y);
         FillGridMap();
         FillRoadMap();
-        pm.ReInitExpansions();
+        ReInitExpansions();
         MainGame.game_data.InitExpansions();
         
         RefreshAvailabilityCache();
@@ -1031,7 +1019,7 @@ public class PlayerMap
                 co_house.ReInitSavedObject(this);
                 cos_house.SetDirty();
 
-                new_obj = co_house as CityObject;
+                new_obj = co_house;
                 // Buildings that are not yet ready have their particle effects stopped.
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
@@ -1044,7 +1032,7 @@ public class PlayerMap
                 co_pop.ReInitSavedObject(this);
                 cos_pophouse.SetDirty();
 
-                new_obj = co_pop as CityObject;
+                new_obj = co_pop;
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
             }
@@ -1056,7 +1044,7 @@ public class PlayerMap
                 co_product.ReInitSavedObject(this);
                 cos_product.SetDirty();
 
-                new_obj = co_product as CityObject;
+                new_obj = co_product;
                 if(!new_obj.is_build_ready)
                     new_obj.KillParticleEffects();
             }
@@ -1078,7 +1066,7 @@ public class PlayerMap
                 co_decor.ReInitSavedObject(this);
                 cos_decor.SetDirty();
 
-                new_obj = co_decor as CityObject;
+                new_obj = co_decor;
             }
             else if (all_type == CityObject.T_DUMMY)
             {
@@ -1088,7 +1076,7 @@ public class PlayerMap
                 co_dummy.ReInitSavedObject(this);
                 cos_dummy.SetDirty();
                 
-                new_obj = co_dummy as CityObject;
+                new_obj = co_dummy;
             }
             else if (all_type == CityObject.T_JUNK)
             {
@@ -1098,7 +1086,7 @@ public class PlayerMap
                 co_junk.ReInitSavedObject(this);
                 cos_junk.SetDirty();
 
-                new_obj = co_junk as CityObject;
+                new_obj = co_junk;
             }
             else if (all_type == CityObject.T_ROAD)
             {
@@ -1108,7 +1096,7 @@ public class PlayerMap
                 co_road.ReInitSavedObject(this);
                 cos_road.SetDirty();
 
-                new_obj = co_road as CityObject;
+                new_obj = co_road;
             }
             else if (all_type == CityObject.T_TERR_EXPANSION)
             {
@@ -1121,7 +1109,7 @@ public class PlayerMap
                 map_block.Add(co_exp);
                 co_exp.ReInitSavedObject(this);
 
-                new_obj = co_exp as CityObject;
+                new_obj = co_exp;
             }
             
             // Every object with game data, expansion blocks included, is reported to quests.
@@ -1588,7 +1576,7 @@ public class PlayerMap
     /// co_junk as it goes. It returns x = -100500 after coming back to the start or after 1000
     /// steps.
     /// </summary>
-    public virtual Vector2 FindFreePlaceFoJunk(CityExpansionData exp, COJunk co_junk)
+    public virtual Vector2 FindFreePlaceForJunk(CityExpansionData exp, COJunk co_junk)
     {
         Vector2 start_pos = new Vector2(co_junk.x, co_junk.y);
       
@@ -1607,8 +1595,7 @@ public class PlayerMap
             step++;
             if (CheckObjectFitWithRoad(co_junk))
             {
-                var r = new Vector2(co_junk.x, co_junk.y);
-                return r;
+                return new Vector2(co_junk.x, co_junk.y);
             }
                 
             
@@ -1679,7 +1666,7 @@ public class PlayerMap
             
             RemoveObject(c_obj);
             
-            CityObject new_obj = PlaceBuilding(cod, new Vector3(c_obj.x, c_obj.y, c_obj.rotation), true, new_build_phase);
+            PlaceBuilding(cod, new Vector3(c_obj.x, c_obj.y, c_obj.rotation), true, new_build_phase);
         }
     }
     
@@ -1699,8 +1686,8 @@ public class PlayerMap
         {
             int from_id = int.Parse(strings[0]);
             int new_id = int.Parse(strings[1]);
-            int new_build_serp = int.Parse(strings[2]);
-            ChangeCO(from_id, new_id, new_build_serp);
+            int new_build_phase = int.Parse(strings[2]);
+            ChangeCO(from_id, new_id, new_build_phase);
         } catch(Exception err)
         {
             Debug.LogError("Error parsing ChangeCO command: " + param + "\n" + err);
@@ -1710,8 +1697,6 @@ public class PlayerMap
     
     public virtual void GenerateJunk(int last_time) // last time in seconds
     {
-        var pm = this;
-        
         foreach (CityExpansionData exp in MainGame.game_data.expansion_data)
         {
             // Expansions with id -1 and those still listed in expansions get no junk.
@@ -1732,28 +1717,28 @@ public class PlayerMap
                 junk_obj.MakeLinks();
                 junk_obj.Init();
                 
-                Vector2 pos = FindFreePlaceFoJunk(exp, junk_obj); 
+                Vector2 pos = FindFreePlaceForJunk(exp, junk_obj); 
                 if (pos.x != -100500)
                 {
                     gj_obj.x = (int)pos.x;
                     gj_obj.y = (int)pos.y;
                     CityObject c_obj = PlaceObject(gj_obj); 
                     // c_obj goes into the grid at once so the next search in this loop sees it.
-                    pm.FillGridMapFromObj(c_obj);
+                    FillGridMapFromObj(c_obj);
                 } else
                 {
-                    // junk_size keeps where the failed search stopped, and a size-one junk resumes
+                    // stop_pos keeps where the failed search stopped, and a size-one junk resumes
                     // from there. If that also finds nothing, break ends this expansion's list.
-                    Vector2 junk_size = new Vector2(junk_obj.x, junk_obj.y);
+                    Vector2 stop_pos = new Vector2(junk_obj.x, junk_obj.y);
                     junk_obj.KillMe();
                     
                     junk_obj = exp.GetJunkSizeOne();
                     if (junk_obj != null)
                     {
                         junk_obj.Init();
-                        junk_obj.x = junk_size.x;
-                        junk_obj.y = junk_size.y;
-                        pos = FindFreePlaceFoJunk(exp, junk_obj);
+                        junk_obj.x = stop_pos.x;
+                        junk_obj.y = stop_pos.y;
+                        pos = FindFreePlaceForJunk(exp, junk_obj);
                         
                         if (pos.x != -100500)
                         {
@@ -1763,7 +1748,7 @@ public class PlayerMap
                             gj_obj.obj_id = junk_obj.id;
                             
                             CityObject c_obj = PlaceObject(gj_obj); 
-                            pm.FillGridMapFromObj(c_obj);
+                            FillGridMapFromObj(c_obj);
                         } else
                         {
                             break;

@@ -217,8 +217,7 @@ public class Quest
 			// of failing in int.Parse. The lists are appended to, so this expects a freshly
 			// constructed Quest.
 			if(obj.Length <= 0) continue;
-			int p = int.Parse(obj);
-			progress.Add(p);
+			progress.Add(int.Parse(obj));
 		}
 		
 		// получаем сведения о том, что по этой задачи было выдано сообщение
@@ -341,7 +340,7 @@ public class Quest
 
 		// если квест открывает территорию
 		if(description.unlock_exp_id > 0) {
-			var pm = MainGame.player.GetCurrentMap() as PlayerMap;
+			var pm = MainGame.player.GetCurrentMap();
 
 			if(pm == null)
 				throw new Exception("OnQuestAdded error: player map is null!");
