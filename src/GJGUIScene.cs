@@ -648,11 +648,11 @@ public class GJGUIScene : ScriptableObject
 		
 		// ------------ FX - выполняем анимации - сперва затемнение, сдвиг сцены если есть
 		
-		bool dice_dodged = false;
+		bool fx_ran = false;
 		
 		if (playing_fx != FX_NONE)
 		{
-			dice_dodged = true;
+			fx_ran = true;
 			
 			// determine current animation timeslice 't' between 0.0 and 1.0
 			int  timer_current = (int) DateTime.Now.Ticks;
@@ -782,7 +782,7 @@ public class GJGUIScene : ScriptableObject
 		// Without an element animation, positions are refreshed only on frames where an FX ran.
 		if (cur_animation == null || is_playing == false)
 		{
-			if (dice_dodged)
+			if (fx_ran)
 				UpdatePosition ();
 			
 			// в конце коллбэк плейтайм
