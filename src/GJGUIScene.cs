@@ -1230,7 +1230,7 @@ public class GJGUIScene : ScriptableObject
 			dim_square_enabled = global_dim_square = false;
 		
 		dim_square = false;
-		playing_fx = 0;
+		playing_fx = FX_NONE;
 	}
 	
 	public virtual void SetMovingMode ()
@@ -1247,9 +1247,7 @@ public class GJGUIScene : ScriptableObject
 	{
 		// чтобы найти, в какую точку GUISCene нажали, нужно просто вычесть начало координат
 		
-				Vector2 point = new Vector2(x - draw_offset_x, GJGUIEngine.screen_height - y - draw_offset_y);
-				
-				return point;
+				return new Vector2(x - draw_offset_x, GJGUIEngine.screen_height - y - draw_offset_y);
 	}
 	
 	public virtual void AddLeftoverListener(Boo.Lang.ICallable listener)
