@@ -236,11 +236,11 @@ public class GJIsoDropObject : GJGameObject
 
 
 
-			float _x = GJTween.GetEasedParameter ( GJTween.TWEEN_EASE_OUT, 1.11f, _start_x, _target_x, k );
-			float _y = GJTween.GetEasedParameter ( GJTween.TWEEN_EASE_OUT, 1.11f, _start_y, _target_y, k );
+			float fly_x = GJTween.GetEasedParameter ( GJTween.TWEEN_EASE_OUT, 1.11f, _start_x, _target_x, k );
+			float fly_y = GJTween.GetEasedParameter ( GJTween.TWEEN_EASE_OUT, 1.11f, _start_y, _target_y, k );
 
 
-			MoveTo ( _x, _y );
+			MoveTo ( fly_x, fly_y );
 			if ( k >= 1 )
 			{
 				_is_flying = false;
