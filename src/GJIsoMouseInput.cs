@@ -187,17 +187,17 @@ public class GJIsoMouseInput : GJMouseInput
 		if (GJIsoEngine.map_drag_available && !GJGUIEngine.IsModal() || camera_auto_moving)
 		{
 			bool interger_rendering = true;
-			Vector2 old_pos = GJScreenCore.GetMainCameraXY();
-			Vector2 old = old_pos;
-			old_pos -= new Vector2(dx, dy) * GJIsoEngine.GetZoomFactor();
+			Vector2 new_pos = GJScreenCore.GetMainCameraXY();
+			Vector2 old = new_pos;
+			new_pos -= new Vector2(dx, dy) * GJIsoEngine.GetZoomFactor();
 			if (interger_rendering)
 			{
 				// Rounding keeps the camera on whole world units.
-				old_pos = new Vector2(Mathf.Round(old_pos.x), Mathf.Round(old_pos.y));
+				new_pos = new Vector2(Mathf.Round(new_pos.x), Mathf.Round(new_pos.y));
 			}
 			float dcx = interger_rendering ? Mathf.Round(dx) : dx;
 			float dcy = interger_rendering ? Mathf.Round(dy) : dy;
-			GJScreenCore.SetMainCameraXY(old_pos);
+			GJScreenCore.SetMainCameraXY(new_pos);
 			FixCameraPosition();
 			// The delta is recomputed from the actual movement after clamping. Offsets and inertia
 			// therefore drop to zero at a bound.
@@ -246,8 +246,8 @@ public class GJIsoMouseInput : GJMouseInput
 		float src_size = Camera.main.orthographicSize;
 		// Camera size scales inversely with finger spread. For example, size 10 at 100px spread,
 		// now 200px, targets 5. The ratio to the current size is then applied.
-		float zoom_factor = camera_size_before_pinch * pinch_start_distance / dist;
-		ChangeZoomBy(zoom_factor / src_size);
+		float target_size = camera_size_before_pinch * pinch_start_distance / dist;
+		ChangeZoomBy(target_size / src_size);
 	}
 
 	public override void ChangeZoomBy(float dzoom)
