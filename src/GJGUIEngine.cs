@@ -53,15 +53,15 @@ public class GJGUIEngine
 		{
 			// Matches are collected first and removed in a second pass, because removing from
 			// autoupdate while enumerating it would throw.
-			List<GJGUIAutoUpdateElement> autoresizables_to_remove = new List<GJGUIAutoUpdateElement>();
+			List<GJGUIAutoUpdateElement> autoupdates_to_remove = new List<GJGUIAutoUpdateElement>();
 			foreach(GJGUIAutoUpdateElement auto in autoupdate)
 			{
 				if(auto.el.GetParentScene() == scene)
 				{
-					autoresizables_to_remove.Add(auto);
+					autoupdates_to_remove.Add(auto);
 				}
 			}
-			foreach(GJGUIAutoUpdateElement auto in autoresizables_to_remove)
+			foreach(GJGUIAutoUpdateElement auto in autoupdates_to_remove)
 			{
 				autoupdate.Remove(auto);
 			}
