@@ -149,8 +149,7 @@ public class GJIsoEngine : ScriptableObject
 		sprite.anchor = exPlane.Anchor.BotCenter;
 		sprite.useTextureOffset = false;
 		dropitem_prefab = GJex2D.CreateEx2DSprite("Drop Item");
-		// 11 matches LAYER_MOVING_ITEMS.
-		dropitem_prefab.layer = 11;
+		dropitem_prefab.layer = LAYER_MOVING_ITEMS;
 		sprite = (dropitem_prefab.GetComponent(typeof(exSprite)) as exSprite);
 		sprite.anchor = exPlane.Anchor.TopLeft;
 	}
@@ -380,9 +379,9 @@ public class GJIsoEngine : ScriptableObject
 		}
 	}
 
-	public static void SetOnObjectClickedListener(ICallable lisneter)
+	public static void SetOnObjectClickedListener(ICallable listener)
 	{
-		on_co_clicked_listener = lisneter;
+		on_co_clicked_listener = listener;
 	}
 
 	public static void OnObjectAddedOnScreen(GJIsoCityObject obj)
