@@ -204,10 +204,10 @@ public class GJGameObject {
 			return _x;
 		} 
 		set {
-			float a = _x;
+			float old_x = _x;
 			_x = value;
 			// The engine gets the previous position: old x with the unchanged y.
-			GJGameEngine._me.OnGameObjectMoved(this, a, _y);
+			GJGameEngine._me.OnGameObjectMoved(this, old_x, _y);
 		} 
 	}
 	public virtual float y {
@@ -215,9 +215,9 @@ public class GJGameObject {
 			return _y;
 		} 
 		set {
-			float a = _y;
+			float old_y = _y;
 			_y = value;
-			GJGameEngine._me.OnGameObjectMoved(this, _x, a);
+			GJGameEngine._me.OnGameObjectMoved(this, _x, old_y);
 		} 
 	}
 	public virtual bool visible {
@@ -279,17 +279,17 @@ public class GJGameObject {
 	public virtual void FromGJCode(string s) {
 		// Expects at least seven colon-separated fields in ToGJCode order. The trailing colon from
 		// ToGJCode leaves an eighth, empty field that is ignored.
-		string[] tmp = s.Split(new char[]{':'});
-		id = System.Int32.Parse(tmp[0]);
+		string[] fields = s.Split(new char[]{':'});
+		id = System.Int32.Parse(fields[0]);
 		// Coordinates are set directly, so the engine is not told of the move; call Redraw
 		// afterwards if needed.
-		_x = System.Single.Parse(tmp[1]);
-		_y = System.Single.Parse(tmp[2]);
+		_x = System.Single.Parse(fields[1]);
+		_y = System.Single.Parse(fields[2]);
 		// Only "1" counts as visible; any other value hides the object.
-		_visible = tmp[3] == "1";
-		_rotation = System.Int32.Parse(tmp[4]);
-		size_x = System.Single.Parse(tmp[5]);
-		size_y = System.Single.Parse(tmp[6]);
+		_visible = fields[3] == "1";
+		_rotation = System.Int32.Parse(fields[4]);
+		size_x = System.Single.Parse(fields[5]);
+		size_y = System.Single.Parse(fields[6]);
 	}
 	public virtual void Redraw() {
 		GJGameEngine._me.OnGameObjectMoved(this, _x, _y);
@@ -298,18 +298,18 @@ public class GJGameObject {
 		MoveTo(Mathf.Round(_x), Mathf.Round(_y));
 	}
 	public virtual void MoveTo(float x, float y) {
-		float xx = _x;
-		float yy = _y;
+		float old_x = _x;
+		float old_y = _y;
 		_x = x;
 		_y = y;
-		GJGameEngine._me.OnGameObjectMoved(this, xx, yy);
+		GJGameEngine._me.OnGameObjectMoved(this, old_x, old_y);
 	}
 	public virtual void MoveBy(float dx, float dy) {
-		float xx = _x;
-		float yy = _y;
+		float old_x = _x;
+		float old_y = _y;
 		_x += dx;
 		_y += dy;
-		GJGameEngine._me.OnGameObjectMoved(this, xx, yy);
+		GJGameEngine._me.OnGameObjectMoved(this, old_x, old_y);
 	}
 	public virtual void InitStartValues(int id, int x, int y, int rotation) {
 		// Sets coordinates without notifying the engine; rotation goes through its property.
