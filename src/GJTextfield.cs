@@ -51,40 +51,40 @@ public partial class GJTextField : object {
 			this.spr.anchor = exPlane.Anchor.MidLeft;
 			// Middle alignment lowers y by half the scaled text height, rounded to whole units.
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_0 = this.spr.transform.position;
-			__obj_0.y = new_y;
-			this.spr.transform.position = __obj_0;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_MIDDLE) {
 			this.spr.anchor = exPlane.Anchor.MidRight;
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_1 = this.spr.transform.position;
-			__obj_1.y = new_y;
-			this.spr.transform.position = __obj_1;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_MIDDLE) {
 			this.spr.anchor = exPlane.Anchor.MidCenter;
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_2 = this.spr.transform.position;
-			__obj_2.y = new_y;
-			this.spr.transform.position = __obj_2;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_LEFT + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotLeft;
 			// Bottom alignment lowers y by the full scaled text height.
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_3 = this.spr.transform.position;
-			__obj_3.y = new_y;
-			this.spr.transform.position = __obj_3;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotRight;
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_4 = this.spr.transform.position;
-			__obj_4.y = new_y;
-			this.spr.transform.position = __obj_4;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotCenter;
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_5 = this.spr.transform.position;
-			__obj_5.y = new_y;
-			this.spr.transform.position = __obj_5;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		}
 	}
 	
