@@ -29,7 +29,7 @@ public partial class GJTextField : object {
 	public GJTextField(GJGUIElement gui_element, UnityEngine.Vector3 pos, float rotation) {
 		this.el = gui_element;
 		// Without text properties no object is created, so go and spr remain null.
-		if (((UnityEngine.Object)this.el.txt_properties) == null) {
+		if (this.el.txt_properties == null) {
 			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - text txt_properties is null!");
 			return;
 		}
@@ -37,8 +37,8 @@ public partial class GJTextField : object {
 		gui_element.global_id = GJReusableGameObjects.global_id_counter;
 		GJReusableGameObjects.global_id_counter++;
 		this.go = GJReusableGameObjects.Instantiate(GJTextField.general_prefab, pos, new UnityEngine.Vector3(0, 0, rotation), gui_element.global_id);
-		this.spr = ((object)this.go.GetComponent("exSpriteFont")) as exSpriteFont;
-		if (((UnityEngine.Object)this.spr) == null) {
+		this.spr = this.go.GetComponent("exSpriteFont") as exSpriteFont;
+		if (this.spr == null) {
 			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - exSpriteFont component is null!");
 			return;
 		}
