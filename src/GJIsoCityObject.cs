@@ -263,7 +263,7 @@ public class GJIsoCityObject : GJGameObject
 			float ticks_cur = GJCommon.GetTicksInSeconds();
 			// At least one batch of 10 is always made per call, even if the time budget is already
 			// spent.
-			if (!(((float)ticks_cur - (float)ticks_start) < 0.01f)) {
+			if (!((ticks_cur - ticks_start) < 0.01f)) {
 				break;
 			}
 		}
@@ -514,7 +514,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual void UpdatePosition()
 	{
-		this.MoveSprite(new UnityEngine.Vector2(((UnityEngine.Component)this.spr[0]).transform.position.x, ((UnityEngine.Component)this.spr[0]).transform.position.y));
+		this.MoveSprite(new UnityEngine.Vector2(this.spr[0].transform.position.x, this.spr[0].transform.position.y));
 		return;
 	}
 
@@ -523,13 +523,13 @@ public class GJIsoCityObject : GJGameObject
 		int i = 0;
 		foreach (exSprite spr in this.spr) {
 			float newX = c.x;
-			Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+			Vector3 v3 = spr.transform.position;
 			v3.x = newX;
-			((UnityEngine.Component)spr).transform.position = v3;
+			spr.transform.position = v3;
 			float newY = c.y;
-			v3 = ((UnityEngine.Component)spr).transform.position;
+			v3 = spr.transform.position;
 			v3.y = newY;
-			((UnityEngine.Component)spr).transform.position = v3;
+			spr.transform.position = v3;
 			this.spr_coords[i] = c;
 			i ++;
 		}
@@ -543,7 +543,7 @@ public class GJIsoCityObject : GJGameObject
 		if ((this.spr.Count == 0)) {
 			UnityEngine.Debug.LogError((("No sprites at IsoObject #" + this.id)));
 		} else {
-			this.UpdateParticleEffectsPosition(((UnityEngine.Component)this.spr[0]).transform.position.x, ((UnityEngine.Component)this.spr[0]).transform.position.y);
+			this.UpdateParticleEffectsPosition(this.spr[0].transform.position.x, this.spr[0].transform.position.y);
 		}
 		return;
 	}
@@ -684,7 +684,7 @@ public class GJIsoCityObject : GJGameObject
 				if ((this.spr[0] == null)) {
 					throw new System.Exception("spr[0] is null");
 				}
-				var rect = new Rect((((((UnityEngine.Component)this.spr[0]).transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((((UnityEngine.Component)this.spr[0]).transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
+				var rect = new Rect((((this.spr[0].transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((this.spr[0].transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
 				result = rect;
 			} catch (System.Exception ex) {
 				UnityEngine.Debug.LogError((((((((((((("GetBoundingRect error (id=" + this.id) + "):\n") + "atlas_el=") + this.atlas_el) + ", cur_anim=") + this.cur_anim) + "spr.Count=") + this.spr.Count) + "\n\n") + ex))));
@@ -727,10 +727,10 @@ public class GJIsoCityObject : GJGameObject
 		int i = 0;
 		int last_i = (this.spr.Count - 1);
 		foreach (exSprite spr in this.spr) {
-			float nz = z + GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS * ((int)last_i - i);
-			Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+			float nz = z + GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS * (last_i - i);
+			Vector3 v3 = spr.transform.position;
 			v3.z = nz;
-			((UnityEngine.Component)spr).transform.position = v3;
+			spr.transform.position = v3;
 			i ++;
 		}
 		if (this.bubble_go != null) {
@@ -769,7 +769,7 @@ public class GJIsoCityObject : GJGameObject
 			return;
 		}
 		this.bubble_go = (GameObject)UnityEngine.Object.Instantiate(GJIsoEngine.bubble_prefab, new UnityEngine.Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new UnityEngine.Vector3((float)0, (float)0, (float)0)));
-		((UnityEngine.Object)this.bubble_go).name = ("Bubble CO #" + this.id);
+		this.bubble_go.name = ("Bubble CO #" + this.id);
 		this.bubble_go_present = true;
 		this.bubble_spr = this.bubble_go.GetComponent("exSprite") as exSprite;
 		this.bubble_go.renderer.enabled = false;
@@ -782,7 +782,7 @@ public class GJIsoCityObject : GJGameObject
 			this.text_go = (GameObject)UnityEngine.Object.Instantiate(GJIsoCityObject.txt_prefab, new UnityEngine.Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new UnityEngine.Vector3((float)0, (float)0, (float)0)));
 			this.text_spr = this.text_go.GetComponent("exSpriteFont") as exSpriteFont;
 			this.text_go.renderer.enabled = false;
-			((UnityEngine.Object)this.text_go).name = ("Bonus text CO #" + this.id);
+			this.text_go.name = ("Bonus text CO #" + this.id);
 		}
 		if ((this.bubble_go == null)) {
 			UnityEngine.Debug.LogError((("Couldn't init bubble! It is impossable.")));
@@ -818,16 +818,16 @@ public class GJIsoCityObject : GJGameObject
 			return;
 		}
 		UnityEngine.Vector2 BubbleOffset = this.GetBubbleOffset();
-		float newX = (((UnityEngine.Component)this.spr[0]).transform.position.x + this.spr_0_offset.x + (BubbleOffset.x * this.GetFlipSign()));
-		Vector3 v3 = ((UnityEngine.Component)this.bubble_spr).transform.position;
+		float newX = (this.spr[0].transform.position.x + this.spr_0_offset.x + (BubbleOffset.x * this.GetFlipSign()));
+		Vector3 v3 = this.bubble_spr.transform.position;
 		v3.x = newX;
-		((UnityEngine.Component)this.bubble_spr).transform.position = v3;
-		float newY = (((UnityEngine.Component)this.spr[0]).transform.position.y + (this.spr_0_offset.y - BubbleOffset.y));
-		v3 = ((UnityEngine.Component)this.bubble_spr).transform.position;
+		this.bubble_spr.transform.position = v3;
+		float newY = (this.spr[0].transform.position.y + (this.spr_0_offset.y - BubbleOffset.y));
+		v3 = this.bubble_spr.transform.position;
 		v3.y = newY;
-		((UnityEngine.Component)this.bubble_spr).transform.position = v3;
+		this.bubble_spr.transform.position = v3;
 		if ((this.need_text)) {
-			((UnityEngine.Component)this.text_spr).transform.position = ((UnityEngine.Component)this.bubble_spr).transform.position;
+			this.text_spr.transform.position = this.bubble_spr.transform.position;
 		}
 		return;
 	}
@@ -843,7 +843,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual UnityEngine.Vector2 bubble_pos { get{
 		try {
-			return ((UnityEngine.Component)this.bubble_spr).transform.position;
+			return this.bubble_spr.transform.position;
 		} catch (System.Exception) {
 			return UnityEngine.Vector2.zero;
 		}
@@ -919,11 +919,11 @@ public class GJIsoCityObject : GJGameObject
 			if (!(fx_tend_phase || fx_trans_phase || co == null || co._particle_fx_enabled)) {
 				continue;
 			}
-			GJParticleEffect new_fx = new GJParticleEffect(fx, new Vector3((float)(coords.x + current_rt.offset_x), (float)(coords.y - current_rt.offset_y), (float)coords.z));
+			GJParticleEffect new_fx = new GJParticleEffect(fx, new Vector3((coords.x + current_rt.offset_x), (coords.y - current_rt.offset_y), coords.z));
 			if (flip) {
 				bool left_mode = co.co.mirrored_rotations;
 				if (left_mode) {
-					left_mode = ((int)co.rotation > 0);
+					left_mode = (co.rotation > 0);
 				}
 				bool we_are_left_now = left_mode;
 				if ((co.spr.Count > 0)) {
@@ -1013,11 +1013,11 @@ public class GJIsoCityObject : GJGameObject
 		if ((((this.bubble_go_present && this.bubble_visible) && this.bubble_go != null))) {
 			if ((!(GJIsoCityObject.bubbles_enabled))) {
 				if ((this.bubble_enabled_vis)) {
-					((UnityEngine.Component)this.bubble_spr).renderer.enabled = (this.bubble_enabled_vis = false);
+					this.bubble_spr.renderer.enabled = (this.bubble_enabled_vis = false);
 				}
 			} else {
 				if ((!(this.bubble_enabled_vis))) {
-					((UnityEngine.Component)this.bubble_spr).renderer.enabled = (this.bubble_enabled_vis = true);
+					this.bubble_spr.renderer.enabled = (this.bubble_enabled_vis = true);
 				}
 				// Waving writes into the sprite offset rather than the transform, so it does not
 				// build up over frames.
@@ -1079,14 +1079,14 @@ public class GJIsoCityObject : GJGameObject
 				spr.scale = v2;
 				float dx = 0f;
 				float dy = 0f;
-				float newX = (((UnityEngine.Vector2)this.spr_coords[i]).x + dx);
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newX = (this.spr_coords[i].x + dx);
+				Vector3 v3 = spr.transform.position;
 				v3.x = newX;
-				((UnityEngine.Component)spr).transform.position = v3;
-				float newY = (((UnityEngine.Vector2)this.spr_coords[i]).y + dy);
-				v3 = ((UnityEngine.Component)spr).transform.position;
+				spr.transform.position = v3;
+				float newY = (this.spr_coords[i].y + dy);
+				v3 = spr.transform.position;
 				v3.y = newY;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 		}
 	}
@@ -1260,10 +1260,10 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newX = (((UnityEngine.Component)spr).transform.position.x + (value - this._x_offset));
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newX = (spr.transform.position.x + (value - this._x_offset));
+				Vector3 v3 = spr.transform.position;
 				v3.x = newX;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 			this._x_offset = value;
 		}
@@ -1277,10 +1277,10 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newY = (((UnityEngine.Component)spr).transform.position.y + (value - this._y_offset));
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newY = (spr.transform.position.y + (value - this._y_offset));
+				Vector3 v3 = spr.transform.position;
 				v3.y = newY;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 			this._y_offset = value;
 		}
@@ -1354,7 +1354,7 @@ public class GJIsoCityObject : GJGameObject
 		{
 			base.visible = value;
 			foreach (exSprite spr in this.spr) {
-				((UnityEngine.Component)spr).renderer.enabled = value;
+				spr.renderer.enabled = value;
 			}
 		}
 	}
