@@ -200,8 +200,7 @@ public class GJIsoCityObject : GJGameObject
 	public virtual bool flipped { 
 		get
 		{
-			bool result = this._flipped;
-			return result;
+			return this._flipped;
 		}
 		set
 		{
@@ -657,8 +656,7 @@ public class GJIsoCityObject : GJGameObject
 			result = new Rect((float)0, (float)0, (float)0, (float)0);
 		} else {
 			float zoomFactor = GJIsoEngine.GetZoomFactor();
-			var rect = new Rect(this.bubble_go.transform.position.x - ((this.bubble_spr.width * zoomFactor) / 2), this.bubble_go.transform.position.y, (this.bubble_spr.width * zoomFactor), (this.bubble_spr.height * zoomFactor));
-			result = rect;
+			result = new Rect(this.bubble_go.transform.position.x - ((this.bubble_spr.width * zoomFactor) / 2), this.bubble_go.transform.position.y, (this.bubble_spr.width * zoomFactor), (this.bubble_spr.height * zoomFactor));
 		}
 		return result;
 	}
@@ -684,12 +682,10 @@ public class GJIsoCityObject : GJGameObject
 				if ((this.spr[0] == null)) {
 					throw new System.Exception("spr[0] is null");
 				}
-				var rect = new Rect((((this.spr[0].transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((this.spr[0].transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
-				result = rect;
+				result = new Rect((((this.spr[0].transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((this.spr[0].transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
 			} catch (System.Exception ex) {
 				UnityEngine.Debug.LogError((((((((((((("GetBoundingRect error (id=" + this.id) + "):\n") + "atlas_el=") + this.atlas_el) + ", cur_anim=") + this.cur_anim) + "spr.Count=") + this.spr.Count) + "\n\n") + ex))));
-				var emptyRect = new Rect((float)0, (float)0, (float)0, (float)0);
-				result = emptyRect;
+				result = new Rect((float)0, (float)0, (float)0, (float)0);
 			}
 		}
 		return result;
@@ -851,8 +847,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual float GetParticlesZ()
 	{
-		float particles_z = (this.GetZ() - (GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS / 2f));
-		return particles_z;
+		return (this.GetZ() - (GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS / 2f));
 	}
 
 	public virtual void InstantiateParticleEffects(UnityEngine.Vector2 coords)
@@ -983,8 +978,7 @@ public class GJIsoCityObject : GJGameObject
 	/// </summary>
 	public static float GetBubbleY()
 	{
-		float bubble_y = (Mathf.Cos((GJCommon.ticks_in_seconds * GJIsoCityObject.BUBBLE_WAVING_SPEED)) * GJIsoCityObject.BUBBLE_WAVING_AMPLITUDE * GJIsoEngine.GetZoomFactor() * MainGame.prefs.retina_factor);
-		return bubble_y;
+		return (Mathf.Cos((GJCommon.ticks_in_seconds * GJIsoCityObject.BUBBLE_WAVING_SPEED)) * GJIsoCityObject.BUBBLE_WAVING_AMPLITUDE * GJIsoEngine.GetZoomFactor() * MainGame.prefs.retina_factor);
 	}
 
 	/// <summary>
@@ -1190,8 +1184,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual UnityEngine.Vector2 GetGraphicCoords()
 	{
-		UnityEngine.Vector2 graphic_coords = GJIsoEngine.GetMe().GetIsoCoords(this.x, this.y);
-		return graphic_coords;
+		return GJIsoEngine.GetMe().GetIsoCoords(this.x, this.y);
 	}
 
 	/// <summary>
@@ -1371,8 +1364,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual GJIsoObjectRotation GetCurrentRealRotation()
 	{
-		GJIsoObjectRotation real_rotation = (this.co.mirrored_rotations) ? (this.co.rotations[0]) : (this.co.rotations[this._rotation]);
-		return real_rotation;
+		return (this.co.mirrored_rotations) ? (this.co.rotations[0]) : (this.co.rotations[this._rotation]);
 	}
 
 	public virtual void ScrollMapToMe(Boo.Lang.ICallable on_scroll_done_listener)
@@ -1454,8 +1446,7 @@ public class GJIsoCityObject : GJGameObject
 	}
 
 	public virtual GJIsoObjectRotation current_rot { get{
-		var rot = (!(this.co.mirrored_rotations)) ? (this.co.rotations[this.rotation]) : (this.co.rotations[0]);
-		return rot;
+		return (!(this.co.mirrored_rotations)) ? (this.co.rotations[this.rotation]) : (this.co.rotations[0]);
 	} }
 
 	/// <summary>
