@@ -437,7 +437,7 @@ public class GJIsoCityObject : GJGameObject
 		if (!(left_mode)) {
 			left_mode = this._flipped;
 		}
-		int we_are_left_now = this.GetFlipSign();
+		int x_sign = this.GetFlipSign();
 		foreach (GJIsoObjectLayer layer in this.anim.anim_link.layers) {
 			exSprite spr = this.spr[i];
 			GJIsoObjectFrame frame = layer.frames[this.anim.layer_frame[i]];
@@ -490,13 +490,13 @@ public class GJIsoCityObject : GJGameObject
 				}
 				// X offsets are mirrored by the flip sign; y is negated because the frame data
 				// grows downward while world y grows upward.
-				int ox = (((this.current_rt.offset_x + frame.x) + layer.x) * we_are_left_now);
+				int ox = (((this.current_rt.offset_x + frame.x) + layer.x) * x_sign);
 				UnityEngine.Vector2 offset = spr.offset;
 				offset.x = ox;
 				spr.offset = offset;
-				int oy2 = ((0 - this.current_rt.offset_y - frame.y) - layer.y);
+				int oy = ((0 - this.current_rt.offset_y - frame.y) - layer.y);
 				offset = spr.offset;
-				offset.y = oy2;
+				offset.y = oy;
 				spr.offset = offset;
 				float alpha = ((this.cur_alpha != 1) ? ((frame.GetAlpha() * this.cur_alpha)) : (frame.GetAlpha()));
 				// The temporarily disabled look replaces the fade alpha rather than multiplying
@@ -920,11 +920,10 @@ public class GJIsoCityObject : GJGameObject
 				if (left_mode) {
 					left_mode = (co.rotation > 0);
 				}
-				bool we_are_left_now = left_mode;
 				if ((co.spr.Count > 0)) {
 					// For mirrored art the effect is shifted by half the sprite width minus the
 					// rotation's x offset.
-					new_fx.SetFlip(we_are_left_now, ((int)((!(we_are_left_now)) ? 0 : ((co.spr[0].width / 2) - current_rt.offset_x))));
+					new_fx.SetFlip(left_mode, ((int)((!(left_mode)) ? 0 : ((co.spr[0].width / 2) - current_rt.offset_x))));
 				}
 			}
 			fxs.Add(new_fx);
