@@ -245,7 +245,7 @@ public class GJIsoEngine : ScriptableObject
 				}
 			}
 		}
-		Debug.Log((string)RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetGJIsoObject id = ", id), " not found"));
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetGJIsoObject id = ", id), " not found"));
 		return null;
 	}
 
@@ -297,7 +297,7 @@ public class GJIsoEngine : ScriptableObject
 				return pack;
 			}
 		}
-		Debug.LogError((string)RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetSpritePackByName(", name), ") not found"));
+		Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetSpritePackByName(", name), ") not found"));
 		return null;
 	}
 
@@ -309,7 +309,7 @@ public class GJIsoEngine : ScriptableObject
 			_me = (GJCommon.LoadResource(MAIN_SETUP_RESOURCE_NAME) as GJIsoEngine);
 			if (_me == null)
 			{
-				Debug.LogError((string)RuntimeServices.op_Addition(RuntimeServices.op_Addition("GJIsoEngine.GetMe(): Load resource '", MAIN_SETUP_RESOURCE_NAME), "' failed!"));
+				Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GJIsoEngine.GetMe(): Load resource '", MAIN_SETUP_RESOURCE_NAME), "' failed!"));
 			}
 		}
 		return _me;
@@ -358,7 +358,7 @@ public class GJIsoEngine : ScriptableObject
 					{
 						return;
 					}
-					Debug.Log((string)RuntimeServices.op_Addition("Click on object: ", objects[0].co.name));
+					Debug.Log(RuntimeServices.op_Addition("Click on object: ", objects[0].co.name));
 					// The listener is told before the object's own OnPreClick runs.
 					OnObjectClicked(objects[0]);
 					objects[0].OnPreClick();
@@ -483,7 +483,7 @@ public class GJIsoEngine : ScriptableObject
 				}
 				// Only corner points are tested against the rect. Disabled objects are not
 				// excluded here.
-				if (iso_rect.Contains(new Vector2(co._x, co._y)) || iso_rect.Contains(new Vector2(co._x + co.size_x - 1, co._y + co.size_y - 1)) || iso_rect.Contains(new Vector2(co._x + co.size_x - 1, ((GJGameObject)co).y)) || iso_rect.Contains(new Vector2(co._x, co._y + co.size_y - 1)))
+				if (iso_rect.Contains(new Vector2(co._x, co._y)) || iso_rect.Contains(new Vector2(co._x + co.size_x - 1, co._y + co.size_y - 1)) || iso_rect.Contains(new Vector2(co._x + co.size_x - 1, co.y)) || iso_rect.Contains(new Vector2(co._x, co._y + co.size_y - 1)))
 				{
 					list.Add(co);
 				}
@@ -572,7 +572,7 @@ public class GJIsoEngine : ScriptableObject
 				// Z rises 1 per 100 world units of y and 0.0001 per unit of x, and drops 10 per
 				// layer, so one layer step equals 1000 units of y. Example: y 100, size_y 2, cell
 				// height 10, x 500 and layer 9 give (100+4000-20)/100 + 0.05 + 200 - 90 = 150.85.
-				z = (position.y + 4000f - ((float)co.size_y * (float)cell_height)) / 100f + position.x / 10000f + 200f - (float)layer_offset;
+				z = (position.y + 4000f - (co.size_y * (float)cell_height)) / 100f + position.x / 10000f + 200f - (float)layer_offset;
 				co.SetZDuringSortSmart(z);
 			}
 			if (co.next_is_null)
@@ -602,8 +602,8 @@ public class GJIsoEngine : ScriptableObject
 		{
 			return null;
 		}
-		int item_x = (int)((GJGameObject)new_item).x;
-		int item_y = (int)((GJGameObject)new_item).y;
+		int item_x = (int)new_item.x;
+		int item_y = (int)new_item.y;
 		GJIsoCityObject co = map.first;
 		int index = 0;
 		GJIsoCityObject result = null;
@@ -704,7 +704,7 @@ public class GJIsoEngine : ScriptableObject
 				return description;
 			}
 		}
-		Debug.LogError((string)RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetLayerDescriptionByID(", id), ") - layer not found!"));
+		Debug.LogError(RuntimeServices.op_Addition(RuntimeServices.op_Addition("GetLayerDescriptionByID(", id), ") - layer not found!"));
 		return null;
 	}
 
@@ -796,7 +796,7 @@ public class GJIsoEngine : ScriptableObject
 		// Orthographic size is half the screen height times the zoom, so a larger factor shows
 		// more of the map.
 		Camera.main.orthographicSize = GJGUIEngine.screen_height / 2 * zoom_factor;
-		Debug.Log((string)RuntimeServices.op_Addition(RuntimeServices.op_Addition("SetZoomFactor(", zoom_factor), ")"));
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SetZoomFactor(", zoom_factor), ")"));
 	}
 
 	private static void CalculateParticlesActiveArea()
@@ -850,13 +850,13 @@ public class GJIsoEngine : ScriptableObject
 	{
 		// Sorts descending by y*50000 + x + 10000000*layer. It never returns 0, and equal keys
 		// give -1.
-		return (((GJGameObject)a).y * 50000f + ((GJGameObject)a).x + 10000000f * (float)a.co.layer >= ((GJGameObject)b).y * 50000f + ((GJGameObject)b).x + 10000000f * (float)b.co.layer) ? -1 : 1;
+		return (a.y * 50000f + a.x + 10000000f * (float)a.co.layer >= b.y * 50000f + b.x + 10000000f * (float)b.co.layer) ? -1 : 1;
 	}
 
 	protected static int CompareObjectsByIsoPos(GJIsoCityObject a, GJIsoCityObject b)
 	{
-		Vector2 isoCoords = GetMe().GetIsoCoords(((GJGameObject)a).x, ((GJGameObject)a).y);
-		Vector2 isoCoords2 = GetMe().GetIsoCoords(((GJGameObject)b).x, ((GJGameObject)b).y);
+		Vector2 isoCoords = GetMe().GetIsoCoords(a.x, a.y);
+		Vector2 isoCoords2 = GetMe().GetIsoCoords(b.x, b.y);
 		// Uses the same scheme on screen coordinates, with a row weight of 100000.
 		return (isoCoords.y * 100000f + isoCoords.x >= isoCoords2.y * 100000f + isoCoords2.x) ? -1 : 1;
 	}
