@@ -73,8 +73,8 @@ public class GJScreenCore
 		{
 			// Pixel diagonal over dpi, so 1920x1080 at 220 dpi gives about 10.0.
 			float sq = Mathf.Sqrt((float)(Screen.width*Screen.width+Screen.height*Screen.height))/Screen.dpi;
-			Debug.Log("Screen.dpi = " + (float)Screen.dpi + ", diagonal = " + sq);
-			result = (float)sq;
+			Debug.Log("Screen.dpi = " + Screen.dpi + ", diagonal = " + sq);
+			result = sq;
 		}
 		return result;
 	}
@@ -100,7 +100,7 @@ public class GJScreenCore
 		Camera cam = null;
 		IEnumerator  enumerator_other_cams;
 		
-		Camera.main.transform.position = ( new Vector3( (float)Mathf.Floor(pos.x)+subpixel_offset, (float)Mathf.Floor(pos.y)+subpixel_offset,Camera.main.transform.position.z ) );
+		Camera.main.transform.position = ( new Vector3( Mathf.Floor(pos.x)+subpixel_offset, Mathf.Floor(pos.y)+subpixel_offset,Camera.main.transform.position.z ) );
 		
 		enumerator_other_cams = UnityRuntimeServices.GetEnumerator(additional_moving_cameras);
 		while (enumerator_other_cams.MoveNext()) {
@@ -114,10 +114,10 @@ public class GJScreenCore
 			cam.transform.position = Camera.main.transform.position / GJIsoEngine.GetZoomFactor();
 			UnityRuntimeServices.Update(enumerator_other_cams, cam);
 			
-			cam.transform.position = ( new Vector3( (float)Mathf.Floor(cam.transform.position.x)+subpixel_offset, cam.transform.position.y, cam.transform.position.z ) );
+			cam.transform.position = ( new Vector3( Mathf.Floor(cam.transform.position.x)+subpixel_offset, cam.transform.position.y, cam.transform.position.z ) );
 			UnityRuntimeServices.Update(enumerator_other_cams, cam);
 			
-			cam.transform.position = ( new Vector3( cam.transform.position.x, (float)Mathf.Floor(cam.transform.position.y) + subpixel_offset, cam.transform.position.z ) );
+			cam.transform.position = ( new Vector3( cam.transform.position.x, Mathf.Floor(cam.transform.position.y) + subpixel_offset, cam.transform.position.z ) );
 			UnityRuntimeServices.Update(enumerator_other_cams, cam);
 		}
 	}
@@ -129,8 +129,8 @@ public class GJScreenCore
 		Camera[] allCameras = Camera.allCameras;
         for( ; NallCameras < allCameras.Length; NallCameras++ ) 
 		{
-			allCameras[NallCameras].transform.position = ( new Vector3( (float)Mathf.Floor(allCameras[NallCameras].transform.position.x)+subpixel_offset,  allCameras[NallCameras].transform.position.y, allCameras[NallCameras].transform.position.z  ) );
-			allCameras[NallCameras].transform.position = ( new Vector3( allCameras[NallCameras].transform.position.x, (float)Mathf.Floor(allCameras[NallCameras].transform.position.y)+subpixel_offset, allCameras[NallCameras].transform.position.z  ) );
+			allCameras[NallCameras].transform.position = ( new Vector3( Mathf.Floor(allCameras[NallCameras].transform.position.x)+subpixel_offset,  allCameras[NallCameras].transform.position.y, allCameras[NallCameras].transform.position.z  ) );
+			allCameras[NallCameras].transform.position = ( new Vector3( allCameras[NallCameras].transform.position.x, Mathf.Floor(allCameras[NallCameras].transform.position.y)+subpixel_offset, allCameras[NallCameras].transform.position.z  ) );
 		
 			}
 			
