@@ -36,10 +36,10 @@ public class GJScreenCore
 		subpixel_offset = (SystemInfo.graphicsDeviceVersion.Contains( "Direct3D") ? 0.5f : 0.0f);
 		Debug.Log( "device name : " + SystemInfo.graphicsDeviceName + "type: " + SystemInfo.deviceType + ", model: " + SystemInfo.deviceModel + ", ver: " + SystemInfo.graphicsDeviceVersion + ", offset = " + subpixel_offset + ", screen: " + Screen.width + "x" + Screen.height );
 		
-        int NallCameras = 0;
+        int i = 0;
 		Camera[] allCameras = Camera.allCameras;
-        for( ; NallCameras < allCameras.Length; NallCameras++ ) {
-			allCameras[NallCameras].transparencySortMode = TransparencySortMode.Orthographic;
+        for( ; i < allCameras.Length; i++ ) {
+			allCameras[i].transparencySortMode = TransparencySortMode.Orthographic;
 		}
 		
 	}
@@ -125,12 +125,12 @@ public class GJScreenCore
 	
 	public static void  SubpixelShiftAllCameras() 
 	{
-        int NallCameras = 0;
+        int i = 0;
 		Camera[] allCameras = Camera.allCameras;
-        for( ; NallCameras < allCameras.Length; NallCameras++ ) 
+        for( ; i < allCameras.Length; i++ ) 
 		{
-			allCameras[NallCameras].transform.position = ( new Vector3( Mathf.Floor(allCameras[NallCameras].transform.position.x)+subpixel_offset,  allCameras[NallCameras].transform.position.y, allCameras[NallCameras].transform.position.z  ) );
-			allCameras[NallCameras].transform.position = ( new Vector3( allCameras[NallCameras].transform.position.x, Mathf.Floor(allCameras[NallCameras].transform.position.y)+subpixel_offset, allCameras[NallCameras].transform.position.z  ) );
+			allCameras[i].transform.position = ( new Vector3( Mathf.Floor(allCameras[i].transform.position.x)+subpixel_offset,  allCameras[i].transform.position.y, allCameras[i].transform.position.z  ) );
+			allCameras[i].transform.position = ( new Vector3( allCameras[i].transform.position.x, Mathf.Floor(allCameras[i].transform.position.y)+subpixel_offset, allCameras[i].transform.position.z  ) );
 		
 			}
 			
