@@ -16,7 +16,7 @@ public class GJMouseInput  : MonoBehaviour
    private static bool mouse_moved = false;
    
    [System.NonSerialized]
-   private static Vector2 last_ = new Vector2(0,0);
+   private static Vector2 fire3_point = new Vector2(0,0);
    
    [System.NonSerialized]
     private static float last_touch_dist = 0;
@@ -95,7 +95,7 @@ public class GJMouseInput  : MonoBehaviour
 
        if (Input.GetButton("Fire3"))
        {
-          last_ = new Vector2 (Input.mousePosition.x, Input.mousePosition.y);
+          fire3_point = new Vector2 (Input.mousePosition.x, Input.mousePosition.y);
           Debug.Log ("Got multitouch point #1!");
           
        }
@@ -104,9 +104,9 @@ public class GJMouseInput  : MonoBehaviour
 
          Vector2 mouse_position = Input.mousePosition;
          Vector2 mouse_position_last_frame = mouse_last_pos;
-         Vector2 touch_point = last_;
+         Vector2 touch_point = fire3_point;
          
-         Vector2 touch_point_last_frame = last_;
+         Vector2 touch_point_last_frame = fire3_point;
          bool scaling_finger_moved = false;
          bool ignore_click = false;
 
@@ -135,8 +135,8 @@ public class GJMouseInput  : MonoBehaviour
          float dist = (mouse_position - touch_point).magnitude;
 
                    // On desktop, holding Fire2 after a Fire3 press pinches between the cursor and
-                   // the stored Fire3 point, so last_ must be non-zero.
-                   if (Input.GetButton("Fire2") && last_.magnitude != 0 || scaling_finger_moved)
+                   // the stored Fire3 point, so fire3_point must be non-zero.
+                   if (Input.GetButton("Fire2") && fire3_point.magnitude != 0 || scaling_finger_moved)
                       if(dist != 0)
                       {
                        
@@ -269,8 +269,7 @@ public class GJMouseInput  : MonoBehaviour
     	if(waiting_for_tap)
     		return false;
 
-        bool gui_glowing = GJGUIEngine.OnMouseClick(x,y);
-        return gui_glowing;
+        return GJGUIEngine.OnMouseClick(x,y);
     }
     
     protected virtual void  OnMouseUp ()
