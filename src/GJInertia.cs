@@ -113,7 +113,7 @@ public class GJInertia : object {
 	public virtual void SpeedDown(int k) {
 		// Applies k frames of decay at once; with decay 0.9 and k 3, speed is multiplied by about
 		// 0.729.
-		this._speed *= (float)UnityEngine.Mathf.Pow(this._decay, (float)k);
+		this._speed *= UnityEngine.Mathf.Pow(this._decay, (float)k);
 	}
 	
 	protected virtual void FixPositionCycle() {
@@ -170,7 +170,7 @@ public class GJInertia : object {
 			// snap.
 			if (this.span_sign == 0) return false;
 			this.spanning = true;
-			tmp_pos = (float)UnityEngine.Mathf.Round(this._pos / this._quant);
+			tmp_pos = UnityEngine.Mathf.Round(this._pos / this._quant);
 			diff_f = tmp_pos * this._quant - this._pos;
 			// A value within 5 of the nearest step is placed on it exactly, which ends spanning.
 			if (!(UnityEngine.Mathf.Abs(diff_f) >= 5)) {

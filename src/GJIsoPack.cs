@@ -59,7 +59,7 @@ public class GJIsoPack : ScriptableObject
 		{
 			if( name == atlas_name )
 			{
-				Resources.UnloadAsset( (UnityEngine.Object)GJIsoEngine.loaded_spr_atlases[ i ] );
+				Resources.UnloadAsset( GJIsoEngine.loaded_spr_atlases[ i ] );
 				// The names list and the atlas list are parallel, so both must drop the same index
 				// i to stay aligned.
 				GJIsoEngine.loaded_spr_atlases_names.Remove( name );
