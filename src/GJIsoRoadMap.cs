@@ -101,10 +101,8 @@ public class GJIsoRoadMap
 	/// </summary>
 	public virtual Vector2 GetNearestRoadFrom( int x, int y, int rad )
 	{
-		Vector2 p = new Vector2();
-
-		int XT = rad * 2 + 1;
-		int len = XT * XT;
+		int side = rad * 2 + 1;
+		int len = side * side;
 
 		int mX = x;
 		int mY = y;
