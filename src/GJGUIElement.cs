@@ -162,22 +162,22 @@ public class GJGUIElement
 	
 	public virtual float GetLinkX( GJGUIElement child )
 	{
-		float val = x;
+		float link_x = x;
 		int child_align_hor = child.align_hor;
-		if ( child_align_hor == 1 ) val += width / 2;
-		else if ( child_align_hor == 2 ) val += width;
+		if ( child_align_hor == 1 ) link_x += width / 2;
+		else if ( child_align_hor == 2 ) link_x += width;
 		
-		return val;
+		return link_x;
 	}
 	
 	public virtual float GetLinkY( GJGUIElement child )
 	{
-		float val = y;
+		float link_y = y;
 		int child_align_vert = child.align_vert;
-		if ( child_align_vert == 1 ) val += height / 2;
-		else if ( child_align_vert == 2 ) val += height;
+		if ( child_align_vert == 1 ) link_y += height / 2;
+		else if ( child_align_vert == 2 ) link_y += height;
 		
-		return val;
+		return link_y;
 	}
 	
 	protected virtual float GetX()
