@@ -32,16 +32,16 @@ public class GJReusableGameObjects
 	{
 		int obj_idx = -1;
 		GameObject obj = null;
-		GJReusableGameObjectsCollection o = null;
+		GJReusableGameObjectsCollection pool = null;
 		
 		if( USE_REUSABLE_OBJECTS && object_unique_id != -1 ) 
 		{
-			o = GetListByPrefab( prefab );
-			if(!RuntimeServices.EqualityOperator(o, null))
+			pool = GetListByPrefab( prefab );
+			if(!RuntimeServices.EqualityOperator(pool, null))
 			{
 				// A pooled slot is reused only when its pool has a free index; otherwise a new
 				// object is created and appended.
-				if( o.has_free == false ) obj_idx = -1; else obj_idx = o.free_idxs.Pop();
+				if( pool.has_free == false ) obj_idx = -1; else obj_idx = pool.free_idxs.Pop();
 			}
 		}
 		if( obj_idx == -1 ) 
@@ -49,16 +49,16 @@ public class GJReusableGameObjects
 			obj = (GameObject) GameObject.Instantiate(prefab, pos, Quaternion.Euler(rotation) );
 			if( USE_REUSABLE_OBJECTS && object_unique_id != -1 ) 
 			{
-				o.ids.Add( object_unique_id );
-				o.objs.Add( obj );
+				pool.ids.Add( object_unique_id );
+				pool.objs.Add( obj );
 				// Adding an id that is already live throws, so each unique id must be released by
 				// Destroy before it is used again.
-				ids.Add( object_unique_id, o );
+				ids.Add( object_unique_id, pool );
 			}
 		} 
 		else { 
-			o.ids[obj_idx] = object_unique_id;
-			obj = o.objs[obj_idx];
+			pool.ids[obj_idx] = object_unique_id;
+			obj = pool.objs[obj_idx];
 			// A reused object was hidden and possibly rescaled or recoloured, so its transform,
 			// layer, visibility and sprite state are restored here.
 			obj.renderer.enabled = true;
@@ -73,7 +73,7 @@ public class GJReusableGameObjects
 				spr.color = Color.white;
 				spr.Awake();
 			}
-			ids.Add( object_unique_id, o );
+			ids.Add( object_unique_id, pool );
 		}
 		return obj;
 	}
@@ -104,16 +104,16 @@ public class GJReusableGameObjects
 		Quaternion rot = Quaternion.Euler(new Vector3(0,0,0));
 		Vector3 pos = new Vector3(0,0,0);
 		
-		GJReusableGameObjectsCollection o = GetListByPrefab( prefab );
+		GJReusableGameObjectsCollection pool = GetListByPrefab( prefab );
 		
 		for( int i=0; i<count; i++ ) 
 		{
 			GameObject obj = (GameObject) GameObject.Instantiate(prefab, pos, rot );
 			obj.renderer.enabled = false;
-			o.ids.Add( -1 );
-			o.objs.Add( obj );
+			pool.ids.Add( -1 );
+			pool.objs.Add( obj );
 			// The index of the object just appended is pushed as free.
-			o.free_idxs.Push( o.objs.Count - 1 );
+			pool.free_idxs.Push( pool.objs.Count - 1 );
 		}
 		
 	}
