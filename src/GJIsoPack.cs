@@ -82,26 +82,26 @@ public class GJIsoPack : ScriptableObject
 
 
 		string atlas_path = "SpriteAtlases/" + atlas_name;
-		exAtlas o = GJCommon.LoadAtlasResource( atlas_path );
+		exAtlas atlas = GJCommon.LoadAtlasResource( atlas_path );
 		
-		if( o == null )
+		if( atlas == null )
 		{
 			Debug.LogError( "GJIsoPack.Init(): Load atlas asset \"" + atlas_path + "\" failed" );
 			return null;
 		}
 
-		InitSpriteAtlas( atlas_name, o );
+		InitSpriteAtlas( atlas_name, atlas );
 
-		return o;
+		return atlas;
 	}
 	
 	/// <summary>
 	/// The atlas is appended before its sprites are indexed, so it stays in the loaded lists even
 	/// when every sprite is rejected.
 	/// </summary>
-	public static void InitSpriteAtlas( string atlas_name, exAtlas o )
+	public static void InitSpriteAtlas( string atlas_name, exAtlas atlas )
 	{
-		if( o == null )
+		if( atlas == null )
 			return;
 
 		if( GJIsoEngine.atlas_dict == null )
@@ -110,11 +110,11 @@ public class GJIsoPack : ScriptableObject
 			return;
 		}
 
-		GJIsoEngine.loaded_spr_atlases.Add( o );
+		GJIsoEngine.loaded_spr_atlases.Add( atlas );
 		GJIsoEngine.loaded_spr_atlases_names.Add( atlas_name );
 
 		// fill dict //
-		foreach( exAtlas.Element el in o.elements )
+		foreach( exAtlas.Element el in atlas.elements )
 		{
 			if( el == null )
 			{
@@ -132,7 +132,7 @@ public class GJIsoPack : ScriptableObject
 
 			try
 			{
-				GJIsoEngine.atlas_dict.Add( el.name, o );
+				GJIsoEngine.atlas_dict.Add( el.name, atlas );
 			}
 			catch( Exception )
 			{
@@ -144,10 +144,10 @@ public class GJIsoPack : ScriptableObject
 	public static GJIsoPack Create( string name )
 	{
 		// Init runs before pack_name is set, so it sees an empty atlas name and loads nothing.
-		GJIsoPack o = ScriptableObject.CreateInstance( typeof( GJIsoPack ) ) as GJIsoPack;
-		o.Init();
-		o.pack_name = name;
-        return o;
+		GJIsoPack pack = ScriptableObject.CreateInstance( typeof( GJIsoPack ) ) as GJIsoPack;
+		pack.Init();
+		pack.pack_name = name;
+        return pack;
     }
 
 	public virtual string filename
