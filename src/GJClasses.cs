@@ -25,10 +25,10 @@ public class GJGUIScenesGroup {
 	public virtual void Remove(GJGUIScene item) {
 		items.Remove(item);
 		// Its planes leave the clipper with it, so a re-added scene registers them only once.
-		if (_clipping && planes != null) foreach (GJGUIElement a in item.elements){
-			if ((a == null) || (a.plane == null)) continue;
-			exclipping.RemovePlane(a.plane);
-			planes.Remove(a.plane);
+		if (_clipping && planes != null) foreach (GJGUIElement element in item.elements){
+			if ((element == null) || (element.plane == null)) continue;
+			exclipping.RemovePlane(element.plane);
+			planes.Remove(element.plane);
 		}
 	}
 	public virtual void SetClipRect(Rect cliprect) {
@@ -41,8 +41,8 @@ public class GJGUIScenesGroup {
 		else {
 			exclipping.anchor = exPlane.Anchor.TopLeft;
 			// Scenes added before clipping was enabled are registered with the clipper here.
-			foreach (GJGUIScene a in items){
-				AddSceneToClipping(a);
+			foreach (GJGUIScene scene in items){
+				AddSceneToClipping(scene);
 			}
 			exclipping.width = cliprect.width;
 			exclipping.height = cliprect.height;
@@ -72,8 +72,8 @@ public class GJGUIScenesGroup {
 	}
 	public virtual void Destroy() {
 		// A second Destroy finds planes null (as UnityScript, iterating null does nothing).
-		if (planes != null) foreach (exPlane a in planes){
-			exclipping.RemovePlane(a);
+		if (planes != null) foreach (exPlane plane in planes){
+			exclipping.RemovePlane(plane);
 		}
 		if ((go == null)) return;
 		exclipping.Clear();
@@ -83,8 +83,8 @@ public class GJGUIScenesGroup {
 		go = null;
 	}
 	public virtual void SetLayer(int layer_n) {
-		foreach (GJGUIScene a in items){
-			a.SetLayer(layer_n);
+		foreach (GJGUIScene scene in items){
+			scene.SetLayer(layer_n);
 		}
 	}
 	public virtual void RemoveSpriteFromClipping(exSprite spr) {
@@ -103,14 +103,14 @@ public class GJGUIScenesGroup {
 		if ((exclipping == null)) Debug.LogError("GJGUIScenesGroup.AddSceneToClipping error: exclipping is null (strange)")
 				;
 		else {
-			foreach (GJGUIElement a in scene.elements){
+			foreach (GJGUIElement element in scene.elements){
 				// Destroy sets planes to null, so the list is recreated here on demand.
 				if (planes == null) planes = new List<exPlane>();
 				// Null elements and elements without a plane are skipped.
-				if ((a == null) || (a.plane == null)) continue;
+				if ((element == null) || (element.plane == null)) continue;
 				else {
-					exclipping.AddPlane(a.plane);
-					planes.Add(a.plane);
+					exclipping.AddPlane(element.plane);
+					planes.Add(element.plane);
 				}
 			}
 		}
