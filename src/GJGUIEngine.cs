@@ -177,11 +177,11 @@ public class GJGUIEngine
 
         for (int n = 0; n < autoupdate.Count; n++)
         {
-            var el = autoupdate[n];
+            var auto = autoupdate[n];
             // Only text fields are refreshed; the listener's result is passed through as a string,
             // so a non-string result arrives as null.
-            if (el.el.is_text_field)
-                el.el.SetText(el.listener.Call(new object[0]) as string);
+            if (auto.el.is_text_field)
+                auto.el.SetText(auto.listener.Call(new object[0]) as string);
         }
     }
 
