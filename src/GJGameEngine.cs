@@ -152,10 +152,10 @@ public class GJGameEngine : UnityEngine.MonoBehaviour {
 		if (GJGameEngine.late_update_calls.Count == 0) return;
 		// A copy is taken and the list is cleared first, so calls queued while running run on the
 		// next pass and not in this loop.
-		System.Collections.Generic.List<ICallable> tmp = new System.Collections.Generic.List<ICallable>();
-		tmp.AddRange(GJGameEngine.late_update_calls);
+		System.Collections.Generic.List<ICallable> calls = new System.Collections.Generic.List<ICallable>();
+		calls.AddRange(GJGameEngine.late_update_calls);
 		GJGameEngine.late_update_calls.Clear();
-		System.Collections.IEnumerator iterator_call = UnityRuntimeServices.GetEnumerator(tmp);
+		System.Collections.IEnumerator iterator_call = UnityRuntimeServices.GetEnumerator(calls);
 		while (iterator_call.MoveNext()) {
 			ICallable call = ((ICallable)RuntimeServices.Coerce(iterator_call.Current, typeof(ICallable)));
 			call.Call(new object[0]);

@@ -60,7 +60,6 @@ public class GJIsoMapExpansion
 
 	public static bool IsPointOnExpansion(List<GJIsoMapExpansion> active_expansions, int x, int y)
 	{
-		GJIsoMapExpansion exp = FindExpansionUnderXY(active_expansions, x, y);
-		return exp != null;
+		return FindExpansionUnderXY(active_expansions, x, y) != null;
 	}
 }
