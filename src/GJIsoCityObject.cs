@@ -379,8 +379,7 @@ public class GJIsoCityObject : GJGameObject
 			} else {
 				go = (GameObject)UnityEngine.Object.Instantiate(GJIsoEngine.sprite_prefab, new Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new Vector3((float)0, (float)0, (float)0)));
 			}
-			exSprite spr = null;
-			spr = go.GetComponent("exSprite") as exSprite;
+			exSprite spr = go.GetComponent("exSprite") as exSprite;
 			this.go.Add(go);
 			this.spr.Add(spr);
 			this.spr_coords.Add(new UnityEngine.Vector2((float)0, (float)0));
@@ -521,13 +520,11 @@ public class GJIsoCityObject : GJGameObject
 	{
 		int i = 0;
 		foreach (exSprite spr in this.spr) {
-			float newX = c.x;
 			Vector3 v3 = spr.transform.position;
-			v3.x = newX;
+			v3.x = c.x;
 			spr.transform.position = v3;
-			float newY = c.y;
 			v3 = spr.transform.position;
-			v3.y = newY;
+			v3.y = c.y;
 			spr.transform.position = v3;
 			this.spr_coords[i] = c;
 			i ++;
@@ -1286,9 +1283,8 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newX = value;
 				Vector2 v2 = spr.scale;
-				v2.x = newX;
+				v2.x = value;
 				spr.scale = v2;
 			}
 		}
@@ -1302,9 +1298,8 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newY = value;
 				Vector2 v2 = spr.scale;
-				v2.y = newY;
+				v2.y = value;
 				spr.scale = v2;
 			}
 		}
@@ -1393,11 +1388,11 @@ public class GJIsoCityObject : GJGameObject
 	public static void HideCurrentTutorialArrow()
 	{
 		if ((GJIsoCityObject.cur_tutorial_arrow.Count != 0)) {
-			List<GJIsoCityObject> q = new System.Collections.Generic.List<GJIsoCityObject>();
+			List<GJIsoCityObject> arrowed = new System.Collections.Generic.List<GJIsoCityObject>();
 			foreach (GJIsoCityObject co in GJIsoCityObject.cur_tutorial_arrow) {
-				q.Add(co);
+				arrowed.Add(co);
 			}
-			foreach (GJIsoCityObject co in q) {
+			foreach (GJIsoCityObject co in arrowed) {
 				co.HideTutorialArrow();
 			}
 			GJIsoCityObject.cur_tutorial_arrow.Clear();
