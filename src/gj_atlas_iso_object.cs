@@ -63,15 +63,13 @@ public partial class GJIsoObjectRotation
 	{
 		get
 		{
-			GJIsoObjectRotation rotation;
 			bool[,] grid;
 			if (this._data_grid != null)
 			{
 				grid = this._data_grid;
 			}
 			else {
-				rotation = this;
-				rotation.DeserializeDataGrid();
+				this.DeserializeDataGrid();
 				grid = this._data_grid;
 			}
 			return grid;
@@ -84,11 +82,9 @@ public partial class GJIsoObjectRotation
 	/// </summary>
 	public virtual void SetDataGrid(int x, int y, bool val)
 	{
-		GJIsoObjectRotation rotation;
 		if (this._data_grid == null)
 		{
-			rotation = this;
-			rotation.DeserializeDataGrid();
+			this.DeserializeDataGrid();
 		}
 		this._data_grid[x, y] = val;
 		this.SerializeDataGrid();
@@ -215,8 +211,7 @@ public partial class GJParticleEffect
 	/// </summary>
 	public virtual void UpdateParamsFromDescription(GJParticleEffectDescription desc)
 	{
-		string fx_name = fxd.name;
-		if (fx_name == "PE_Smoke")
+		if (fxd.name == "PE_Smoke")
 		{
 			fx_pe.minSize = fxd.p1_min;
 			fx_pe.maxSize = fxd.p1_max;
