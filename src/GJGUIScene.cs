@@ -365,16 +365,15 @@ public class GJGUIScene : ScriptableObject
 				// у каждого хитзоны  - тип, x, y, width и height. Если тип none, то данные о высоте и ширине берутся от картинки
 				
 				Rect r = new Rect();
-				int type = h_type;
 				
 				// ------- зона = 0 - не используем хитзону, берем размеры изображения как зону касания
-				if (type == 0)
+				if (h_type == 0)
 				{
 					r = new Rect (element_x, element_y, e.width, e.height);
 				}
 				else
 				// если type = 1 - используем для хитзоны прямоугольник
-				if (type == 1)
+				if (h_type == 1)
 				{
 					// Width and height are scaled by the multiplier but the x and y offsets are
 					// not.
