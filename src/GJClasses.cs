@@ -25,10 +25,10 @@ public class GJGUIScenesGroup {
 	public virtual void Remove(GJGUIScene item) {
 		items.Remove(item);
 		// Its planes leave the clipper with it, so a re-added scene registers them only once.
-		if (_clipping && planes != null) foreach (GJGUIElement a in item.elements){
-			if ((a == null) || (a.plane == null)) continue;
-			exclipping.RemovePlane(a.plane);
-			planes.Remove(a.plane);
+		if (_clipping && planes != null) foreach (GJGUIElement element in item.elements){
+			if ((element == null) || (element.plane == null)) continue;
+			exclipping.RemovePlane(element.plane);
+			planes.Remove(element.plane);
 		}
 	}
 	public virtual void SetClipRect(Rect cliprect) {
@@ -41,8 +41,8 @@ public class GJGUIScenesGroup {
 		else {
 			exclipping.anchor = exPlane.Anchor.TopLeft;
 			// Scenes added before clipping was enabled are registered with the clipper here.
-			foreach (GJGUIScene a in items){
-				AddSceneToClipping(a);
+			foreach (GJGUIScene scene in items){
+				AddSceneToClipping(scene);
 			}
 			exclipping.width = cliprect.width;
 			exclipping.height = cliprect.height;
@@ -72,8 +72,8 @@ public class GJGUIScenesGroup {
 	}
 	public virtual void Destroy() {
 		// A second Destroy finds planes null (as UnityScript, iterating null does nothing).
-		if (planes != null) foreach (exPlane a in planes){
-			exclipping.RemovePlane(a);
+		if (planes != null) foreach (exPlane plane in planes){
+			exclipping.RemovePlane(plane);
 		}
 		if ((go == null)) return;
 		exclipping.Clear();
@@ -83,8 +83,8 @@ public class GJGUIScenesGroup {
 		go = null;
 	}
 	public virtual void SetLayer(int layer_n) {
-		foreach (GJGUIScene a in items){
-			a.SetLayer(layer_n);
+		foreach (GJGUIScene scene in items){
+			scene.SetLayer(layer_n);
 		}
 	}
 	public virtual void RemoveSpriteFromClipping(exSprite spr) {
@@ -103,14 +103,14 @@ public class GJGUIScenesGroup {
 		if ((exclipping == null)) Debug.LogError("GJGUIScenesGroup.AddSceneToClipping error: exclipping is null (strange)")
 				;
 		else {
-			foreach (GJGUIElement a in scene.elements){
+			foreach (GJGUIElement element in scene.elements){
 				// Destroy sets planes to null, so the list is recreated here on demand.
 				if (planes == null) planes = new List<exPlane>();
 				// Null elements and elements without a plane are skipped.
-				if ((a == null) || (a.plane == null)) continue;
+				if ((element == null) || (element.plane == null)) continue;
 				else {
-					exclipping.AddPlane(a.plane);
-					planes.Add(a.plane);
+					exclipping.AddPlane(element.plane);
+					planes.Add(element.plane);
 				}
 			}
 		}
@@ -204,10 +204,10 @@ public class GJGameObject {
 			return _x;
 		} 
 		set {
-			float a = _x;
+			float old_x = _x;
 			_x = value;
 			// The engine gets the previous position: old x with the unchanged y.
-			GJGameEngine._me.OnGameObjectMoved(this, a, _y);
+			GJGameEngine._me.OnGameObjectMoved(this, old_x, _y);
 		} 
 	}
 	public virtual float y {
@@ -215,9 +215,9 @@ public class GJGameObject {
 			return _y;
 		} 
 		set {
-			float a = _y;
+			float old_y = _y;
 			_y = value;
-			GJGameEngine._me.OnGameObjectMoved(this, _x, a);
+			GJGameEngine._me.OnGameObjectMoved(this, _x, old_y);
 		} 
 	}
 	public virtual bool visible {
@@ -279,17 +279,17 @@ public class GJGameObject {
 	public virtual void FromGJCode(string s) {
 		// Expects at least seven colon-separated fields in ToGJCode order. The trailing colon from
 		// ToGJCode leaves an eighth, empty field that is ignored.
-		string[] tmp = s.Split(new char[]{':'});
-		id = System.Int32.Parse(tmp[0]);
+		string[] fields = s.Split(new char[]{':'});
+		id = System.Int32.Parse(fields[0]);
 		// Coordinates are set directly, so the engine is not told of the move; call Redraw
 		// afterwards if needed.
-		_x = System.Single.Parse(tmp[1]);
-		_y = System.Single.Parse(tmp[2]);
+		_x = System.Single.Parse(fields[1]);
+		_y = System.Single.Parse(fields[2]);
 		// Only "1" counts as visible; any other value hides the object.
-		_visible = tmp[3] == "1";
-		_rotation = System.Int32.Parse(tmp[4]);
-		size_x = System.Single.Parse(tmp[5]);
-		size_y = System.Single.Parse(tmp[6]);
+		_visible = fields[3] == "1";
+		_rotation = System.Int32.Parse(fields[4]);
+		size_x = System.Single.Parse(fields[5]);
+		size_y = System.Single.Parse(fields[6]);
 	}
 	public virtual void Redraw() {
 		GJGameEngine._me.OnGameObjectMoved(this, _x, _y);
@@ -298,18 +298,18 @@ public class GJGameObject {
 		MoveTo(Mathf.Round(_x), Mathf.Round(_y));
 	}
 	public virtual void MoveTo(float x, float y) {
-		float xx = _x;
-		float yy = _y;
+		float old_x = _x;
+		float old_y = _y;
 		_x = x;
 		_y = y;
-		GJGameEngine._me.OnGameObjectMoved(this, xx, yy);
+		GJGameEngine._me.OnGameObjectMoved(this, old_x, old_y);
 	}
 	public virtual void MoveBy(float dx, float dy) {
-		float xx = _x;
-		float yy = _y;
+		float old_x = _x;
+		float old_y = _y;
 		_x += dx;
 		_y += dy;
-		GJGameEngine._me.OnGameObjectMoved(this, xx, yy);
+		GJGameEngine._me.OnGameObjectMoved(this, old_x, old_y);
 	}
 	public virtual void InitStartValues(int id, int x, int y, int rotation) {
 		// Sets coordinates without notifying the engine; rotation goes through its property.

@@ -53,15 +53,15 @@ public class GJGUIEngine
 		{
 			// Matches are collected first and removed in a second pass, because removing from
 			// autoupdate while enumerating it would throw.
-			List<GJGUIAutoUpdateElement> autoresizables_to_remove = new List<GJGUIAutoUpdateElement>();
+			List<GJGUIAutoUpdateElement> autoupdates_to_remove = new List<GJGUIAutoUpdateElement>();
 			foreach(GJGUIAutoUpdateElement auto in autoupdate)
 			{
 				if(auto.el.GetParentScene() == scene)
 				{
-					autoresizables_to_remove.Add(auto);
+					autoupdates_to_remove.Add(auto);
 				}
 			}
-			foreach(GJGUIAutoUpdateElement auto in autoresizables_to_remove)
+			foreach(GJGUIAutoUpdateElement auto in autoupdates_to_remove)
 			{
 				autoupdate.Remove(auto);
 			}
@@ -177,11 +177,11 @@ public class GJGUIEngine
 
         for (int n = 0; n < autoupdate.Count; n++)
         {
-            var el = autoupdate[n];
+            var auto = autoupdate[n];
             // Only text fields are refreshed; the listener's result is passed through as a string,
             // so a non-string result arrives as null.
-            if (el.el.is_text_field)
-                el.el.SetText(el.listener.Call(new object[0]) as string);
+            if (auto.el.is_text_field)
+                auto.el.SetText(auto.listener.Call(new object[0]) as string);
         }
     }
 

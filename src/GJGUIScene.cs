@@ -365,16 +365,15 @@ public class GJGUIScene : ScriptableObject
 				// у каждого хитзоны  - тип, x, y, width и height. Если тип none, то данные о высоте и ширине берутся от картинки
 				
 				Rect r = new Rect();
-				int type = h_type;
 				
 				// ------- зона = 0 - не используем хитзону, берем размеры изображения как зону касания
-				if (type == 0)
+				if (h_type == 0)
 				{
 					r = new Rect (element_x, element_y, e.width, e.height);
 				}
 				else
 				// если type = 1 - используем для хитзоны прямоугольник
-				if (type == 1)
+				if (h_type == 1)
 				{
 					// Width and height are scaled by the multiplier but the x and y offsets are
 					// not.
@@ -648,11 +647,11 @@ public class GJGUIScene : ScriptableObject
 		
 		// ------------ FX - выполняем анимации - сперва затемнение, сдвиг сцены если есть
 		
-		bool dice_dodged = false;
+		bool fx_ran = false;
 		
 		if (playing_fx != FX_NONE)
 		{
-			dice_dodged = true;
+			fx_ran = true;
 			
 			// determine current animation timeslice 't' between 0.0 and 1.0
 			int  timer_current = (int) DateTime.Now.Ticks;
@@ -782,7 +781,7 @@ public class GJGUIScene : ScriptableObject
 		// Without an element animation, positions are refreshed only on frames where an FX ran.
 		if (cur_animation == null || is_playing == false)
 		{
-			if (dice_dodged)
+			if (fx_ran)
 				UpdatePosition ();
 			
 			// в конце коллбэк плейтайм
@@ -1230,7 +1229,7 @@ public class GJGUIScene : ScriptableObject
 			dim_square_enabled = global_dim_square = false;
 		
 		dim_square = false;
-		playing_fx = 0;
+		playing_fx = FX_NONE;
 	}
 	
 	public virtual void SetMovingMode ()
@@ -1247,9 +1246,7 @@ public class GJGUIScene : ScriptableObject
 	{
 		// чтобы найти, в какую точку GUISCene нажали, нужно просто вычесть начало координат
 		
-				Vector2 point = new Vector2(x - draw_offset_x, GJGUIEngine.screen_height - y - draw_offset_y);
-				
-				return point;
+				return new Vector2(x - draw_offset_x, GJGUIEngine.screen_height - y - draw_offset_y);
 	}
 	
 	public virtual void AddLeftoverListener(Boo.Lang.ICallable listener)

@@ -200,8 +200,7 @@ public class GJIsoCityObject : GJGameObject
 	public virtual bool flipped { 
 		get
 		{
-			bool result = this._flipped;
-			return result;
+			return this._flipped;
 		}
 		set
 		{
@@ -263,7 +262,7 @@ public class GJIsoCityObject : GJGameObject
 			float ticks_cur = GJCommon.GetTicksInSeconds();
 			// At least one batch of 10 is always made per call, even if the time budget is already
 			// spent.
-			if (!(((float)ticks_cur - (float)ticks_start) < 0.01f)) {
+			if (!((ticks_cur - ticks_start) < 0.01f)) {
 				break;
 			}
 		}
@@ -380,8 +379,7 @@ public class GJIsoCityObject : GJGameObject
 			} else {
 				go = (GameObject)UnityEngine.Object.Instantiate(GJIsoEngine.sprite_prefab, new Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new Vector3((float)0, (float)0, (float)0)));
 			}
-			exSprite spr = null;
-			spr = go.GetComponent("exSprite") as exSprite;
+			exSprite spr = go.GetComponent("exSprite") as exSprite;
 			this.go.Add(go);
 			this.spr.Add(spr);
 			this.spr_coords.Add(new UnityEngine.Vector2((float)0, (float)0));
@@ -438,7 +436,7 @@ public class GJIsoCityObject : GJGameObject
 		if (!(left_mode)) {
 			left_mode = this._flipped;
 		}
-		int we_are_left_now = this.GetFlipSign();
+		int x_sign = this.GetFlipSign();
 		foreach (GJIsoObjectLayer layer in this.anim.anim_link.layers) {
 			exSprite spr = this.spr[i];
 			GJIsoObjectFrame frame = layer.frames[this.anim.layer_frame[i]];
@@ -491,13 +489,13 @@ public class GJIsoCityObject : GJGameObject
 				}
 				// X offsets are mirrored by the flip sign; y is negated because the frame data
 				// grows downward while world y grows upward.
-				int ox = (((this.current_rt.offset_x + frame.x) + layer.x) * we_are_left_now);
+				int ox = (((this.current_rt.offset_x + frame.x) + layer.x) * x_sign);
 				UnityEngine.Vector2 offset = spr.offset;
 				offset.x = ox;
 				spr.offset = offset;
-				int oy2 = ((0 - this.current_rt.offset_y - frame.y) - layer.y);
+				int oy = ((0 - this.current_rt.offset_y - frame.y) - layer.y);
 				offset = spr.offset;
-				offset.y = oy2;
+				offset.y = oy;
 				spr.offset = offset;
 				float alpha = ((this.cur_alpha != 1) ? ((frame.GetAlpha() * this.cur_alpha)) : (frame.GetAlpha()));
 				// The temporarily disabled look replaces the fade alpha rather than multiplying
@@ -514,7 +512,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual void UpdatePosition()
 	{
-		this.MoveSprite(new UnityEngine.Vector2(((UnityEngine.Component)this.spr[0]).transform.position.x, ((UnityEngine.Component)this.spr[0]).transform.position.y));
+		this.MoveSprite(new UnityEngine.Vector2(this.spr[0].transform.position.x, this.spr[0].transform.position.y));
 		return;
 	}
 
@@ -522,14 +520,12 @@ public class GJIsoCityObject : GJGameObject
 	{
 		int i = 0;
 		foreach (exSprite spr in this.spr) {
-			float newX = c.x;
-			Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
-			v3.x = newX;
-			((UnityEngine.Component)spr).transform.position = v3;
-			float newY = c.y;
-			v3 = ((UnityEngine.Component)spr).transform.position;
-			v3.y = newY;
-			((UnityEngine.Component)spr).transform.position = v3;
+			Vector3 v3 = spr.transform.position;
+			v3.x = c.x;
+			spr.transform.position = v3;
+			v3 = spr.transform.position;
+			v3.y = c.y;
+			spr.transform.position = v3;
 			this.spr_coords[i] = c;
 			i ++;
 		}
@@ -543,7 +539,7 @@ public class GJIsoCityObject : GJGameObject
 		if ((this.spr.Count == 0)) {
 			UnityEngine.Debug.LogError((("No sprites at IsoObject #" + this.id)));
 		} else {
-			this.UpdateParticleEffectsPosition(((UnityEngine.Component)this.spr[0]).transform.position.x, ((UnityEngine.Component)this.spr[0]).transform.position.y);
+			this.UpdateParticleEffectsPosition(this.spr[0].transform.position.x, this.spr[0].transform.position.y);
 		}
 		return;
 	}
@@ -657,8 +653,7 @@ public class GJIsoCityObject : GJGameObject
 			result = new Rect((float)0, (float)0, (float)0, (float)0);
 		} else {
 			float zoomFactor = GJIsoEngine.GetZoomFactor();
-			var rect = new Rect(this.bubble_go.transform.position.x - ((this.bubble_spr.width * zoomFactor) / 2), this.bubble_go.transform.position.y, (this.bubble_spr.width * zoomFactor), (this.bubble_spr.height * zoomFactor));
-			result = rect;
+			result = new Rect(this.bubble_go.transform.position.x - ((this.bubble_spr.width * zoomFactor) / 2), this.bubble_go.transform.position.y, (this.bubble_spr.width * zoomFactor), (this.bubble_spr.height * zoomFactor));
 		}
 		return result;
 	}
@@ -684,12 +679,10 @@ public class GJIsoCityObject : GJGameObject
 				if ((this.spr[0] == null)) {
 					throw new System.Exception("spr[0] is null");
 				}
-				var rect = new Rect((((((UnityEngine.Component)this.spr[0]).transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((((UnityEngine.Component)this.spr[0]).transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
-				result = rect;
+				result = new Rect((((this.spr[0].transform.position.x + cutLeft) + this.current_rt.offset_x) + this.cur_anim.layers[0].x), (((this.spr[0].transform.position.y - cutTop) - this.current_rt.offset_y) - this.spr[0].height - this.cur_anim.layers[0].y), this.spr[0].width, this.spr[0].height);
 			} catch (System.Exception ex) {
 				UnityEngine.Debug.LogError((((((((((((("GetBoundingRect error (id=" + this.id) + "):\n") + "atlas_el=") + this.atlas_el) + ", cur_anim=") + this.cur_anim) + "spr.Count=") + this.spr.Count) + "\n\n") + ex))));
-				var emptyRect = new Rect((float)0, (float)0, (float)0, (float)0);
-				result = emptyRect;
+				result = new Rect((float)0, (float)0, (float)0, (float)0);
 			}
 		}
 		return result;
@@ -727,10 +720,10 @@ public class GJIsoCityObject : GJGameObject
 		int i = 0;
 		int last_i = (this.spr.Count - 1);
 		foreach (exSprite spr in this.spr) {
-			float nz = z + GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS * ((int)last_i - i);
-			Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+			float nz = z + GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS * (last_i - i);
+			Vector3 v3 = spr.transform.position;
 			v3.z = nz;
-			((UnityEngine.Component)spr).transform.position = v3;
+			spr.transform.position = v3;
 			i ++;
 		}
 		if (this.bubble_go != null) {
@@ -769,7 +762,7 @@ public class GJIsoCityObject : GJGameObject
 			return;
 		}
 		this.bubble_go = (GameObject)UnityEngine.Object.Instantiate(GJIsoEngine.bubble_prefab, new UnityEngine.Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new UnityEngine.Vector3((float)0, (float)0, (float)0)));
-		((UnityEngine.Object)this.bubble_go).name = ("Bubble CO #" + this.id);
+		this.bubble_go.name = ("Bubble CO #" + this.id);
 		this.bubble_go_present = true;
 		this.bubble_spr = this.bubble_go.GetComponent("exSprite") as exSprite;
 		this.bubble_go.renderer.enabled = false;
@@ -782,7 +775,7 @@ public class GJIsoCityObject : GJGameObject
 			this.text_go = (GameObject)UnityEngine.Object.Instantiate(GJIsoCityObject.txt_prefab, new UnityEngine.Vector3((float)0, (float)0, (float)0), UnityEngine.Quaternion.Euler(new UnityEngine.Vector3((float)0, (float)0, (float)0)));
 			this.text_spr = this.text_go.GetComponent("exSpriteFont") as exSpriteFont;
 			this.text_go.renderer.enabled = false;
-			((UnityEngine.Object)this.text_go).name = ("Bonus text CO #" + this.id);
+			this.text_go.name = ("Bonus text CO #" + this.id);
 		}
 		if ((this.bubble_go == null)) {
 			UnityEngine.Debug.LogError((("Couldn't init bubble! It is impossable.")));
@@ -818,16 +811,16 @@ public class GJIsoCityObject : GJGameObject
 			return;
 		}
 		UnityEngine.Vector2 BubbleOffset = this.GetBubbleOffset();
-		float newX = (((UnityEngine.Component)this.spr[0]).transform.position.x + this.spr_0_offset.x + (BubbleOffset.x * this.GetFlipSign()));
-		Vector3 v3 = ((UnityEngine.Component)this.bubble_spr).transform.position;
+		float newX = (this.spr[0].transform.position.x + this.spr_0_offset.x + (BubbleOffset.x * this.GetFlipSign()));
+		Vector3 v3 = this.bubble_spr.transform.position;
 		v3.x = newX;
-		((UnityEngine.Component)this.bubble_spr).transform.position = v3;
-		float newY = (((UnityEngine.Component)this.spr[0]).transform.position.y + (this.spr_0_offset.y - BubbleOffset.y));
-		v3 = ((UnityEngine.Component)this.bubble_spr).transform.position;
+		this.bubble_spr.transform.position = v3;
+		float newY = (this.spr[0].transform.position.y + (this.spr_0_offset.y - BubbleOffset.y));
+		v3 = this.bubble_spr.transform.position;
 		v3.y = newY;
-		((UnityEngine.Component)this.bubble_spr).transform.position = v3;
+		this.bubble_spr.transform.position = v3;
 		if ((this.need_text)) {
-			((UnityEngine.Component)this.text_spr).transform.position = ((UnityEngine.Component)this.bubble_spr).transform.position;
+			this.text_spr.transform.position = this.bubble_spr.transform.position;
 		}
 		return;
 	}
@@ -843,7 +836,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual UnityEngine.Vector2 bubble_pos { get{
 		try {
-			return ((UnityEngine.Component)this.bubble_spr).transform.position;
+			return this.bubble_spr.transform.position;
 		} catch (System.Exception) {
 			return UnityEngine.Vector2.zero;
 		}
@@ -851,8 +844,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual float GetParticlesZ()
 	{
-		float particles_z = (this.GetZ() - (GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS / 2f));
-		return particles_z;
+		return (this.GetZ() - (GJIsoCityObject.DIST_BETWEEN_SPR_LAYERS / 2f));
 	}
 
 	public virtual void InstantiateParticleEffects(UnityEngine.Vector2 coords)
@@ -919,17 +911,16 @@ public class GJIsoCityObject : GJGameObject
 			if (!(fx_tend_phase || fx_trans_phase || co == null || co._particle_fx_enabled)) {
 				continue;
 			}
-			GJParticleEffect new_fx = new GJParticleEffect(fx, new Vector3((float)(coords.x + current_rt.offset_x), (float)(coords.y - current_rt.offset_y), (float)coords.z));
+			GJParticleEffect new_fx = new GJParticleEffect(fx, new Vector3((coords.x + current_rt.offset_x), (coords.y - current_rt.offset_y), coords.z));
 			if (flip) {
 				bool left_mode = co.co.mirrored_rotations;
 				if (left_mode) {
-					left_mode = ((int)co.rotation > 0);
+					left_mode = (co.rotation > 0);
 				}
-				bool we_are_left_now = left_mode;
 				if ((co.spr.Count > 0)) {
 					// For mirrored art the effect is shifted by half the sprite width minus the
 					// rotation's x offset.
-					new_fx.SetFlip(we_are_left_now, ((int)((!(we_are_left_now)) ? 0 : ((co.spr[0].width / 2) - current_rt.offset_x))));
+					new_fx.SetFlip(left_mode, ((int)((!(left_mode)) ? 0 : ((co.spr[0].width / 2) - current_rt.offset_x))));
 				}
 			}
 			fxs.Add(new_fx);
@@ -983,8 +974,7 @@ public class GJIsoCityObject : GJGameObject
 	/// </summary>
 	public static float GetBubbleY()
 	{
-		float bubble_y = (Mathf.Cos((GJCommon.ticks_in_seconds * GJIsoCityObject.BUBBLE_WAVING_SPEED)) * GJIsoCityObject.BUBBLE_WAVING_AMPLITUDE * GJIsoEngine.GetZoomFactor() * MainGame.prefs.retina_factor);
-		return bubble_y;
+		return (Mathf.Cos((GJCommon.ticks_in_seconds * GJIsoCityObject.BUBBLE_WAVING_SPEED)) * GJIsoCityObject.BUBBLE_WAVING_AMPLITUDE * GJIsoEngine.GetZoomFactor() * MainGame.prefs.retina_factor);
 	}
 
 	/// <summary>
@@ -1013,11 +1003,11 @@ public class GJIsoCityObject : GJGameObject
 		if ((((this.bubble_go_present && this.bubble_visible) && this.bubble_go != null))) {
 			if ((!(GJIsoCityObject.bubbles_enabled))) {
 				if ((this.bubble_enabled_vis)) {
-					((UnityEngine.Component)this.bubble_spr).renderer.enabled = (this.bubble_enabled_vis = false);
+					this.bubble_spr.renderer.enabled = (this.bubble_enabled_vis = false);
 				}
 			} else {
 				if ((!(this.bubble_enabled_vis))) {
-					((UnityEngine.Component)this.bubble_spr).renderer.enabled = (this.bubble_enabled_vis = true);
+					this.bubble_spr.renderer.enabled = (this.bubble_enabled_vis = true);
 				}
 				// Waving writes into the sprite offset rather than the transform, so it does not
 				// build up over frames.
@@ -1079,14 +1069,14 @@ public class GJIsoCityObject : GJGameObject
 				spr.scale = v2;
 				float dx = 0f;
 				float dy = 0f;
-				float newX = (((UnityEngine.Vector2)this.spr_coords[i]).x + dx);
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newX = (this.spr_coords[i].x + dx);
+				Vector3 v3 = spr.transform.position;
 				v3.x = newX;
-				((UnityEngine.Component)spr).transform.position = v3;
-				float newY = (((UnityEngine.Vector2)this.spr_coords[i]).y + dy);
-				v3 = ((UnityEngine.Component)spr).transform.position;
+				spr.transform.position = v3;
+				float newY = (this.spr_coords[i].y + dy);
+				v3 = spr.transform.position;
 				v3.y = newY;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 		}
 	}
@@ -1190,8 +1180,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual UnityEngine.Vector2 GetGraphicCoords()
 	{
-		UnityEngine.Vector2 graphic_coords = GJIsoEngine.GetMe().GetIsoCoords(this.x, this.y);
-		return graphic_coords;
+		return GJIsoEngine.GetMe().GetIsoCoords(this.x, this.y);
 	}
 
 	/// <summary>
@@ -1260,10 +1249,10 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newX = (((UnityEngine.Component)spr).transform.position.x + (value - this._x_offset));
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newX = (spr.transform.position.x + (value - this._x_offset));
+				Vector3 v3 = spr.transform.position;
 				v3.x = newX;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 			this._x_offset = value;
 		}
@@ -1277,10 +1266,10 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newY = (((UnityEngine.Component)spr).transform.position.y + (value - this._y_offset));
-				Vector3 v3 = ((UnityEngine.Component)spr).transform.position;
+				float newY = (spr.transform.position.y + (value - this._y_offset));
+				Vector3 v3 = spr.transform.position;
 				v3.y = newY;
-				((UnityEngine.Component)spr).transform.position = v3;
+				spr.transform.position = v3;
 			}
 			this._y_offset = value;
 		}
@@ -1294,9 +1283,8 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newX = value;
 				Vector2 v2 = spr.scale;
-				v2.x = newX;
+				v2.x = value;
 				spr.scale = v2;
 			}
 		}
@@ -1310,9 +1298,8 @@ public class GJIsoCityObject : GJGameObject
 		set
 		{
 			foreach (exSprite spr in this.spr) {
-				float newY = value;
 				Vector2 v2 = spr.scale;
-				v2.y = newY;
+				v2.y = value;
 				spr.scale = v2;
 			}
 		}
@@ -1354,7 +1341,7 @@ public class GJIsoCityObject : GJGameObject
 		{
 			base.visible = value;
 			foreach (exSprite spr in this.spr) {
-				((UnityEngine.Component)spr).renderer.enabled = value;
+				spr.renderer.enabled = value;
 			}
 		}
 	}
@@ -1371,8 +1358,7 @@ public class GJIsoCityObject : GJGameObject
 
 	public virtual GJIsoObjectRotation GetCurrentRealRotation()
 	{
-		GJIsoObjectRotation real_rotation = (this.co.mirrored_rotations) ? (this.co.rotations[0]) : (this.co.rotations[this._rotation]);
-		return real_rotation;
+		return (this.co.mirrored_rotations) ? (this.co.rotations[0]) : (this.co.rotations[this._rotation]);
 	}
 
 	public virtual void ScrollMapToMe(Boo.Lang.ICallable on_scroll_done_listener)
@@ -1402,11 +1388,11 @@ public class GJIsoCityObject : GJGameObject
 	public static void HideCurrentTutorialArrow()
 	{
 		if ((GJIsoCityObject.cur_tutorial_arrow.Count != 0)) {
-			List<GJIsoCityObject> q = new System.Collections.Generic.List<GJIsoCityObject>();
+			List<GJIsoCityObject> arrowed = new System.Collections.Generic.List<GJIsoCityObject>();
 			foreach (GJIsoCityObject co in GJIsoCityObject.cur_tutorial_arrow) {
-				q.Add(co);
+				arrowed.Add(co);
 			}
-			foreach (GJIsoCityObject co in q) {
+			foreach (GJIsoCityObject co in arrowed) {
 				co.HideTutorialArrow();
 			}
 			GJIsoCityObject.cur_tutorial_arrow.Clear();
@@ -1454,8 +1440,7 @@ public class GJIsoCityObject : GJGameObject
 	}
 
 	public virtual GJIsoObjectRotation current_rot { get{
-		var rot = (!(this.co.mirrored_rotations)) ? (this.co.rotations[this.rotation]) : (this.co.rotations[0]);
-		return rot;
+		return (!(this.co.mirrored_rotations)) ? (this.co.rotations[this.rotation]) : (this.co.rotations[0]);
 	} }
 
 	/// <summary>

@@ -29,7 +29,7 @@ public partial class GJTextField : object {
 	public GJTextField(GJGUIElement gui_element, UnityEngine.Vector3 pos, float rotation) {
 		this.el = gui_element;
 		// Without text properties no object is created, so go and spr remain null.
-		if (((UnityEngine.Object)this.el.txt_properties) == null) {
+		if (this.el.txt_properties == null) {
 			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - text txt_properties is null!");
 			return;
 		}
@@ -37,8 +37,8 @@ public partial class GJTextField : object {
 		gui_element.global_id = GJReusableGameObjects.global_id_counter;
 		GJReusableGameObjects.global_id_counter++;
 		this.go = GJReusableGameObjects.Instantiate(GJTextField.general_prefab, pos, new UnityEngine.Vector3(0, 0, rotation), gui_element.global_id);
-		this.spr = ((object)this.go.GetComponent("exSpriteFont")) as exSpriteFont;
-		if (((UnityEngine.Object)this.spr) == null) {
+		this.spr = this.go.GetComponent("exSpriteFont") as exSpriteFont;
+		if (this.spr == null) {
 			UnityEngine.Debug.LogError("Error instantiating GJTextField \"" + gui_element.name + "\" - exSpriteFont component is null!");
 			return;
 		}
@@ -51,40 +51,40 @@ public partial class GJTextField : object {
 			this.spr.anchor = exPlane.Anchor.MidLeft;
 			// Middle alignment lowers y by half the scaled text height, rounded to whole units.
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_0 = this.spr.transform.position;
-			__obj_0.y = new_y;
-			this.spr.transform.position = __obj_0;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_MIDDLE) {
 			this.spr.anchor = exPlane.Anchor.MidRight;
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_1 = this.spr.transform.position;
-			__obj_1.y = new_y;
-			this.spr.transform.position = __obj_1;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_MIDDLE) {
 			this.spr.anchor = exPlane.Anchor.MidCenter;
 			float new_y = pos.y - UnityEngine.Mathf.Round(gui_element.text_height / 2 * GJGUIEngine.multiplier);
-			UnityEngine.Vector3 __obj_2 = this.spr.transform.position;
-			__obj_2.y = new_y;
-			this.spr.transform.position = __obj_2;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_LEFT + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotLeft;
 			// Bottom alignment lowers y by the full scaled text height.
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_3 = this.spr.transform.position;
-			__obj_3.y = new_y;
-			this.spr.transform.position = __obj_3;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_RIGHT + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotRight;
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_4 = this.spr.transform.position;
-			__obj_4.y = new_y;
-			this.spr.transform.position = __obj_4;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		} else if (align == GJGUIElement.TXT_ALIGN_CENTER + GJGUIElement.TXT_VALIGN_BOTTOM) {
 			this.spr.anchor = exPlane.Anchor.BotCenter;
 			float new_y = pos.y - (float)gui_element.text_height * GJGUIEngine.multiplier;
-			UnityEngine.Vector3 __obj_5 = this.spr.transform.position;
-			__obj_5.y = new_y;
-			this.spr.transform.position = __obj_5;
+			UnityEngine.Vector3 text_pos = this.spr.transform.position;
+			text_pos.y = new_y;
+			this.spr.transform.position = text_pos;
 		}
 	}
 	
