@@ -76,9 +76,9 @@ public class PopupText
 	public static void Update()
 	{
 		// Backwards, because OnUpdate may remove the current entry.
-		for (int num = objs.Count - 1; num >= 0; num--)
+		for (int i = objs.Count - 1; i >= 0; i--)
 		{
-			objs[num].OnUpdate();
+			objs[i].OnUpdate();
 		}
 	}
 	
@@ -90,10 +90,10 @@ public class PopupText
 	
 	protected virtual void OnUpdate()
 	{
-		int num = life;
-		life = num - 1;
+		int life_before = life;
+		life = life_before - 1;
 		// Uses the value before decrement, so a popup lasts LIFE_FRAMES+1 updates.
-		if (num <= 0)
+		if (life_before <= 0)
 		{
 			Destroy();
 			return;
@@ -103,34 +103,31 @@ public class PopupText
 		position.y = y;
 		go.transform.position = position;
 		// Alpha eases from 1 down to 0 as life runs out.
-		float num2 = GJTween.GetEasedParameter(GJTween.TWEEN_EASE_OUT, 0.4f, 0f, 1f, ((float)0 + (float)life) / (float)LIFE_FRAMES);
+		float alpha = GJTween.GetEasedParameter(GJTween.TWEEN_EASE_OUT, 0.4f, 0f, 1f, ((float)0 + (float)life) / (float)LIFE_FRAMES);
 		Color botColor = fnt.botColor;
-		float a = (botColor.a = num2);
-		Color color = (fnt.botColor = botColor);
-		float a2 = num2;
+		botColor.a = alpha;
+		fnt.botColor = botColor;
 		Color topColor = fnt.topColor;
-		float a3 = (topColor.a = a2);
-		Color color2 = (fnt.topColor = topColor);
+		topColor.a = alpha;
+		fnt.topColor = topColor;
 		// Outline and shadow fade with alpha squared, faster than the text: at 0.5 they are 0.25.
-		float num3 = fnt.topColor.a * fnt.topColor.a;
+		float edge_alpha = fnt.topColor.a * fnt.topColor.a;
 		Color outlineColor = fnt.outlineColor;
-		float a4 = (outlineColor.a = num3);
-		Color color3 = (fnt.outlineColor = outlineColor);
-		float a5 = num3;
+		outlineColor.a = edge_alpha;
+		fnt.outlineColor = outlineColor;
 		Color shadowColor = fnt.shadowColor;
-		float a6 = (shadowColor.a = a5);
-		Color color4 = (fnt.shadowColor = shadowColor);
+		shadowColor.a = edge_alpha;
+		fnt.shadowColor = shadowColor;
 	}
 	
 	public virtual object z
 	{
 		set
 		{
-			object obj = value;
 			var position = go.transform.position;
 			// Value is unboxed to float; a non-numeric value will fail here.
-			float num = (position.z = RuntimeServices.UnboxSingle(obj));
-			var position2 = (go.transform.position = position);
+			position.z = RuntimeServices.UnboxSingle(value);
+			go.transform.position = position;
 		}
 	}
 	
@@ -138,13 +135,12 @@ public class PopupText
 	{
 		set
 		{
-			exSpriteFont exSpriteFont = fnt;
 			object obj = value;
 			if (!(value is string))
 			{
 				obj = RuntimeServices.Coerce(obj, typeof(string));
 			}
-			exSpriteFont.text = (string)obj;
+			fnt.text = (string)obj;
 		}
 	}
 }
