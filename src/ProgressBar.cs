@@ -9,7 +9,7 @@ public class ProgressBar : object
 	[System.NonSerialized]
 	private static List<ProgressBar> bars = new List<ProgressBar>();
 
-	private ICallable lisneter;
+	private ICallable listener;
 
 	private float time;
 
@@ -59,20 +59,20 @@ public class ProgressBar : object
 		}
 		// A new timer for an object replaces its old one. The old one is removed from bars before
 		// Create adds this one.
-		ProgressBar progressBar = null;
+		ProgressBar old_bar = null;
 		foreach (ProgressBar current in bars)
 		{
 			if (RuntimeServices.EqualityOperator(current.linked_co, co))
 			{
-				progressBar = current;
+				old_bar = current;
 				break;
 			}
 		}
-		if (!RuntimeServices.EqualityOperator(progressBar, null))
+		if (!RuntimeServices.EqualityOperator(old_bar, null))
 		{
-			progressBar.Destroy();
+			old_bar.Destroy();
 		}
-		lisneter = on_done_listener;
+		listener = on_done_listener;
 		time = time_seconds;
 		linked_co = co;
 		start_time = System.DateTime.Now.Ticks;
@@ -111,14 +111,13 @@ public class ProgressBar : object
 
 	public virtual void UpdateCoordinates()
 	{
-		ProgressBar progressBar = this;
-		Vector2 vector = Camera.main.WorldToScreenPoint(linked_co.bubble_pos);
+		Vector2 screen_p = Camera.main.WorldToScreenPoint(linked_co.bubble_pos);
 		// Adds the camera offset to turn the screen point into GUI coordinates, then flips y
 		// because GUI y grows downward.
-		vector += (Vector2)(Camera.main.transform.position * MainGame.prefs.cam_size_divider / GJIsoEngine.GetZoomFactor());
-		progressBar.crd_x = (int)(vector.x / MainGame.prefs.cam_size_divider);
-		progressBar.crd_y = (int)((0f - vector.y) / MainGame.prefs.cam_size_divider + GJGUIEngine.screen_height);
-		progressBar.MoveToCoords();
+		screen_p += (Vector2)(Camera.main.transform.position * MainGame.prefs.cam_size_divider / GJIsoEngine.GetZoomFactor());
+		crd_x = (int)(screen_p.x / MainGame.prefs.cam_size_divider);
+		crd_y = (int)((0f - screen_p.y) / MainGame.prefs.cam_size_divider + GJGUIEngine.screen_height);
+		MoveToCoords();
 	}
 
 	public static ProgressBar Create(CityObject co, float time_seconds, ICallable on_done_listener)
@@ -131,64 +130,62 @@ public class ProgressBar : object
 
 	private void SetScale(float s)
 	{
-		ProgressBar progressBar = this;
 		scene.scale = s;
 		// Shifts by half the size lost to scaling so the timer shrinks around its centre. Example:
 		// scale 0.5 with bar_size 100 gives a shift of 25.
 		shift_crd = (0f - s + 1f) / 2f * bar_size;
-		progressBar.MoveToCoords();
+		MoveToCoords();
 	}
 
 	public virtual void OnUpdate()
 	{
-		ProgressBar progressBar = this;
 		// DateTime ticks are 100 ns, so dividing by 10,000,000 gives seconds.
-		float num = (float)(System.DateTime.Now.Ticks - start_time) / 10000000f;
-		float num3;
+		float elapsed = (float)(System.DateTime.Now.Ticks - start_time) / 10000000f;
+		float left_part;
 		if (disappearing)
 		{
-			num -= time;
-			if (num >= 0.3f)
+			elapsed -= time;
+			if (elapsed >= 0.3f)
 			{
-				progressBar.Destroy();
+				Destroy();
 				return;
 			}
-			progressBar.SetScale(GJTween.GetZoomInBounceParameter((0.4f - num) / 0.4f));
-			scene.alpha = (0.3f - num) / 0.3f;
+			SetScale(GJTween.GetZoomInBounceParameter((0.4f - elapsed) / 0.4f));
+			scene.alpha = (0.3f - elapsed) / 0.3f;
 			return;
 		}
 		// For the first 0.4 s the timer fades in and bounces in. After that, scale and alpha are
 		// fixed at 1 exactly once.
-		if (num >= 0.4f)
+		if (elapsed >= 0.4f)
 		{
 			if (animating)
 			{
 				animating = false;
-				progressBar.SetScale(1);
+				SetScale(1);
 				scene.alpha = 1f;
 			}
 		}
 		else
 		{
-			progressBar.SetScale(GJTween.GetZoomInBounceParameter(num / 0.3f + 0.1f));
-			scene.alpha = num / 0.4f;
+			SetScale(GJTween.GetZoomInBounceParameter(elapsed / 0.3f + 0.1f));
+			scene.alpha = elapsed / 0.4f;
 		}
-		if (!(num >= time))
+		if (!(elapsed >= time))
 		{
 			// Fraction of time left. Below 1% the sweep snaps to a full circle of 2π.
-			num3 = (time - num) / time;
-			spr_ang.angle = ((!(num3 < 0.01f)) ? ((1f - num3) * Mathf.PI * 2f) : (Mathf.PI * 2f));
+			left_part = (time - elapsed) / time;
+			spr_ang.angle = ((!(left_part < 0.01f)) ? ((1f - left_part) * Mathf.PI * 2f) : (Mathf.PI * 2f));
 			return;
 		}
 		// Runs once: the timer fires its listener and then spends 0.3 s fading out before it is
-		// destroyed. Because time is measured from the start, the fade begins at num equal to
+		// destroyed. Because time is measured from the start, the fade begins at elapsed equal to
 		// time.
 		disappearing = true;
 		linked_co.SetTendingMode(false);
 		linked_co.showing_progressbar = false;
-		if (!RuntimeServices.EqualityOperator(lisneter, null))
+		if (!RuntimeServices.EqualityOperator(listener, null))
 		{
-			lisneter.Call(new object[0]);
+			listener.Call(new object[0]);
 		}
 	}
 
