@@ -17,18 +17,17 @@ public class LevelUpDialog : BigDialog
 		scene.GetElementByName("txt_2").SetText(GJL.L("LVL_UP_MAIN_TEXT"));
 		scene.GetElementByName("txt_share").SetText(GJL.L("SHARE"));
 		// Level 1 or below would index -1, so clamped to the first entry.
-		int num = MainGame.player.level - 2;
-		if (num < 0)
+		int level_n = MainGame.player.level - 2;
+		if (level_n < 0)
 		{
-			num = 0;
+			level_n = 0;
 		}
-		res = MainGame.game_data.levels[num].levelup_income;
+		res = MainGame.game_data.levels[level_n].levelup_income;
 		// Retina phones tighten the reward icon spacing by how many resources were drawn.
-		int num2 = res.DrawOnDialog(scene, false, true);
+		int drawn_n = res.DrawOnDialog(scene, false, true);
 		if (GameGUI.retina_phone)
 		{
-			int num3 = num2;
-			switch (num3)
+			switch (drawn_n)
 			{
 			case 3:
 				scene.GetElementByName("iback_1").spacing_hor = -57 * 2;
@@ -47,8 +46,8 @@ public class LevelUpDialog : BigDialog
 		StatEngine.OnLevelStatus(MainGame.player.level, false);
 		InitSharingButtons(false);
 		// Random.Range on floats gives 1 to 6.99, floored to a picture 1 to 6.
-		int num4 = (int)Mathf.Floor(UnityEngine.Random.Range(1, 6.99f));
-		scene.GetElementByName("picture").SetSprite("lvl_" + num4);
+		int picture_n = (int)Mathf.Floor(UnityEngine.Random.Range(1, 6.99f));
+		scene.GetElementByName("picture").SetSprite("lvl_" + picture_n);
 		GJSocial.SilentPostLevelUp(MainGame.player.level);
 	}
 	

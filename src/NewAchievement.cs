@@ -30,7 +30,7 @@ public class NewAchievement : BigDialog
 		{
 			CraftWindow.me.DoCloseImmidiate();
 		}
-		QuestObjective questObjective = ach.description.objectives[state];
+		QuestObjective objective = ach.description.objectives[state];
 		me = this;
 		DrawScene("achievement_new");
 		visible = true;
@@ -40,11 +40,10 @@ public class NewAchievement : BigDialog
 		scene.GetElementByName("txt2").SetText(GJL.L(ach.description.name));
 		scene.GetElementByName("ac_icon").SetSprite(ach.description.icon_tid);
 		// Icon spacing depends on resource count and screen type.
-		int num = questObjective.obj_reward.DrawOnDialog(scene, false, true);
+		int drawn_n = objective.obj_reward.DrawOnDialog(scene, false, true);
 		if (GameGUI.retina_phone)
 		{
-			int num2 = num;
-			switch (num2)
+			switch (drawn_n)
 			{
 			case 3:
 				scene.GetElementByName("iback_1").spacing_hor = -126;
@@ -59,8 +58,7 @@ public class NewAchievement : BigDialog
 		}
 		else
 		{
-			int num3 = num;
-			switch (num3)
+			switch (drawn_n)
 			{
 			case 3:
 				scene.GetElementByName("iback_1").spacing_hor = -93;
@@ -76,7 +74,7 @@ public class NewAchievement : BigDialog
 		scene.UpdatePosition();
 		InitSharingButtons(false);
 		// Reward is granted on open, not on close.
-		MainGame.player.AddRes(questObjective.obj_reward, false);
+		MainGame.player.AddRes(objective.obj_reward, false);
 		MainGame.player.achievment_progress.SetAchievementProgress(ach.id, state, 1f);
 		GJSocial.SilentPostAchievementComplete(ach);
 		StatEngine.OnGameAttribute("achievement", ach.id + string.Empty, 1, true);
