@@ -110,13 +110,13 @@ public class InventoryDialog : BigDialog
 		{
 			return;
 		}
-		int num = MainGame.player.resources.GetItemsCount(items[n].temp_id);
+		int held_n = MainGame.player.resources.GetItemsCount(items[n].temp_id);
 		// Nothing happens when the player holds none of this item.
-		if (num == 0)
+		if (held_n == 0)
 		{
 			return;
 		}
-		num -= 1;
+		held_n -= 1;
 		GameItem item = MainGame.game_data.GetItem(items[n].temp_id);
 		item.UseItem();
 	}
@@ -188,40 +188,40 @@ public class InventoryDialog : BigDialog
 			return;
 		}
 		// Each column holds ITEM_ROWS entries, so column 3 with two rows starts at entry 6.
-		int num = xshift * InventoryDialog.ITEM_ROWS;
+		int first_entry = xshift * InventoryDialog.ITEM_ROWS;
 		for (int i = 0; i < items.Count + ditems.Count; i++)
 		{
-			int num2 = i + num;
-			GJGUIScene gJGUIScene;
+			int entry = i + first_entry;
+			GJGUIScene slot;
 			if (i < items.Count)
 			{
-				gJGUIScene = items[i];
+				slot = items[i];
 			}
 			else
 			{
-				gJGUIScene = ditems[i - items.Count];
+				slot = ditems[i - items.Count];
 			}
-			int num3 = i - items.Count;
+			int spare_n = i - items.Count;
 			// Extra scenes in ditems alternate: even ones take the column just after the visible
 			// block, odd ones the column just before the first, so a column entering from either
 			// side is already filled.
 			if (i >= items.Count)
 			{
-				num2 = (int)((float)items.Count + Mathf.Floor((float)(num3 / 2)) + (float)num);
-				if (num3 % 2 == 1)
+				entry = (int)((float)items.Count + Mathf.Floor((float)(spare_n / 2)) + (float)first_entry);
+				if (spare_n % 2 == 1)
 				{
-					num2 = num - InventoryDialog.ITEM_ROWS + (int)Mathf.Floor((float)(num3 / 2));
+					entry = first_entry - InventoryDialog.ITEM_ROWS + (int)Mathf.Floor((float)(spare_n / 2));
 				}
 			}
 			// Slots past the end of objs, or before the first entry, are hidden.
-			if (num2 >= objs.Count || num2 < 0)
+			if (entry >= objs.Count || entry < 0)
 			{
-				gJGUIScene.visible = false;
+				slot.visible = false;
 			}
 			else
 			{
-				gJGUIScene.visible = true;
-				DrawInventoryItem(objs[num2], gJGUIScene);
+				slot.visible = true;
+				DrawInventoryItem(objs[entry], slot);
 			}
 		}
 		this.xshift = xshift;
@@ -233,58 +233,55 @@ public class InventoryDialog : BigDialog
 	/// </summary>
 	private void ScrollPane(int xx)
 	{
-		int num = 0;
-		bool flag = false;
+		int shift = 0;
 		while (xx >= InventoryDialog.ITEM_WIDTH)
 		{
 			xx -= InventoryDialog.ITEM_WIDTH;
-			num--;
-			flag = true;
+			shift--;
 		}
 		while (xx <= -InventoryDialog.ITEM_WIDTH)
 		{
 			xx += InventoryDialog.ITEM_WIDTH;
-			num++;
-			flag = true;
+			shift++;
 		}
-		if (num != xshift)
+		if (shift != xshift)
 		{
-			SwitchPage(num, false);
+			SwitchPage(shift, false);
 		}
 		// Right edge of the main block: columns of items times ITEM_WIDTH, from x0.
-		int num2 = (int)((float)Mathf.FloorToInt((float)items.Count / (float)InventoryDialog.ITEM_ROWS) * (float)InventoryDialog.ITEM_WIDTH + x0);
-		int num3 = num2 + xx;
+		int block_right = (int)((float)Mathf.FloorToInt((float)items.Count / (float)InventoryDialog.ITEM_ROWS) * (float)InventoryDialog.ITEM_WIDTH + x0);
+		int spare_right_x = block_right + xx;
 		for (int i = 0; i < items.Count + ditems.Count; i++)
 		{
-			GJGUIScene gJGUIScene;
+			GJGUIScene slot;
 			if (i < items.Count)
 			{
-				gJGUIScene = items[i];
+				slot = items[i];
 			}
 			else
 			{
-				gJGUIScene = ditems[i - items.Count];
+				slot = ditems[i - items.Count];
 			}
-			int num4 = (int)Mathf.Floor((float)(i / InventoryDialog.ITEM_ROWS));
+			int column = (int)Mathf.Floor((float)(i / InventoryDialog.ITEM_ROWS));
 			if (i >= items.Count)
 			{
 				if ((i - items.Count) % 2 == 1)
 				{
-					gJGUIScene.x = -InventoryDialog.ITEM_WIDTH + x0 + (float)xx;
+					slot.x = -InventoryDialog.ITEM_WIDTH + x0 + (float)xx;
 				}
 				else
 				{
-					gJGUIScene.x = num3;
+					slot.x = spare_right_x;
 				}
 			}
 			else
 			{
-				gJGUIScene.x = (float)(InventoryDialog.ITEM_WIDTH * num4) + x0 + (float)xx;
+				slot.x = (float)(InventoryDialog.ITEM_WIDTH * column) + x0 + (float)xx;
 			}
 			// Anything at or past that edge is pushed 1000 units aside so it stays out of view.
-			if (gJGUIScene.x >= (float)num2)
+			if (slot.x >= (float)block_right)
 			{
-				gJGUIScene.x += 1000f;
+				slot.x += 1000f;
 			}
 		}
 	}
@@ -307,11 +304,11 @@ public class InventoryDialog : BigDialog
 		else
 		{
 			objs = new List<ItemsCount>();
-			foreach (ItemsCount items in MainGame.player.resources.items)
+			foreach (ItemsCount entry in MainGame.player.resources.items)
 			{
-				if (items.item.group == n)
+				if (entry.item.group == n)
 				{
-					objs.Add(items);
+					objs.Add(entry);
 				}
 			}
 		}
@@ -334,13 +331,13 @@ public class InventoryDialog : BigDialog
 	
 	public virtual void OnMouseMove(float x, float y)
 	{
-		var vector = new Vector2(x, y);
-		var vector2 = vector - mouse_down_pos;
+		var mouse_pos = new Vector2(x, y);
+		var drag = mouse_pos - mouse_down_pos;
 		if (mouse_down)
 		{
 			// A press counts as a drag only after moving MOVE_TRESHOLD; until then the pane stays
 			// still so taps reach the buttons.
-			if (vector2.magnitude >= GJMouseInput.MOVE_TRESHOLD)
+			if (drag.magnitude >= GJMouseInput.MOVE_TRESHOLD)
 			{
 				was_dragged = true;
 			}
@@ -348,9 +345,9 @@ public class InventoryDialog : BigDialog
 			{
 				return;
 			}
-			ScrollPane((int)vector2.x);
+			ScrollPane((int)drag.x);
 			// Keep inertia in step with the finger so release continues from here.
-			xpos.pos = vector2.x;
+			xpos.pos = drag.x;
 		}
 		if (mouse_down_cat)
 		{
@@ -369,8 +366,8 @@ public class InventoryDialog : BigDialog
 	
 	public virtual void OnMouseDown()
 	{
-		var vector = GJGUIEngine.MousePos();
-		if (dlg_rect.Contains(vector))
+		var mouse_pos = GJGUIEngine.MousePos();
+		if (dlg_rect.Contains(mouse_pos))
 		{
 			mouse_down = true;
 			was_dragged = false;
@@ -379,7 +376,7 @@ public class InventoryDialog : BigDialog
 			// positions.
 			mouse_down_pos = new Vector2(Input.mousePosition.x - xpos.pos, Input.mousePosition.y);
 		}
-		else if (cat_rect.Contains(vector))
+		else if (cat_rect.Contains(mouse_pos))
 		{
 			mouse_down_cat = true;
 			was_dragged = false;
