@@ -53,30 +53,30 @@ public partial class OrdersWindow : BigDialog
 	/// </summary>
 	private GJGUIScene SetItem(bool improve, int x, int y)
 	{
-		GJGUIScene gJGUIScene = null;
-		int num = (int)(scene.GetElementByName("back").x + OrdersWindow.ITEMS_X);
-		int num2 = (int)(scene.GetElementByName("back").y + OrdersWindow.ITEMS_Y);
+		GJGUIScene item = null;
+		int left = (int)(scene.GetElementByName("back").x + OrdersWindow.ITEMS_X);
+		int top = (int)(scene.GetElementByName("back").y + OrdersWindow.ITEMS_Y);
 		if (improve)
 		{
-			gJGUIScene = OrdersWindow.item_up_prefab.Clone();
+			item = OrdersWindow.item_up_prefab.Clone();
 		}
 		else
 		{
-			gJGUIScene = OrdersWindow.item_prefab.Clone();
+			item = OrdersWindow.item_prefab.Clone();
 		}
-		items.Add(gJGUIScene);
-		scene.LinkScene(gJGUIScene);
-		GJGUIEngine.DrawScene(gJGUIScene, (float)(OrdersWindow.ITEM_WIDTH * x + num), (float)(OrdersWindow.ITEM_HEIGHT * y + num2), 0.5f);
+		items.Add(item);
+		scene.LinkScene(item);
+		GJGUIEngine.DrawScene(item, (float)(OrdersWindow.ITEM_WIDTH * x + left), (float)(OrdersWindow.ITEM_HEIGHT * y + top), 0.5f);
 		if (improve)
 		{
 			// Shares the clone's element index cache with its prefab.
-			gJGUIScene.CopyIndexCacheToPrefabScene(OrdersWindow.item_up_prefab);
+			item.CopyIndexCacheToPrefabScene(OrdersWindow.item_up_prefab);
 		}
 		else
 		{
-			gJGUIScene.CopyIndexCacheToPrefabScene(OrdersWindow.item_prefab);
+			item.CopyIndexCacheToPrefabScene(OrdersWindow.item_prefab);
 		}
-		return gJGUIScene;
+		return item;
 	}
 	
 	public virtual void ShowLockHint(int n, object o)
@@ -112,21 +112,19 @@ public partial class OrdersWindow : BigDialog
 	
 	public virtual void FillOrder(GJGUIScene item, CityObjectOrder order, bool locked, UnlockData u_data)
 	{
-		List<GameResDescription> resourcesDescription = order.order_income.GetResourcesDescription();
-		List<GameResDescription> resourcesDescription2 = order.order_cost.GetResourcesDescription();
-		GJGUIElement elementByName = item.GetElementByName("lock_obj_txt");
-		GJGUIElement elementByName2 = item.GetElementByName("lock_txt");
-		GJGUIElement elementByName3 = item.GetElementByName("tape");
-		GJGUIElement elementByName4 = item.GetElementByName("back_2");
+		List<GameResDescription> income = order.order_income.GetResourcesDescription();
+		List<GameResDescription> cost = order.order_cost.GetResourcesDescription();
+		GJGUIElement lock_obj_txt = item.GetElementByName("lock_obj_txt");
+		GJGUIElement lock_txt = item.GetElementByName("lock_txt");
+		GJGUIElement tape = item.GetElementByName("tape");
+		GJGUIElement back_2 = item.GetElementByName("back_2");
 		// Lock overlay, tape and lock texts all show exactly when the order is locked.
-		bool visible = (elementByName4.visible = locked);
-		bool visible2 = (elementByName3.visible = visible);
-		bool visible4 = (elementByName.visible = (elementByName2.visible = visible2));
-		if (resourcesDescription.Count > 0)
+		lock_obj_txt.visible = lock_txt.visible = tape.visible = back_2.visible = locked;
+		if (income.Count > 0)
 		{
-			item.GetElementByName("txt_income2").SetText(string.Empty + resourcesDescription[0].need_amount);
+			item.GetElementByName("txt_income2").SetText(string.Empty + income[0].need_amount);
 			item.GetElementByName("icon_income").visible = true;
-			item.GetElementByName("icon_income").SetSprite(resourcesDescription[0].GetShopIconName());
+			item.GetElementByName("icon_income").SetSprite(income[0].GetShopIconName());
 			item.GetElementByName("txt_income").SetText(GJL.L("INCOME"));
 		}
 		else
@@ -135,22 +133,19 @@ public partial class OrdersWindow : BigDialog
 			item.GetElementByName("icon_income").visible = false;
 		}
 		item.GetElementByName("txt_price").SetText(GJL.L("PRICE"));
-		int num = order.order_cost.DrawNeedOnSmallIconDialog(item, "price_", false);
-		int num2 = num;
+		int slot = order.order_cost.DrawNeedOnSmallIconDialog(item, "price_", false);
 		// Up to five price slots exist; those past the drawn cost are hidden.
-		while (num < 5)
+		while (slot < 5)
 		{
-			GJGUIElement elementByName5 = item.GetElementByName("price_i_" + num);
-			GJGUIElement elementByName6 = item.GetElementByName("price_txt_" + num);
-			bool visible3 = (elementByName6.visible = false);
-			elementByName5.visible = visible3;
-			num++;
+			GJGUIElement price_icon = item.GetElementByName("price_i_" + slot);
+			GJGUIElement price_txt = item.GetElementByName("price_txt_" + slot);
+			price_icon.visible = price_txt.visible = false;
+			slot++;
 		}
-		GJGUIElement elementByName7 = item.GetElementByName("txt_button");
-		GJGUIElement elementByName8 = item.GetElementByName("button");
+		GJGUIElement txt_button = item.GetElementByName("txt_button");
+		GJGUIElement button = item.GetElementByName("button");
 		// Start button shows only when the tape is hidden, that is when unlocked.
-		bool visible5 = (elementByName8.visible = !item.GetElementByName("tape").visible);
-		elementByName7.visible = visible5;
+		txt_button.visible = button.visible = !item.GetElementByName("tape").visible;
 		item.GetElementByName("txt_name").SetText(GJL.L(order.name));
 		item.temp_id = order.id;
 		item.GetElementByName("icon").SetSprite(order.icon_tid, GJGUIEngine.atlas_dict);
@@ -183,9 +178,9 @@ public partial class OrdersWindow : BigDialog
 	{
 		// Clear order-only mode first, or the Close below would be ignored.
 		order_only = -1;
-		CityObjectOrder cityObjectOrder = o as CityObjectOrder;
+		CityObjectOrder order = o as CityObjectOrder;
 		UnityEngine.Debug.Log("Order start");
-		co.ChooseOrderToProduct(cityObjectOrder);
+		co.ChooseOrderToProduct(order);
 		co.particle_fx_enabled = true;
 		Close();
 		Sound.Play(Sound.SND_START_ORDER);
