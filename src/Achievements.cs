@@ -71,7 +71,7 @@ public class Achievements : BigDialog
 	}
 	
 	public virtual void DrawItemToPos (int n, Quest p) {
-		GJGUIScene i  = (GJGUIScene)item_prefab.Clone();
+		GJGUIScene i  = item_prefab.Clone();
 		// Insert at n keeps items in the same order as ach.quests, since RedrawItems passes
 		// consecutive indices starting at 0.
 		items.Insert( n , i );
@@ -157,7 +157,7 @@ public class Achievements : BigDialog
 		Item.GetElementByName( "txt_pb" ).SetText( f.x +" / "+ f.y );
 		
 		// When f.y is 0 this is NaN or infinity; the check below only caps values above 1.
-		float bw = ((float)f.x)/f.y;
+		float bw = f.x/f.y;
 		if (bw > 1) {
 		  bw = 1;
 		}

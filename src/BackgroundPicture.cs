@@ -75,7 +75,7 @@ public BackgroundPicture (string picture_name) {
   // fps problems
   GJCommon.UpdateTicks();
   
-  ((GJGameEngine) MainGame.me).AddTimer(.3f, new CompilerGenerated.af(pic.OnFadeIn), new CompilerGenerated.l(BackgroundPicture.OnFadeInDone));
+  MainGame.me.AddTimer(.3f, new CompilerGenerated.af(pic.OnFadeIn), new CompilerGenerated.l(BackgroundPicture.OnFadeInDone));
   // Alpha starts at 0 so the first frame doesn't flash the picture before the fade timer runs.
   pic.SetAlpha(0);
 }
@@ -127,9 +127,9 @@ public BackgroundPicture (string picture_name) {
 	
 	private static void DissappearMaskot (Boo.Lang.ICallable on_done) {
 		if (maskot_flipped) {
-			((GJGameEngine) MainGame.me).AddTimer(.3f, new CompilerGenerated.af(OnMaskotDisappearToRight), on_done);
+			MainGame.me.AddTimer(.3f, new CompilerGenerated.af(OnMaskotDisappearToRight), on_done);
 		} else {
-			((GJGameEngine) MainGame.me).AddTimer(.3f, new CompilerGenerated.af(OnMaskotDisappearToLeft), on_done);
+			MainGame.me.AddTimer(.3f, new CompilerGenerated.af(OnMaskotDisappearToLeft), on_done);
 		}
 	}
 	
@@ -157,9 +157,9 @@ public BackgroundPicture (string picture_name) {
 		GJCommon.UpdateTicks();
 		
 		if (maskot_flipped) {
-			((GJGameEngine) MainGame.me).AddTimer(.4f, new CompilerGenerated.af(OnMaskotAppearFromRight), null);
+			MainGame.me.AddTimer(.4f, new CompilerGenerated.af(OnMaskotAppearFromRight), null);
 		} else {
-			((GJGameEngine) MainGame.me).AddTimer(.4f, new CompilerGenerated.af(OnMaskotAppearFromLeft), null);
+			MainGame.me.AddTimer(.4f, new CompilerGenerated.af(OnMaskotAppearFromLeft), null);
 		}
 			
 		
@@ -191,7 +191,7 @@ public BackgroundPicture (string picture_name) {
 	public virtual void DoHide () {
 		DissappearMaskot(null);
 		
-		((GJGameEngine) MainGame.me).AddTimer(.3f, new CompilerGenerated.af(pic.OnFadeOut), new CompilerGenerated.l(Destroy));
+		MainGame.me.AddTimer(.3f, new CompilerGenerated.af(pic.OnFadeOut), new CompilerGenerated.l(Destroy));
 	}
 	
 	public virtual void Destroy () {

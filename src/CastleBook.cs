@@ -80,7 +80,7 @@ public class CastleBook : BigDialog
 			var cl = go.AddComponent("exClipping") as exClipping;
 			cl.anchor = exPlane.Anchor.TopLeft;
 			
-			var spr = scene.GetElementByName("probar_" + n + "_L").spr as exSprite;
+			var spr = scene.GetElementByName("probar_" + n + "_L").spr;
 			// Every bar overwrites this, so all six bars are taken to share the width of the last
 			// one.
 			orig_prbar_width = (int)(cl.width = spr.width);

@@ -22,8 +22,8 @@ public class ChestUpDialog : BigDialog
 		
 		// Shifts each coin icon left by half the width of its number plus 12, so it sits beside
 		// the centred text.
-		scene.GetElementByName("coin_1").user_dx = -(scene.GetElementByName("n_1").txt as GJTextField).text_width/2 - 12;
-		scene.GetElementByName("coin_2").user_dx = -(scene.GetElementByName("n_2").txt as GJTextField).text_width/2 - 12;
+		scene.GetElementByName("coin_1").user_dx = -scene.GetElementByName("n_1").txt.text_width/2 - 12;
+		scene.GetElementByName("coin_2").user_dx = -scene.GetElementByName("n_2").txt.text_width/2 - 12;
 		
 		// Turns the game engine back on when this dialog is shown.
 		GJGameEngine.is_enabled = true;

@@ -110,7 +110,7 @@ public partial class CollectionsDialog : BigDialog
 	{
 		GJGUIScene item_scene = item_prefab.Clone();
 		items.Insert(n, item_scene);
-		GJGUIEngine.DrawScene(item_scene, (float)back.x + (float)ITEMS_X, back.y + (float)ITEMS_Y + (float)(n * ITEMS_INTERVAL), 0.5f);
+		GJGUIEngine.DrawScene(item_scene, back.x + (float)ITEMS_X, back.y + (float)ITEMS_Y + (float)(n * ITEMS_INTERVAL), 0.5f);
 		scene.LinkScene(item_scene);
 		FillItem(n, p);
 		all_items.Add(item_scene);
@@ -208,7 +208,7 @@ public partial class CollectionsDialog : BigDialog
 		int index = 0;
 		foreach (GJGUIScene item in items)
 		{
-			item.draw_offset_y = (int)((float)back.y + (float)ITEMS_Y - (float)yy + (float)(index * ITEMS_INTERVAL));
+			item.draw_offset_y = (int)(back.y + (float)ITEMS_Y - (float)yy + (float)(index * ITEMS_INTERVAL));
 			index++;
 			item.UpdatePosition();
 		}

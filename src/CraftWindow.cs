@@ -125,7 +125,7 @@ public partial class CraftWindow : BigDialog
 		oc_craft_list.Clear();
 		for (int i = 0; i < MainGame.player.GetCurrentMap().map_product.Count; i++)
 		{
-			COProduct b = (COProduct)(object)MainGame.player.GetCurrentMap().map_product[i];
+			COProduct b = (COProduct)MainGame.player.GetCurrentMap().map_product[i];
 			if (b.data.all_id == co.data.all_id && oc_craft_list.Count < 3)
 			{
 				oc_craft_list.Add(b);

@@ -79,7 +79,7 @@ public class DynamicPicture{
 			}
 		}else{
 			loaded_res = GJCommon.LoadResource(picture_name) as Texture;
-			img = loaded_res as Texture;
+			img = loaded_res;
 		}//if is_binary
 		
 		if(img == null){
@@ -105,7 +105,7 @@ public class DynamicPicture{
 			second_texture = img_alpha;
 		}
 		
-		mat.mainTexture = ((Texture)img);
+		mat.mainTexture = img;
 		
 		// Scale follows texture size at one unit per ten pixels, so a 256 x 128 image gives 25.6
 		// by 12.8.
@@ -146,7 +146,7 @@ public class DynamicPicture{
 	
 	public virtual Material material {
 		get {
-			return ((Renderer)go.renderer).material;
+			return go.renderer.material;
 		}
 	}
 	
@@ -190,14 +190,14 @@ public class DynamicPicture{
 	
 	public virtual Vector3 position {
 		get {
-			return ((Vector3)go.transform.position);
+			return go.transform.position;
 		}
 	}
 	
 	public virtual void SetTint(Color c){
 		if(!active)
 			return;
-		((Renderer)go.renderer).material.SetColor("_TintColor", c);
+		go.renderer.material.SetColor("_TintColor", c);
 	}
 	
 	/// <summary>
@@ -239,13 +239,13 @@ public class DynamicPicture{
 	
 	public virtual int height {
 		get {
-			return ((Texture)((Renderer)go.renderer).material.mainTexture).height;
+			return go.renderer.material.mainTexture.height;
 		}
 	}
 	
 	public virtual int width {
 		get {
-			return ((Texture)((Renderer)go.renderer).material.mainTexture).width;
+			return go.renderer.material.mainTexture.width;
 		}
 	}
 	

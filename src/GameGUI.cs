@@ -532,19 +532,19 @@ public class GameGUI : System.Object
 		build_refund.ProcessDrop( MainGame.building_object );
 		// The type is saved before RemoveObject, so the population recalculation afterwards still
 		// knows that a pophouse was removed.
-		int type = ( ( CityObject )MainGame.building_object ).co_type;
+		int type = MainGame.building_object.co_type;
 
-		if( ( ( CityObject )MainGame.building_object ).co_type == CityObject.T_DECOR )
+		if( MainGame.building_object.co_type == CityObject.T_DECOR )
 		{
 			// A decoration is unlinked from every map category it could affect (houses, farms,
 			// products, pophouses), each with a -1 change.
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_house, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_farm, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_product, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_pophouse, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_house, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_farm, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_product, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_pophouse, -1 );
 		}
               
-		MainGame.player.GetCurrentMap().RemoveObject( ((CityObject)MainGame.building_object) );
+		MainGame.player.GetCurrentMap().RemoveObject( MainGame.building_object );
 
 		if( type == CityObject.T_POPHOUSE )
 		{
@@ -642,9 +642,9 @@ public class GameGUI : System.Object
 	static public void  DrawObjectManipulationInterface()
 	{
 		GameGUI.obj_move_buttons = GJGUIEngine.DrawScene( "move_co", 0, 0, 1 );
-		GameGUI.obj_move_buttons.AddListener( "ok", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).FinishBuilding ) );
-		GameGUI.obj_move_buttons.AddListener( "cancel", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).CancelBuilding ) );
-		GameGUI.obj_move_buttons.AddListener( "rotate", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).RotateBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "ok", new CompilerGenerated.Callable( MainGame.me.FinishBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "cancel", new CompilerGenerated.Callable( MainGame.me.CancelBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "rotate", new CompilerGenerated.Callable( MainGame.me.RotateBuilding ) );
 	}
 
 	static public void  DrawRoadManipulationInterface()
@@ -682,7 +682,7 @@ public class GameGUI : System.Object
 	{
 		if( GameGUI.obj_move_buttons == null) { Debug.LogWarning("obj_move_buttons is null in MoveObjectManipulationInterface!"); return; }
               
-		Vector2 coords = ((GJIsoCityObject)to_object).GetGraphicCoords();
+		Vector2 coords = to_object.GetGraphicCoords();
 		float zf = GJIsoEngine.GetZoomFactor();
 
 		// Converts the object's world position into screen coordinates at the current zoom. The
@@ -1202,7 +1202,7 @@ public class GameGUI : System.Object
     
 	static public void UpdateSpecialOfferCounters()
 	{
-		SpecialOffer offer = ( SpecialOffer )MainGame.game_data.GetCurrentSpecialOffer();
+		SpecialOffer offer = MainGame.game_data.GetCurrentSpecialOffer();
       
 		if( offer != null ) GameGUI.special_offer_counter.SetText( GameGUI.FormatTime( offer.GetSecondsLeft() ) );
 	}
@@ -1252,7 +1252,7 @@ public class GameGUI : System.Object
 		if( !GameGUI.special_offer_timer_on )
 		{
 			GameGUI.special_offer_timer_on = true;
-			((GJGameEngine)(MainGame.me)).AddTimer( 10, null, new CompilerGenerated.Callable( delegate { GameGUI.special_offer_timer_on = false; GameGUI.UpdateSpecialOfferVisibility(); } ) );
+			MainGame.me.AddTimer( 10, null, new CompilerGenerated.Callable( delegate { GameGUI.special_offer_timer_on = false; GameGUI.UpdateSpecialOfferVisibility(); } ) );
 		}
 
 		if( MainGame.game_data.offers == null || MainGame.game_data.offers.Count == 0) { GameGUI.ShowSpecialOffer( false , null ); return; }
@@ -1266,7 +1266,7 @@ public class GameGUI : System.Object
 		// has finished loading.
 		if(MainGame.player.level < 3) show = false;
           
-		SpecialOffer offer = ( SpecialOffer )MainGame.game_data.GetCurrentSpecialOffer();
+		SpecialOffer offer = MainGame.game_data.GetCurrentSpecialOffer();
 
 		if( offer == null) show = false;
 

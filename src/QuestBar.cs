@@ -191,11 +191,11 @@ public class QuestBar
 		float z					=	1.2f;
         foreach( QuestIcon icon in icons ) {
 
-            icon.back_go	= (GameObject)(UnityEngine.Object)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z+0.001f),Quaternion.Euler(new Vector3(0,0,0)));
+            icon.back_go	= (GameObject)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z+0.001f),Quaternion.Euler(new Vector3(0,0,0)));
 		    icon.back_spr	= icon.back_go.GetComponent("exSprite") as exSprite;
 		    icon.back_spr.SetSprite( back_atlas, back_spr_n, false );
 
-            icon.timer_go       = (GameObject)(UnityEngine.Object)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z-0.001f),Quaternion.Euler(new Vector3(0,0,0)));
+            icon.timer_go       = (GameObject)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z-0.001f),Quaternion.Euler(new Vector3(0,0,0)));
             icon.timer_spr      = icon.timer_go.GetComponent("exSprite") as exSprite;
 		    icon.timer_spr.SetSprite( timer_atlas, timer_spr_n, false );
 
@@ -203,7 +203,7 @@ public class QuestBar
 		    icon.timer_txt      =  new GJTextField( p_txt, new Vector3( 0, 0, z-0.002f ), 0 );
 			icon.timer_txt.text	=	"1:00:00";			
 
-            icon.go		        =   (GameObject)(UnityEngine.Object)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z),Quaternion.Euler(new Vector3(0,0,0)));
+            icon.go		        =   (GameObject)UnityEngine.Object.Instantiate(GetPrefab(),new Vector3(0,0,z),Quaternion.Euler(new Vector3(0,0,0)));
             icon.spr	        =	icon.go.GetComponent("exSprite") as exSprite;
 
             // Falls back to the fairy icon when the atlas has no sprite for this quest's icon id.
