@@ -178,8 +178,7 @@ public class BigDialog
 			{
 				while (enumerator.MoveNext())
 				{
-					ICallable current = enumerator.Current;
-					current.Call(new object[0]);
+					enumerator.Current.Call(new object[0]);
 				}
 			}
 			GameGUI.current_window_close = null;

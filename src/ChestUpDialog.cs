@@ -32,6 +32,6 @@ public class ChestUpDialog : BigDialog
 	
 	static public void ShowDialog()
 		{
-		 ChestUpDialog s = new ChestUpDialog();
+		 new ChestUpDialog();
 		}
 	}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine;
 using UnityScript.Lang;
 using System;
 using Boo.Lang.Runtime;

@@ -37,9 +37,7 @@ public class ExternalGFX
 	/// </summary>
 	public static void Reset()
 	{
-		exAtlas nu = null;
-
         ExternalGFX.dropitem_atlas = null;
-		ExternalGFX.gui_atlas_2 = ExternalGFX.gui_atlas_3 = ExternalGFX.gui_atlas_hq = ExternalGFX.gui_atlas_retina_2 = ExternalGFX.icons_gui = ExternalGFX.shopicons = nu;
+		ExternalGFX.gui_atlas_2 = ExternalGFX.gui_atlas_3 = ExternalGFX.gui_atlas_hq = ExternalGFX.gui_atlas_retina_2 = ExternalGFX.icons_gui = ExternalGFX.shopicons = null;
 	}
 }

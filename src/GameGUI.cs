@@ -1223,15 +1223,11 @@ public class GameGUI : System.Object
 		GJGUIElement counter_1 = GameGUI.scene_main.GetElementByName( "so_c_1" );
 		GJGUIElement sp_1 = GameGUI.scene_main.GetElementByName( "so_b_1" );
 
-		bool b_1 = show;
-		bool b_c = b_1;
-		bool b_icon = b_c;
-		bool b_b = b_icon;
               
-		sp_1.visible = b_1;
-		counter_1.visible = b_c;
-		icon_1.visible = b_icon;
-		bg_1.visible = b_b;
+		sp_1.visible = show;
+		counter_1.visible = show;
+		icon_1.visible = show;
+		bg_1.visible = show;
 
 		// The icon blinks until the player presses the offer once. After that special_offer_blink
 		// stays false for the rest of the session.

@@ -162,9 +162,8 @@ public class GamePreferences
 
 	static GamePreferences()
 	{
-		float num = 0.45f;
 		// The cast truncates 0.45 to 0.
-		MIN_ZOOM_IPHONE4 = (int)num;
+		MIN_ZOOM_IPHONE4 = (int)0.45f;
 		GAME_STORE_URL = "https://play.google.com/store/apps/details?id=com.example.game";
 		FACEBOOK_GROUP_URL = "https://facebook.com/ExampleGamePage";
 	}
