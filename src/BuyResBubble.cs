@@ -28,10 +28,10 @@ public class BuyResBubble : SideFairyBubble
 
 	private void OnBuyRes()
 	{
-		StorOk();
+		PayForRes();
 	}
 
-	private void StorOk()
+	private void PayForRes()
 	{
 		// BuyRes runs only as the SpendRes callback. The bubble closes immediately.
 		MainGame.player.SpendRes(price, new CallableAction(BuyRes), pos_popup);

@@ -277,7 +277,7 @@ public class Birds : GJParticleSystem
 public class Rain : GJParticleSystem
 {
     [NonSerialized]
-    public static bool ractive;
+    public static bool raining;
 
     [NonSerialized]
     private static Rain r;
@@ -335,7 +335,7 @@ public class Rain : GJParticleSystem
         }
         else
         {
-            if (!Rain.ractive)
+            if (!Rain.raining)
             {
                 if (GJCommon.ticks_in_seconds - Rain.time_started > Rain.MIN_NO_RAIN_PERIOD)
                 {
@@ -349,7 +349,7 @@ public class Rain : GJParticleSystem
                     {
                         return;
                     }
-                    Rain.ractive = true;
+                    Rain.raining = true;
                     Rain.fading = true;
                     Rain.cur_fade = 0;
                     // The sign of fade sets the direction: positive fades in from 0 and negative
@@ -371,7 +371,7 @@ public class Rain : GJParticleSystem
                     {
                         return;
                     }
-                    Rain.ractive = false;
+                    Rain.raining = false;
                     Rain.fading = true;
                     Rain.cur_fade = 1;
                     Rain.fade = -Mathf.Abs(Rain.fade);
@@ -390,7 +390,7 @@ public class Rain : GJParticleSystem
             return;
         }
         Rain.r = new Rain(120, "rain_drop");
-        Rain.ractive = false;
+        Rain.raining = false;
         // Starts fully transparent and not active, so the first shower fades in from zero.
         Rain.r.SetAlpha(0f);
         Rain.time_started = GJCommon.ticks_in_seconds;

@@ -968,7 +968,7 @@ public class GameGUI : System.Object
 		{
 			if( UncharmDialog.scene_uncharm == null ) return;
 
-			GameGUI.tutorial_arrow_spr.transform.position = UncharmDialog.uncharm_close_el.spr.transform.position + new Vector3( UncharmDialog.uncharm_close_el.spr.width / 2,  -UncharmDialog.uncharm_close_el.spr.height,  - 14 );
+			GameGUI.tutorial_arrow_spr.transform.position = UncharmDialog.uncharm_button_el.spr.transform.position + new Vector3( UncharmDialog.uncharm_button_el.spr.width / 2,  -UncharmDialog.uncharm_button_el.spr.height,  - 14 );
 			GameGUI.tutorial_arrow_spr.transform.rotation = Quaternion.Euler( new Vector3( 0f,  0f, -180f ) );
 		} 
 		else if( name == "bank_special_offer" )

@@ -16,7 +16,7 @@ public class UncharmDialog : BigDialog
 	/// The uncharm button, which the tutorial arrow points at.
 	/// </summary>
 	[NonSerialized]
-	public static GJGUIElement uncharm_close_el;
+	public static GJGUIElement uncharm_button_el;
 
 	private CityObject co;
 
@@ -25,7 +25,7 @@ public class UncharmDialog : BigDialog
 		this.co = co;
 		DrawScene("uncharm_dlg");
 		scene_uncharm = scene;
-		uncharm_close_el = scene.GetElementByName("button");
+		uncharm_button_el = scene.GetElementByName("button");
 		scene.GetElementByName("header").SetText(GJL.L("UNCHARM_HDR"));
 		scene.GetElementByName("txt").SetText(GJL.L("UNCHARM_TXT", GJL.L(co.data.all_name)));
 		scene.GetElementByName("txt_button").SetText(GJL.L("UNCHARM_BTN"));
@@ -65,6 +65,6 @@ public class UncharmDialog : BigDialog
 		}
 		base.CloseDone();
 		scene_uncharm = null;
-		uncharm_close_el = null;
+		uncharm_button_el = null;
 	}
 }
