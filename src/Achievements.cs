@@ -71,17 +71,17 @@ public class Achievements : BigDialog
 	}
 	
 	public virtual void DrawItemToPos (int n, Quest p) {
-		GJGUIScene i  = item_prefab.Clone();
+		GJGUIScene item  = item_prefab.Clone();
 		// Insert at n keeps items in the same order as ach.quests, since RedrawItems passes
 		// consecutive indices starting at 0.
-		items.Insert( n , i );
+		items.Insert( n , item );
     
-		GJGUIEngine.DrawScene( i , back.x + ITEMS_X , back.y + ITEMS_Y + n * (ITEMS_INTERVAL) ,0.5f);
+		GJGUIEngine.DrawScene( item , back.x + ITEMS_X , back.y + ITEMS_Y + n * (ITEMS_INTERVAL) ,0.5f);
 		
-		scene.LinkScene(i);
+		scene.LinkScene(item);
 		FillItem(n , p);
 		
-		all_items.Add(i);
+		all_items.Add(item);
 	}
 	
 	public virtual void FillMainWindow (PlayerAch ach) {
@@ -169,8 +169,8 @@ public class Achievements : BigDialog
 		if (closing) {
 			return;
 		}
-		Vector2 pos = GJGUIEngine.MousePos();
-		if (click_area.Contains( pos )) {
+		Vector2 mouse_pos = GJGUIEngine.MousePos();
+		if (click_area.Contains( mouse_pos )) {
 			mouse_down = mouse_down_items = true;
 			// The start point is stored minus the current scroll, so later moves give an absolute
 			// scroll position rather than a delta.
@@ -230,24 +230,24 @@ public class Achievements : BigDialog
 	}
 	
 	private void ScrollPane (int yy) {
-		int ii = 0;
-		foreach (GJGUIScene  i in items)
+		int row = 0;
+		foreach (GJGUIScene  item in items)
 		{
-			i.draw_offset_y = (int)(back.y + ITEMS_Y - yy + ii * (ITEMS_INTERVAL));
+			item.draw_offset_y = (int)(back.y + ITEMS_Y - yy + row * (ITEMS_INTERVAL));
 			
 			// Rows scrolled more than one row above the list top are moved 10000 down, out of
 			// sight, so they draw nowhere.
-			if (i.draw_offset_y > back.y + ITEMS_Y - ITEMS_INTERVAL)
+			if (item.draw_offset_y > back.y + ITEMS_Y - ITEMS_INTERVAL)
 			{
-			  i.UpdatePosition();
+			  item.UpdatePosition();
 			}
 			else
 			{
-			  i.draw_offset_y = i.draw_offset_y - 10000;
-			  i.UpdatePosition();
+			  item.draw_offset_y = item.draw_offset_y - 10000;
+			  item.UpdatePosition();
 			}
 			
-			ii++;
+			row++;
 		}
 		
 		

@@ -92,11 +92,11 @@ public BankWindow() {
   
 	public virtual void DrawX3 (GamePresets preset) {
 		bool IsPreset = preset != null;
-		for (int cri_count = 1; cri_count < 5; cri_count++) {
+		for (int button = 1; button < 5; button++) {
 			// Button index 1..4 maps to price slot 3..0, so button 1 shows the last price entry.
 			// The price arrays need at least 4 entries.
-			scene.GetElementByName("act_cr_" + cri_count).visible = IsPreset && MainGame.prices.cri_price[4 - cri_count].modifing;
-			scene.GetElementByName("act_g_" + cri_count).visible = IsPreset && MainGame.prices.coin_price[4 - cri_count].modifing;
+			scene.GetElementByName("act_cr_" + button).visible = IsPreset && MainGame.prices.cri_price[4 - button].modifing;
+			scene.GetElementByName("act_g_" + button).visible = IsPreset && MainGame.prices.coin_price[4 - button].modifing;
 		}
 		
 		scene.GetElementByName("act").visible = scene.GetElementByName("act_txt").visible = scene.GetElementByName("act_timer").visible = IsPreset;

@@ -401,10 +401,10 @@ public class CastleBook : BigDialog
 		
 		var castle = pm.castle;
 		
-		bool torb = !(GetTaxFillPart() < 1);
-		if(castle != null) castle.SetBubble((torb) ? "castle_orb" : "");
+		bool tax_full = !(GetTaxFillPart() < 1);
+		if(castle != null) castle.SetBubble((tax_full) ? "castle_orb" : "");
 		
-		GameGUI.castle_button.blinking = torb || castle_upgrade_available;
+		GameGUI.castle_button.blinking = tax_full || castle_upgrade_available;
 		}
 	
 	/// <summary>

@@ -132,8 +132,8 @@ public partial class CollectionsDialog : BigDialog
 	private void BuyIngr(int n, object o)
 	{
 		Debug.Log(RuntimeServices.op_Addition("BuyIngr", n));
-		GameRes resource_array = o as GameRes;
-		MainGame.player.AddRes(resource_array);
+		GameRes res = o as GameRes;
+		MainGame.player.AddRes(res);
 		// Index n is used both as the row and as the index into game_data.collections, so rows
 		// must stay in collection order.
 		FillItem(n, MainGame.game_data.collections[n]);

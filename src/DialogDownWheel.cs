@@ -76,14 +76,14 @@ public class DialogDownWheel
 	{
 		int n = 0;
 		float max_pos = icons_n * RING_ICONS_DISTANCE;
-		foreach (GJGUIElement i in cat_buttons)
+		foreach (GJGUIElement button in cat_buttons)
 		{
 			float pos = -n * RING_ICONS_DISTANCE + (catpos.pos - 80) / RING_POS_SENSITIVITY;
 			// Wraps each icon angle into [0, max_pos) so the icons spread evenly around the ring.
 			if (pos > max_pos || pos < 0) pos -= max_pos * Mathf.Floor(pos / max_pos);
 			pos += RING_ADJUST + custom_ring_adjust;
-			i.spacing_hor = Mathf.Cos(pos) * RING_RADIUS + custom_pos_x;
-			i.spacing_vert = Mathf.Sin(pos) * RING_RADIUS + RING_POS_Y + custom_pos_y;
+			button.spacing_hor = Mathf.Cos(pos) * RING_RADIUS + custom_pos_x;
+			button.spacing_vert = Mathf.Sin(pos) * RING_RADIUS + RING_POS_Y + custom_pos_y;
 			n++;
 		}
 
@@ -114,10 +114,10 @@ public class DialogDownWheel
 	public virtual bool Update()
 	{
 		initing = false;
-		bool a = catpos.Update();
-		if (a) Sound.PlayWheelSound();
+		bool turning = catpos.Update();
+		if (turning) Sound.PlayWheelSound();
 		else if (!mouse_down) Sound.StopWheelSound();
-		return a;
+		return turning;
 	}
 
 	public virtual void OnMouseUp()

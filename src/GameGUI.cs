@@ -133,14 +133,14 @@ public class GameGUI : System.Object
 		GameGUI.scene_main.AddListenerMouseDown( "quest_bar", new CompilerGenerated.Callable( QuestBar.OnMouseDown ) );
 		GameGUI.scene_main.SetOnPositionChangedListener( new CompilerGenerated.Callable( GameGUI.OnMainInterfaceMoved ) );
 
-		GameObject obj = ( GameObject )UnityEngine.Object.Instantiate( GJIsoEngine.bubble_prefab, new Vector3( 0f,  0f, -20 ), Quaternion.Euler( new Vector3( 0f,  0f, 0f ) ) );
-		if( obj == null ) Debug.LogError( "GJIsoEngine.bubble_prefab couldn't be instantiated!" );
-		GameGUI.tutorial_arrow_spr = obj.GetComponent<exSprite>();
+		GameObject arrow_go = ( GameObject )UnityEngine.Object.Instantiate( GJIsoEngine.bubble_prefab, new Vector3( 0f,  0f, -20 ), Quaternion.Euler( new Vector3( 0f,  0f, 0f ) ) );
+		if( arrow_go == null ) Debug.LogError( "GJIsoEngine.bubble_prefab couldn't be instantiated!" );
+		GameGUI.tutorial_arrow_spr = arrow_go.GetComponent<exSprite>();
 
 		exAtlas atlas = GJGUIEngine.atlas_dict.GetAtlasForSprite( GJIsoCityObject.TUTORIAL_ARROW_NAME );
 		GameGUI.tutorial_arrow_spr.SetSprite( atlas, atlas.GetIndexByName( GJIsoCityObject.TUTORIAL_ARROW_NAME ), false );
 		GameGUI.tutorial_arrow_spr.renderer.enabled = false;
-		obj.layer = GJGUIScene.prefab.layer;
+		arrow_go.layer = GJGUIScene.prefab.layer;
 		// The arrow position next to the shop is computed once here from fixed pixel offsets
 		// scaled by the retina factor. If the shop element moves later, this value does not follow
 		// it.

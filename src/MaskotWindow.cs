@@ -49,8 +49,8 @@ public class MaskotWindow : BigDialog
 		{
 			return;
 		}
-		var vector = back.spr.transform.position;
-		pic.SetXY(vector.x - ((float)30 * MainGame.prefs.retina_factor), vector.y - back.height / 2f + ((float)50 * MainGame.prefs.retina_factor));
+		var back_pos = back.spr.transform.position;
+		pic.SetXY(back_pos.x - ((float)30 * MainGame.prefs.retina_factor), back_pos.y - back.height / 2f + ((float)50 * MainGame.prefs.retina_factor));
 	}
 	
 	/// <summary>

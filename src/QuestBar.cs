@@ -225,15 +225,15 @@ public class QuestBar
 	}
 
     private static void ShowNewQuest() {
-		bool really = false;
+		bool any_new = false;
 		foreach( QuestIcon icon in icons ) {
 			if ( prev_icons_id.Contains( icon.quest.id ) ) continue;
 			icon.tag.ShowNewQuest();
-			really = true;
+			any_new = true;
 		}
 	
 		// When a new quest appears, the scroll jumps back to the top so it can be seen.
-		if ( really ) {
+		if ( any_new ) {
 			ypos.SetPosImmidiate( 0 );
 			UpdatePosition();
 		}
