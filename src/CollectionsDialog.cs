@@ -118,15 +118,14 @@ public partial class CollectionsDialog : BigDialog
 
 	private void Pick(int colection_n, object obj)
 	{
-		ItemsCollection itemsCollection = obj as ItemsCollection;
+		ItemsCollection collection = obj as ItemsCollection;
 		Debug.Log("Pick");
-		if (itemsCollection.all_ingr_available)
+		if (collection.all_ingr_available)
 		{
-			PopupText popupText = PopupText.DrawPopUp(GJL.L(itemsCollection.rew_name), Input.mousePosition.x - (float)(GJScreenCore.width / 2), Input.mousePosition.y - (float)(GJScreenCore.height / 2) + 45f * MainGame.prefs.retina_factor, true);
-			popupText.z = -90;
+			PopupText.DrawPopUp(GJL.L(collection.rew_name), Input.mousePosition.x - (float)(GJScreenCore.width / 2), Input.mousePosition.y - (float)(GJScreenCore.height / 2) + 45f * MainGame.prefs.retina_factor, true).z = -90;
 		}
-		itemsCollection.Exchange();
-		FillItem(colection_n, itemsCollection);
+		collection.Exchange();
+		FillItem(colection_n, collection);
 	}
 
 	private void BuyIngr(int n, object o)

@@ -132,8 +132,7 @@ public class InventoryDialog : BigDialog
 	private void AddItemPrice(int coins)
 	{
 		MainGame.player.AddRes(new GameRes(coins, 0, 0, 0, 0, 0));
-		PopupText popupText = PopupText.DrawPopUp("+" + coins + " " + GJL.L("RES_COINS"), Input.mousePosition.x - GJScreenCore.width / 2f, Input.mousePosition.y - GJScreenCore.height / 2f + ((float)45 * MainGame.prefs.retina_factor), true);
-		popupText.z = -90;
+		PopupText.DrawPopUp("+" + coins + " " + GJL.L("RES_COINS"), Input.mousePosition.x - GJScreenCore.width / 2f, Input.mousePosition.y - GJScreenCore.height / 2f + ((float)45 * MainGame.prefs.retina_factor), true).z = -90;
 	}
 	
 	/// <summary>

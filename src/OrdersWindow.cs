@@ -339,9 +339,9 @@ public partial class OrdersWindow : BigDialog
 		item.GetElementByName("txt_price").SetText(GJL.L("PRICE"));
 		item.GetElementByName("txt_time").SetText(GameGUI.FormatTime(next.phase_time));
 		item.GetElementByName("txt_button").SetText(GJL.L("IMPROVE"));
-		for (int num = next.price.DrawNeedOnSmallIconDialog(item, "price_", false); num < 5; num++)
+		for (int slot = next.price.DrawNeedOnSmallIconDialog(item, "price_", false); slot < 5; slot++)
 		{
-			item.GetElementByName("price_i_" + num).visible = item.GetElementByName("price_txt_" + num).visible = false;
+			item.GetElementByName("price_i_" + slot).visible = item.GetElementByName("price_txt_" + slot).visible = false;
 		}
 		item.AddListener("button", new CallableAction(delegate
 		{
