@@ -280,7 +280,7 @@ public class Rain : GJParticleSystem
     public static bool raining;
 
     [NonSerialized]
-    private static Rain r;
+    private static Rain instance;
 
     [NonSerialized]
     private static float time_started;
@@ -326,7 +326,7 @@ public class Rain : GJParticleSystem
         if (Rain.fading)
         {
             Rain.cur_fade += Rain.fade;
-            Rain.r.SetAlpha(Rain.cur_fade);
+            Rain.instance.SetAlpha(Rain.cur_fade);
             if (Rain.cur_fade <= 0 || Rain.cur_fade >= 1)
             {
                 Rain.fading = false;
@@ -345,7 +345,7 @@ public class Rain : GJParticleSystem
                     {
                         return;
                     }
-                    if (Rain.r == null)
+                    if (Rain.instance == null)
                     {
                         return;
                     }
@@ -367,7 +367,7 @@ public class Rain : GJParticleSystem
                     {
                         return;
                     }
-                    if (Rain.r == null)
+                    if (Rain.instance == null)
                     {
                         return;
                     }
@@ -381,7 +381,7 @@ public class Rain : GJParticleSystem
     }
 
     /// <summary>
-    /// When the rain preference is off, nothing is created, and Update returns before it touches r.
+    /// When the rain preference is off, nothing is created, and Update returns before it touches instance.
     /// </summary>
     public static void Create()
     {
@@ -389,10 +389,10 @@ public class Rain : GJParticleSystem
         {
             return;
         }
-        Rain.r = new Rain(120, "rain_drop");
+        Rain.instance = new Rain(120, "rain_drop");
         Rain.raining = false;
         // Starts fully transparent and not active, so the first shower fades in from zero.
-        Rain.r.SetAlpha(0f);
+        Rain.instance.SetAlpha(0f);
         Rain.time_started = GJCommon.ticks_in_seconds;
     }
 
@@ -402,12 +402,12 @@ public class Rain : GJParticleSystem
         {
             return;
         }
-        foreach (GJParticle particle in Rain.r.particles)
+        foreach (GJParticle particle in Rain.instance.particles)
         {
             UnityEngine.Object.Destroy(particle.spr.gameObject);
         }
-        Rain.r.particles.Clear();
-        systems.Remove(Rain.r);
+        Rain.instance.particles.Clear();
+        systems.Remove(Rain.instance);
     }
 
     private void CreateDrops()
