@@ -80,7 +80,7 @@ public class CastleBook : BigDialog
 			var cl = go.AddComponent("exClipping") as exClipping;
 			cl.anchor = exPlane.Anchor.TopLeft;
 			
-			var spr = scene.GetElementByName("probar_" + n + "_L").spr as exSprite;
+			var spr = scene.GetElementByName("probar_" + n + "_L").spr;
 			// Every bar overwrites this, so all six bars are taken to share the width of the last
 			// one.
 			orig_prbar_width = (int)(cl.width = spr.width);
@@ -401,10 +401,10 @@ public class CastleBook : BigDialog
 		
 		var castle = pm.castle;
 		
-		bool torb = !(GetTaxFillPart() < 1);
-		if(castle != null) castle.SetBubble((torb) ? "castle_orb" : "");
+		bool tax_full = !(GetTaxFillPart() < 1);
+		if(castle != null) castle.SetBubble((tax_full) ? "castle_orb" : "");
 		
-		GameGUI.castle_button.blinking = torb || castle_upgrade_available;
+		GameGUI.castle_button.blinking = tax_full || castle_upgrade_available;
 		}
 	
 	/// <summary>

@@ -110,7 +110,7 @@ public partial class CollectionsDialog : BigDialog
 	{
 		GJGUIScene item_scene = item_prefab.Clone();
 		items.Insert(n, item_scene);
-		GJGUIEngine.DrawScene(item_scene, (float)back.x + (float)ITEMS_X, back.y + (float)ITEMS_Y + (float)(n * ITEMS_INTERVAL), 0.5f);
+		GJGUIEngine.DrawScene(item_scene, back.x + (float)ITEMS_X, back.y + (float)ITEMS_Y + (float)(n * ITEMS_INTERVAL), 0.5f);
 		scene.LinkScene(item_scene);
 		FillItem(n, p);
 		all_items.Add(item_scene);
@@ -118,22 +118,21 @@ public partial class CollectionsDialog : BigDialog
 
 	private void Pick(int colection_n, object obj)
 	{
-		ItemsCollection itemsCollection = obj as ItemsCollection;
+		ItemsCollection collection = obj as ItemsCollection;
 		Debug.Log("Pick");
-		if (itemsCollection.all_ingr_available)
+		if (collection.all_ingr_available)
 		{
-			PopupText popupText = PopupText.DrawPopUp(GJL.L(itemsCollection.rew_name), Input.mousePosition.x - (float)(GJScreenCore.width / 2), Input.mousePosition.y - (float)(GJScreenCore.height / 2) + 45f * MainGame.prefs.retina_factor, true);
-			popupText.z = -90;
+			PopupText.DrawPopUp(GJL.L(collection.rew_name), Input.mousePosition.x - (float)(GJScreenCore.width / 2), Input.mousePosition.y - (float)(GJScreenCore.height / 2) + 45f * MainGame.prefs.retina_factor, true).z = -90;
 		}
-		itemsCollection.Exchange();
-		FillItem(colection_n, itemsCollection);
+		collection.Exchange();
+		FillItem(colection_n, collection);
 	}
 
 	private void BuyIngr(int n, object o)
 	{
 		Debug.Log(RuntimeServices.op_Addition("BuyIngr", n));
-		GameRes resource_array = o as GameRes;
-		MainGame.player.AddRes(resource_array);
+		GameRes res = o as GameRes;
+		MainGame.player.AddRes(res);
 		// Index n is used both as the row and as the index into game_data.collections, so rows
 		// must stay in collection order.
 		FillItem(n, MainGame.game_data.collections[n]);
@@ -208,7 +207,7 @@ public partial class CollectionsDialog : BigDialog
 		int index = 0;
 		foreach (GJGUIScene item in items)
 		{
-			item.draw_offset_y = (int)((float)back.y + (float)ITEMS_Y - (float)yy + (float)(index * ITEMS_INTERVAL));
+			item.draw_offset_y = (int)(back.y + (float)ITEMS_Y - (float)yy + (float)(index * ITEMS_INTERVAL));
 			index++;
 			item.UpdatePosition();
 		}

@@ -133,14 +133,14 @@ public class GameGUI : System.Object
 		GameGUI.scene_main.AddListenerMouseDown( "quest_bar", new CompilerGenerated.Callable( QuestBar.OnMouseDown ) );
 		GameGUI.scene_main.SetOnPositionChangedListener( new CompilerGenerated.Callable( GameGUI.OnMainInterfaceMoved ) );
 
-		GameObject obj = ( GameObject )UnityEngine.Object.Instantiate( GJIsoEngine.bubble_prefab, new Vector3( 0f,  0f, -20 ), Quaternion.Euler( new Vector3( 0f,  0f, 0f ) ) );
-		if( obj == null ) Debug.LogError( "GJIsoEngine.bubble_prefab couldn't be instantiated!" );
-		GameGUI.tutorial_arrow_spr = obj.GetComponent<exSprite>();
+		GameObject arrow_go = ( GameObject )UnityEngine.Object.Instantiate( GJIsoEngine.bubble_prefab, new Vector3( 0f,  0f, -20 ), Quaternion.Euler( new Vector3( 0f,  0f, 0f ) ) );
+		if( arrow_go == null ) Debug.LogError( "GJIsoEngine.bubble_prefab couldn't be instantiated!" );
+		GameGUI.tutorial_arrow_spr = arrow_go.GetComponent<exSprite>();
 
 		exAtlas atlas = GJGUIEngine.atlas_dict.GetAtlasForSprite( GJIsoCityObject.TUTORIAL_ARROW_NAME );
 		GameGUI.tutorial_arrow_spr.SetSprite( atlas, atlas.GetIndexByName( GJIsoCityObject.TUTORIAL_ARROW_NAME ), false );
 		GameGUI.tutorial_arrow_spr.renderer.enabled = false;
-		obj.layer = GJGUIScene.prefab.layer;
+		arrow_go.layer = GJGUIScene.prefab.layer;
 		// The arrow position next to the shop is computed once here from fixed pixel offsets
 		// scaled by the retina factor. If the shop element moves later, this value does not follow
 		// it.
@@ -532,19 +532,19 @@ public class GameGUI : System.Object
 		build_refund.ProcessDrop( MainGame.building_object );
 		// The type is saved before RemoveObject, so the population recalculation afterwards still
 		// knows that a pophouse was removed.
-		int type = ( ( CityObject )MainGame.building_object ).co_type;
+		int type = MainGame.building_object.co_type;
 
-		if( ( ( CityObject )MainGame.building_object ).co_type == CityObject.T_DECOR )
+		if( MainGame.building_object.co_type == CityObject.T_DECOR )
 		{
 			// A decoration is unlinked from every map category it could affect (houses, farms,
 			// products, pophouses), each with a -1 change.
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_house, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_farm, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_product, -1 );
-			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)((CityObject)MainGame.building_object), MainGame.player.GetCurrentMap().map_pophouse, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_house, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_farm, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_product, -1 );
+			MainGame.player.GetCurrentMap().AddOrRemoveObjLinkedToDecor( (CODecoration)MainGame.building_object, MainGame.player.GetCurrentMap().map_pophouse, -1 );
 		}
               
-		MainGame.player.GetCurrentMap().RemoveObject( ((CityObject)MainGame.building_object) );
+		MainGame.player.GetCurrentMap().RemoveObject( MainGame.building_object );
 
 		if( type == CityObject.T_POPHOUSE )
 		{
@@ -642,9 +642,9 @@ public class GameGUI : System.Object
 	static public void  DrawObjectManipulationInterface()
 	{
 		GameGUI.obj_move_buttons = GJGUIEngine.DrawScene( "move_co", 0, 0, 1 );
-		GameGUI.obj_move_buttons.AddListener( "ok", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).FinishBuilding ) );
-		GameGUI.obj_move_buttons.AddListener( "cancel", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).CancelBuilding ) );
-		GameGUI.obj_move_buttons.AddListener( "rotate", new CompilerGenerated.Callable( ( ( MainGame )MainGame.me ).RotateBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "ok", new CompilerGenerated.Callable( MainGame.me.FinishBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "cancel", new CompilerGenerated.Callable( MainGame.me.CancelBuilding ) );
+		GameGUI.obj_move_buttons.AddListener( "rotate", new CompilerGenerated.Callable( MainGame.me.RotateBuilding ) );
 	}
 
 	static public void  DrawRoadManipulationInterface()
@@ -682,7 +682,7 @@ public class GameGUI : System.Object
 	{
 		if( GameGUI.obj_move_buttons == null) { Debug.LogWarning("obj_move_buttons is null in MoveObjectManipulationInterface!"); return; }
               
-		Vector2 coords = ((GJIsoCityObject)to_object).GetGraphicCoords();
+		Vector2 coords = to_object.GetGraphicCoords();
 		float zf = GJIsoEngine.GetZoomFactor();
 
 		// Converts the object's world position into screen coordinates at the current zoom. The
@@ -968,7 +968,7 @@ public class GameGUI : System.Object
 		{
 			if( UncharmDialog.scene_uncharm == null ) return;
 
-			GameGUI.tutorial_arrow_spr.transform.position = UncharmDialog.uncharm_close_el.spr.transform.position + new Vector3( UncharmDialog.uncharm_close_el.spr.width / 2,  -UncharmDialog.uncharm_close_el.spr.height,  - 14 );
+			GameGUI.tutorial_arrow_spr.transform.position = UncharmDialog.uncharm_button_el.spr.transform.position + new Vector3( UncharmDialog.uncharm_button_el.spr.width / 2,  -UncharmDialog.uncharm_button_el.spr.height,  - 14 );
 			GameGUI.tutorial_arrow_spr.transform.rotation = Quaternion.Euler( new Vector3( 0f,  0f, -180f ) );
 		} 
 		else if( name == "bank_special_offer" )
@@ -1202,7 +1202,7 @@ public class GameGUI : System.Object
     
 	static public void UpdateSpecialOfferCounters()
 	{
-		SpecialOffer offer = ( SpecialOffer )MainGame.game_data.GetCurrentSpecialOffer();
+		SpecialOffer offer = MainGame.game_data.GetCurrentSpecialOffer();
       
 		if( offer != null ) GameGUI.special_offer_counter.SetText( GameGUI.FormatTime( offer.GetSecondsLeft() ) );
 	}
@@ -1223,15 +1223,11 @@ public class GameGUI : System.Object
 		GJGUIElement counter_1 = GameGUI.scene_main.GetElementByName( "so_c_1" );
 		GJGUIElement sp_1 = GameGUI.scene_main.GetElementByName( "so_b_1" );
 
-		bool b_1 = show;
-		bool b_c = b_1;
-		bool b_icon = b_c;
-		bool b_b = b_icon;
               
-		sp_1.visible = b_1;
-		counter_1.visible = b_c;
-		icon_1.visible = b_icon;
-		bg_1.visible = b_b;
+		sp_1.visible = show;
+		counter_1.visible = show;
+		icon_1.visible = show;
+		bg_1.visible = show;
 
 		// The icon blinks until the player presses the offer once. After that special_offer_blink
 		// stays false for the rest of the session.
@@ -1252,7 +1248,7 @@ public class GameGUI : System.Object
 		if( !GameGUI.special_offer_timer_on )
 		{
 			GameGUI.special_offer_timer_on = true;
-			((GJGameEngine)(MainGame.me)).AddTimer( 10, null, new CompilerGenerated.Callable( delegate { GameGUI.special_offer_timer_on = false; GameGUI.UpdateSpecialOfferVisibility(); } ) );
+			MainGame.me.AddTimer( 10, null, new CompilerGenerated.Callable( delegate { GameGUI.special_offer_timer_on = false; GameGUI.UpdateSpecialOfferVisibility(); } ) );
 		}
 
 		if( MainGame.game_data.offers == null || MainGame.game_data.offers.Count == 0) { GameGUI.ShowSpecialOffer( false , null ); return; }
@@ -1266,7 +1262,7 @@ public class GameGUI : System.Object
 		// has finished loading.
 		if(MainGame.player.level < 3) show = false;
           
-		SpecialOffer offer = ( SpecialOffer )MainGame.game_data.GetCurrentSpecialOffer();
+		SpecialOffer offer = MainGame.game_data.GetCurrentSpecialOffer();
 
 		if( offer == null) show = false;
 
